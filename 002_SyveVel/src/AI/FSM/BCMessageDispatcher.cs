@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+
+namespace SyveVel.AI.FSM
+{
+	public class BCMessageDispatcher<T>
+	{
+		#region Members
+		private SortedList<double, BCTelegram> telegramQueue = new SortedList<double,BCTelegram>();
+		private StateMachineGetter stateMachineGetter;
+
+		#endregion
+
+		#region Constructor
+		public BCMessageDispatcher(StateMachineGetter stateMachineGetter)
+		{
+			this.stateMachineGetter = stateMachineGetter;
+		}
+
+		#endregion
+
+		#region Helper Methods
+		private void discharge(GameTime time, BCTelegram telegram)
+		{
+			// Messages to receivers with no state machine are dropped.
+			BCStateMachine<T> machine = stateMachineGetter(telegram.receiverId);
+			if (machine != null)
+			{
+				machine.handleMessage(time, telegram);
+			}
+		}
+		#endregion
+
+		#region Public Methods
+		public void dispatchMessage(double delay, int sender, int receiver, int messageType, object messageData, GameTime time)
+		{
+			// Immediate messages keep dispatchTime 0.
+			BCTelegram telegram = new BCTelegram(0, sender, receiver, messageType, messageData);
+			if (delay <= 0)
+			{
+				discharge(time, telegram);
+			}
+			else
+			{
+				telegram.dispatchTime = time.TotalGameTime.TotalSeconds + delay;
+				// The queue is keyed by dispatch time, so two messages due at exactly the same
+				// time make Add throw.
+				telegramQueue.Add(telegram.dispatchTime, telegram);
+			}
+		}
+
+		public void dispatchDelayedMessages(GameTime time)
+		{
+			double currentTime = time.TotalGameTime.TotalSeconds;
+			// Only messages strictly earlier than the current time are delivered; the queue is
+			// sorted, so the loop stops at the first one not yet due.
+			while (telegramQueue.Count > 0 && telegramQueue.Values[0].dispatchTime < currentTime)
+			{
+				BCTelegram telegram = telegramQueue.Values[0];
+				discharge(time, telegram);
+				telegramQueue.RemoveAt(0);
+			}
+		}
+		#endregion
+
+		#region Delegates
+		public delegate BCStateMachine<T> StateMachineGetter(int id);
+		#endregion
+	}
+}

@@ -1,0 +1,10 @@
+namespace SyveVel.AI.FuzzyLogic.FuzzyTerms
+{
+    /// <summary>
+    /// Every term yields a degree of membership.
+    /// </summary>
+    public abstract class BCFuzzyTerm
+    {
+        public abstract float getDOM();
+    }
+}

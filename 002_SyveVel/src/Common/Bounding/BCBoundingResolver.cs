@@ -1,0 +1,12 @@
+using SyveVel.Environment.Mesh;
+
+namespace SyveVel.Common.Bounding
+{
+	/// <summary>
+	/// Computes and assigns a bounding volume for a mesh part.
+	/// </summary>
+	public interface BCBoundingResolver
+	{
+		void resolve(BCMeshPartBase part, float minSize);
+	}
+}

@@ -1,0 +1,10 @@
+namespace Starter.Load
+{
+    /// <summary>
+    /// Unit of work run during loading.
+    /// </summary>
+    public interface LoadTask
+    {
+        void load();
+    }
+}
