@@ -1,0 +1,12 @@
+// Stand-in for XNA Framework 3.1: Vector4 (skeleton; filled in by the math part).
+namespace Microsoft.Xna.Framework
+{
+    public struct Vector4
+    {
+        public float X;
+        public float Y;
+        public float Z;
+        public float W;
+        public Vector4(float x, float y, float z, float w) { X = x; Y = y; Z = z; W = w; }
+    }
+}
