@@ -1,5 +1,4 @@
 using SyveVel.Util;
-using Game.Game.Encounters.Wrapper;
 using Microsoft.Xna.Framework;
 
 namespace Game.Game {

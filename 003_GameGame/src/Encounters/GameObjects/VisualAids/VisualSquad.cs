@@ -1,6 +1,3 @@
-using Game.Game.SpawnTasks;
-using Game.Game.Squads;
-using Game.Game.GameManagement.ConcreteGameData.Health;
 using Game.Game.Encounters.GameObjects.Static.Util;
 using Game.Game.Agents.UpdateManagers.AI.Goals;
 

@@ -1,10 +1,7 @@
 namespace Game.Game.Encounters.GameObjects.Spawners.ConcreteVisualParts
 {
 	using Agents.UpdateManagers.AI.Goals;
-	using SyveVel.MathX;
 	using GameManagement.ConcreteGameData.Weapons;
-	using GameManagement.Configuration;
-	using Storage.Resolvers;
 	using Agents.ActionDriven.CommonActions.Anthropomorphic.Weapons.SceneObjects.Melee;
 
 	/// <summary>
