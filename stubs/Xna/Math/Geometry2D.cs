@@ -1,13 +1,6 @@
-// Stand-in for XNA Framework 3.1: Point, Rectangle, MathHelper (skeleton; filled in by the math part).
+// Stand-in for XNA Framework 3.1: Rectangle, MathHelper.
 namespace Microsoft.Xna.Framework
 {
-    public struct Point
-    {
-        public int X;
-        public int Y;
-        public Point(int x, int y) { X = x; Y = y; }
-    }
-
     public struct Rectangle
     {
         public int X;
@@ -19,6 +12,7 @@ namespace Microsoft.Xna.Framework
 
     public static class MathHelper
     {
-        public const float Pi = (float)System.Math.PI;
+        public const float TwoPi = (float)(System.Math.PI * 2.0);
+        public const float PiOver4 = (float)(System.Math.PI / 4.0);
     }
 }
