@@ -1,14 +1,120 @@
-// Stand-in for XNA Framework 3.1: effects (skeleton; filled in by the graphics part).
+// Stand-in for XNA Framework 3.1: effects. There is no shader compiler: any code is accepted, parameters are handed
+// out for any name asked and keep their values, techniques are handed out for any name and have one pass.
+using System.Collections;
+using System.Collections.Generic;
+
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public class Effect : System.IDisposable
+    public class EffectPool { }
+
+    public class Effect : GraphicsResource
     {
-        public GraphicsDevice GraphicsDevice { get; private set; }
-        public void Dispose() { }
+        public Effect(GraphicsDevice graphicsDevice, byte[] effectCode, CompilerOptions options, EffectPool pool)
+        {
+            GraphicsDevice = graphicsDevice;
+            CurrentTechnique = Techniques["Default"];
+        }
+
+        public EffectParameterCollection Parameters { get; } = new EffectParameterCollection();
+        public EffectTechniqueCollection Techniques { get; } = new EffectTechniqueCollection();
+        public EffectTechnique CurrentTechnique { get; set; }
+        public void Begin() { }
+        public void End() { }
+        public void CommitChanges() { }
+    }
+
+    public sealed class EffectParameterCollection : IEnumerable<EffectParameter>
+    {
+        private readonly List<EffectParameter> list = new List<EffectParameter>();
+        private readonly Dictionary<string, EffectParameter> byName = new Dictionary<string, EffectParameter>();
+
+        public EffectParameter this[string name]
+        {
+            get
+            {
+                lock (byName)
+                {
+                    if (!byName.TryGetValue(name, out EffectParameter parameter))
+                    {
+                        parameter = new EffectParameter { Name = name };
+                        byName.Add(name, parameter);
+                        list.Add(parameter);
+                    }
+                    return parameter;
+                }
+            }
+        }
+        public int Count { get { return list.Count; } }
+        public IEnumerator<EffectParameter> GetEnumerator() { lock (byName) return new List<EffectParameter>(list).GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class EffectParameter
     {
+        internal object value;
         public string Name { get; internal set; }
+
+        public void SetValue(bool value) { this.value = value; }
+        public void SetValue(int value) { this.value = value; }
+        public void SetValue(float value) { this.value = value; }
+        public void SetValue(Vector2 value) { this.value = value; }
+        public void SetValue(Vector3 value) { this.value = value; }
+        public void SetValue(Vector4 value) { this.value = value; }
+        public void SetValue(Matrix value) { this.value = value; }
+        public void SetValue(Texture value) { this.value = value; }
+        public void SetValue(float[] value) { this.value = value.Clone(); }
+        public void SetValue(Vector2[] value) { this.value = value.Clone(); }
+        public void SetValue(Vector3[] value) { this.value = value.Clone(); }
+        public void SetValue(Vector4[] value) { this.value = value.Clone(); }
+        public void SetValue(Matrix[] value) { this.value = value.Clone(); }
+
+        public bool GetValueBoolean() { return value is bool b && b; }
+        public int GetValueInt32() { return value is int i ? i : 0; }
+        public float GetValueSingle() { return value is float f ? f : 0f; }
+        public Vector2 GetValueVector2() { return value is Vector2 v ? v : default(Vector2); }
+        public Vector3 GetValueVector3() { return value is Vector3 v ? v : default(Vector3); }
+        public Vector4 GetValueVector4() { return value is Vector4 v ? v : default(Vector4); }
+        public Matrix GetValueMatrix() { return value is Matrix m ? m : default(Matrix); }
+        public Texture2D GetValueTexture2D() { return value as Texture2D; }
+    }
+
+    public sealed class EffectTechniqueCollection
+    {
+        private readonly List<EffectTechnique> list = new List<EffectTechnique>();
+
+        public EffectTechnique this[string name]
+        {
+            get
+            {
+                lock (list)
+                {
+                    EffectTechnique technique = list.Find(t => t.Name == name);
+                    if (technique == null) list.Add(technique = new EffectTechnique(name));
+                    return technique;
+                }
+            }
+        }
+    }
+
+    public sealed class EffectTechnique
+    {
+        internal EffectTechnique(string name) { Name = name; Passes = new EffectPassCollection(); }
+        public string Name { get; private set; }
+        public EffectPassCollection Passes { get; private set; }
+    }
+
+    public sealed class EffectPassCollection : IEnumerable<EffectPass>
+    {
+        private readonly EffectPass[] passes = { new EffectPass() };
+        public EffectPass this[int index] { get { return passes[index]; } }
+        public int Count { get { return passes.Length; } }
+        public IEnumerator<EffectPass> GetEnumerator() { return ((IEnumerable<EffectPass>)passes).GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return passes.GetEnumerator(); }
+    }
+
+    public sealed class EffectPass
+    {
+        public void Begin() { }
+        public void End() { }
     }
 }

@@ -1,4 +1,8 @@
-// Stand-in for XNA Framework 3.1: the null graphics device (skeleton; filled in by the graphics part).
+// Stand-in for XNA Framework 3.1: the null graphics device. Nothing is drawn; the device keeps what it is told
+// (render states, render target, depth buffer, viewport, buffers) so code reading it back works.
+using System;
+using System.Collections.Generic;
+
 namespace Microsoft.Xna.Framework.Graphics
 {
     public class PresentationParameters
@@ -7,13 +11,159 @@ namespace Microsoft.Xna.Framework.Graphics
         public int BackBufferHeight = 720;
     }
 
-    public class GraphicsDevice : System.IDisposable
+    public interface IGraphicsDeviceService
     {
+        GraphicsDevice GraphicsDevice { get; }
+        event EventHandler DeviceCreated;
+        event EventHandler DeviceDisposing;
+        event EventHandler DeviceReset;
+        event EventHandler DeviceResetting;
+    }
+
+    public struct DisplayMode
+    {
+        internal DisplayMode(int width, int height) { Width = width; Height = height; }
+        public int Width { get; private set; }
+        public int Height { get; private set; }
+        public float AspectRatio { get { return (float)Width / Height; } }
+    }
+
+    public sealed class GraphicsAdapter
+    {
+        public static GraphicsAdapter DefaultAdapter { get; } = new GraphicsAdapter();
+        // The host's display: 1280x720, wide screen.
+        public DisplayMode CurrentDisplayMode { get { return new DisplayMode(1280, 720); } }
+        public bool IsWideScreen { get { return CurrentDisplayMode.AspectRatio > 1.6f; } }
+    }
+
+    public struct Viewport
+    {
+        public int X { get; set; }
+        public int Y { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public float MinDepth { get; set; }
+        public float MaxDepth { get; set; }
+        public float AspectRatio { get { return Height == 0 ? 0f : (float)Width / Height; } }
+
+        // Screen space (pixels, depth between MinDepth and MaxDepth) back to object space (row vectors, as XNA).
+        public Vector3 Unproject(Vector3 source, Matrix projection, Matrix view, Matrix world)
+        {
+            System.Numerics.Matrix4x4.Invert(ToNumerics(world) * ToNumerics(view) * ToNumerics(projection), out System.Numerics.Matrix4x4 inverse);
+            System.Numerics.Vector4 v = System.Numerics.Vector4.Transform(new System.Numerics.Vector4((source.X - X) / Width * 2f - 1f,
+                1f - (source.Y - Y) / Height * 2f, (source.Z - MinDepth) / (MaxDepth - MinDepth), 1f), inverse);
+            return new Vector3(v.X / v.W, v.Y / v.W, v.Z / v.W);
+        }
+
+        private static System.Numerics.Matrix4x4 ToNumerics(Matrix m)
+        {
+            return new System.Numerics.Matrix4x4(m.M11, m.M12, m.M13, m.M14, m.M21, m.M22, m.M23, m.M24,
+                m.M31, m.M32, m.M33, m.M34, m.M41, m.M42, m.M43, m.M44);
+        }
+    }
+
+    public sealed class RenderState
+    {
+        public bool AlphaBlendEnable { get; set; }
+        public BlendFunction AlphaBlendOperation { get; set; } = BlendFunction.Add;
+        public CompareFunction AlphaFunction { get; set; } = CompareFunction.Always;
+        public bool AlphaTestEnable { get; set; }
+        public BlendFunction BlendFunction { get; set; } = BlendFunction.Add;
+        public ColorWriteChannels ColorWriteChannels { get; set; } = ColorWriteChannels.All;
+        public CullMode CullMode { get; set; } = CullMode.CullCounterClockwiseFace;
+        public bool DepthBufferEnable { get; set; } = true;
+        public CompareFunction DepthBufferFunction { get; set; } = CompareFunction.LessEqual;
+        public bool DepthBufferWriteEnable { get; set; } = true;
+        public Blend DestinationBlend { get; set; } = Blend.Zero;
+        public FillMode FillMode { get; set; } = FillMode.Solid;
+        public float PointSizeMax { get; set; } = 64f;
+        public bool PointSpriteEnable { get; set; }
+        public int ReferenceAlpha { get; set; }
+        public int ReferenceStencil { get; set; }
+        public float SlopeScaleDepthBias { get; set; }
+        public Blend SourceBlend { get; set; } = Blend.One;
+        public StencilOperation StencilDepthBufferFail { get; set; } = StencilOperation.Keep;
+        public bool StencilEnable { get; set; }
+        public StencilOperation StencilFail { get; set; } = StencilOperation.Keep;
+        public CompareFunction StencilFunction { get; set; } = CompareFunction.Always;
+        public StencilOperation StencilPass { get; set; } = StencilOperation.Keep;
+    }
+
+    public sealed class VertexStream
+    {
+        public VertexBuffer VertexBuffer { get; private set; }
+        public int OffsetInBytes { get; private set; }
+        public int VertexStride { get; private set; }
+        public void SetSource(VertexBuffer vb, int offsetInBytes, int vertexStride) { VertexBuffer = vb; OffsetInBytes = offsetInBytes; VertexStride = vertexStride; }
+    }
+
+    public sealed class VertexStreamCollection
+    {
+        private readonly VertexStream[] streams = { new VertexStream(), new VertexStream(), new VertexStream(), new VertexStream() };
+        public VertexStream this[int index] { get { return streams[index]; } }
+    }
+
+    public class GraphicsDevice : IDisposable
+    {
+        private RenderTarget2D renderTarget;
+        // DrawString lines drawn on the back buffer this frame, and the text last written out.
+        private readonly List<string> frameText = new List<string>();
+        private string shownText = "";
+
         // The graphics device manager (game part) makes the device with this constructor.
-        internal GraphicsDevice(PresentationParameters presentationParameters) { PresentationParameters = presentationParameters; }
+        internal GraphicsDevice(PresentationParameters presentationParameters) { PresentationParameters = presentationParameters; Reset(); }
         public PresentationParameters PresentationParameters { get; private set; }
-        // Ends a frame: Game.EndDraw calls it.
-        public void Present() { }
+        public DisplayMode DisplayMode { get { return GraphicsAdapter.DefaultAdapter.CurrentDisplayMode; } }
+        public RenderState RenderState { get; } = new RenderState();
+        public VertexStreamCollection Vertices { get; } = new VertexStreamCollection();
+        public VertexDeclaration VertexDeclaration { get; set; }
+        public IndexBuffer Indices { get; set; }
+        public DepthStencilBuffer DepthStencilBuffer { get; set; }
+        public Viewport Viewport { get; set; }
+
+        // Back to the back buffer's size: a full viewport and a fresh depth buffer.
+        public void Reset()
+        {
+            int width = PresentationParameters.BackBufferWidth, height = PresentationParameters.BackBufferHeight;
+            Viewport = new Viewport { Width = width, Height = height, MaxDepth = 1f };
+            DepthStencilBuffer = new DepthStencilBuffer(this, width, height, DepthFormat.Depth24Stencil8);
+        }
+
+        // As in XNA, setting a target (null: the back buffer) sets the viewport to its whole size.
+        public void SetRenderTarget(int renderTargetIndex, RenderTarget2D renderTarget)
+        {
+            this.renderTarget = renderTarget;
+            Viewport = new Viewport { Width = renderTarget != null ? renderTarget.Width : PresentationParameters.BackBufferWidth,
+                Height = renderTarget != null ? renderTarget.Height : PresentationParameters.BackBufferHeight, MaxDepth = 1f };
+        }
+
+        public RenderTarget GetRenderTarget(int renderTargetIndex) { return renderTarget; }
+
+        public void Clear(Color color) { }
+        public void Clear(ClearOptions options, Color color, float depth, int stencil) { }
+        public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { }
+        public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct { }
+        public void DrawUserIndexedPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int numVertices,
+            short[] indexData, int indexOffset, int primitiveCount) where T : struct { }
+        public void DrawUserIndexedPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int numVertices,
+            int[] indexData, int indexOffset, int primitiveCount) where T : struct { }
+
+        // SpriteBatch.DrawString hands its text here; only text drawn on the back buffer is kept.
+        internal void AddText(string text)
+        {
+            if (renderTarget == null) lock (frameText) frameText.Add(text);
+        }
+
+        // Ends a frame: Game.EndDraw calls it. The frame's text goes to standard output when it differs from the last frame's.
+        public void Present()
+        {
+            string text;
+            lock (frameText) { text = string.Join(Environment.NewLine, frameText); frameText.Clear(); }
+            if (text == shownText) return;
+            shownText = text;
+            if (text.Length > 0) Console.WriteLine(text);
+        }
+
         public void Dispose() { }
     }
 }
