@@ -7,10 +7,9 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, BufferUsage usage)
         {
-            GraphicsDevice = graphicsDevice; SizeInBytes = sizeInBytes; BufferUsage = usage; data = new byte[sizeInBytes];
+            GraphicsDevice = graphicsDevice; SizeInBytes = sizeInBytes; data = new byte[sizeInBytes];
         }
         public int SizeInBytes { get; private set; }
-        public BufferUsage BufferUsage { get; private set; }
         public void SetData<T>(T[] data) where T : struct { Write(0, data, 0, data.Length); }
         public void GetData<T>(T[] data) where T : struct { Read(0, data, 0, data.Length); }
     }
@@ -19,11 +18,10 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public IndexBuffer(GraphicsDevice graphicsDevice, Type indexType, int elementCount, BufferUsage usage)
         {
-            GraphicsDevice = graphicsDevice; SizeInBytes = elementCount * (indexType == typeof(int) ? 4 : 2); BufferUsage = usage;
+            GraphicsDevice = graphicsDevice; SizeInBytes = elementCount * (indexType == typeof(int) ? 4 : 2);
             data = new byte[SizeInBytes];
         }
         public int SizeInBytes { get; private set; }
-        public BufferUsage BufferUsage { get; private set; }
         public void SetData<T>(T[] data) where T : struct { Write(0, data, 0, data.Length); }
         public void GetData<T>(T[] data) where T : struct { Read(0, data, 0, data.Length); }
     }

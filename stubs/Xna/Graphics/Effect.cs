@@ -44,7 +44,6 @@ namespace Microsoft.Xna.Framework.Graphics
                 }
             }
         }
-        public int Count { get { return list.Count; } }
         public IEnumerator<EffectParameter> GetEnumerator() { lock (byName) return new List<EffectParameter>(list).GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }

@@ -9,8 +9,8 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum CullMode { None, CullClockwiseFace, CullCounterClockwiseFace }
     public enum FillMode { Solid, WireFrame }
     public enum StencilOperation { Keep, Replace, IncrementSaturation }
-    [Flags] public enum ClearOptions { Target = 1, DepthBuffer = 2, Stencil = 4 }
-    [Flags] public enum ColorWriteChannels { None = 0, Red = 1, Green = 2, Blue = 4, Alpha = 8, All = 15 }
+    [Flags] public enum ClearOptions { Target = 1, DepthBuffer = 2 }
+    [Flags] public enum ColorWriteChannels { None = 0, All = 15 }
     public enum PrimitiveType { PointList = 1, LineList = 2, TriangleList = 4 }
     [Flags] public enum BufferUsage { None = 0, WriteOnly = 8 }
     public enum CompilerOptions { None = 0 }
