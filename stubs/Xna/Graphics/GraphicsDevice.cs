@@ -144,8 +144,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { }
         public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct { }
         public void DrawUserIndexedPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int numVertices,
-            short[] indexData, int indexOffset, int primitiveCount) where T : struct { }
-        public void DrawUserIndexedPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int numVertices,
             int[] indexData, int indexOffset, int primitiveCount) where T : struct { }
 
         // SpriteBatch.DrawString hands its text here; only text drawn on the back buffer is kept.
