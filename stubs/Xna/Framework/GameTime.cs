@@ -1,4 +1,4 @@
-// Stand-in for XNA Framework 3.1: GameTime and PlayerIndex (skeleton; filled in by the game part).
+// Stand-in for XNA Framework 3.1: GameTime and PlayerIndex.
 using System;
 
 namespace Microsoft.Xna.Framework
@@ -9,13 +9,17 @@ namespace Microsoft.Xna.Framework
     {
         public GameTime() { }
         public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
+            : this(totalRealTime, elapsedRealTime, totalGameTime, elapsedGameTime, false) { }
+        public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime, bool isRunningSlowly)
         {
             TotalRealTime = totalRealTime; ElapsedRealTime = elapsedRealTime;
             TotalGameTime = totalGameTime; ElapsedGameTime = elapsedGameTime;
+            IsRunningSlowly = isRunningSlowly;
         }
         public TimeSpan TotalRealTime { get; internal set; }
         public TimeSpan ElapsedRealTime { get; internal set; }
         public TimeSpan TotalGameTime { get; internal set; }
         public TimeSpan ElapsedGameTime { get; internal set; }
+        public bool IsRunningSlowly { get; internal set; }
     }
 }
