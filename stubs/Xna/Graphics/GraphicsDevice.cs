@@ -14,10 +14,6 @@ namespace Microsoft.Xna.Framework.Graphics
     public interface IGraphicsDeviceService
     {
         GraphicsDevice GraphicsDevice { get; }
-        event EventHandler DeviceCreated;
-        event EventHandler DeviceDisposing;
-        event EventHandler DeviceReset;
-        event EventHandler DeviceResetting;
     }
 
     public struct DisplayMode
