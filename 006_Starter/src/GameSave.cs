@@ -3,7 +3,6 @@ using SyveVel.Util.Storage;
 using Microsoft.Xna.Framework.Storage;
 using System.IO;
 using System.Xml.Serialization;
-using Starter.Levels;
 using System.Xml;
 
 namespace Starter

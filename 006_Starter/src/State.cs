@@ -1,13 +1,9 @@
 using SyveVel.Util.Menu;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using SyveVel.Util.Drawing.SpriteBatchAdapter;
 using Microsoft.Xna.Framework.Media;
-using SyveVel.Util.BasicShapes;
-using SyveVel.Util.Collider;
 using SyveVel.Util.Menu.Container;
 using SyveVel.Util.Menu.Container.LayoutManager;
-using SyveVel.Util.Menu.Text;
 
 namespace Starter
 {

@@ -1,10 +1,7 @@
 using System.Threading;
-using SyveVel.Environment.Texture.Container;
-using SyveVel.Color;
 using SyveVel.Util.Menu;
 using SyveVel.Util.Menu.Container;
 using SyveVel.Util.Menu.Container.LayoutManager;
-using SyveVel.Util.Script;
 using SyveVel.Util.Menu.Texture;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

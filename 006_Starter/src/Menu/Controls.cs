@@ -7,7 +7,6 @@ using SyveVel.Util.Menu.Control;
 using SyveVel.Util.Menu.Control.Input;
 using Microsoft.Xna.Framework;
 using SyveVel.Util.Menu.Texture;
-using SyveVel.Util.Menu.Text;
 
 namespace Starter.Menu
 {

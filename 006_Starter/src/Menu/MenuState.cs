@@ -1,6 +1,5 @@
 using System;
 using SyveVel.Util.Menu;
-using Starter.Menu.Power;
 using SyveVel.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -21,7 +20,6 @@ using SyveVel.Environment.Particles;
 using SyveVel.Util.Menu.Texture;
 using SyveVel.Audio;
 using SyveVel.Audio.SoundEffectImpl;
-using Starter.Util.ScreenManager;
 
 namespace Starter.Menu {
 	/// <summary>

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework.GamerServices;
-using Starter.Common;
 using SyveVel.Util.Menu.Control;
 using SyveVel.Util.Menu.Control.Events;
 

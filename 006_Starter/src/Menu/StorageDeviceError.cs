@@ -3,7 +3,6 @@ using Starter.Match.Players;
 using Microsoft.Xna.Framework;
 using SyveVel.Util.Menu.Container;
 using SyveVel.Util.Menu.Container.LayoutManager;
-using Starter.Match.Ui;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Util.Menu;

@@ -1,7 +1,6 @@
 using System;
 using SyveVel.Common;
 using SyveVel.Util.Menu;
-using SyveVel.Util.Menu.Text;
 using SyveVel.Util.Menu.Container;
 using SyveVel.Util.Menu.Container.LayoutManager;
 using SyveVel.Util.Menu.Texture;
@@ -10,11 +9,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Starter.Menu;
 using SyveVel.Util.Menu.Control.Input;
 using SyveVel.Environment.Terrain;
-using SyveVel.Environment.Maze;
 using SyveVel.Environment.Camera;
-using SyveVel.Environment.Vector;
 using SyveVel.Util.GlobalInfo;
-using Starter.Common.BoundingStructures;
 using Starter.Match;
 
 namespace Starter.Pause

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using SyveVel.Util.Menu.Control.Input;
 using SyveVel.Util.Menu.Container.LayoutManager;
-using SyveVel.Util.Menu.Text;
 
 namespace Starter.Presentation
 {

@@ -1,6 +1,5 @@
 #region Using Statements
 
-using SyveVel.Color;
 using SyveVel.Effects;
 using SyveVel.Effects.Composer;
 using SyveVel.Environment;
@@ -8,7 +7,6 @@ using SyveVel.Environment.Light;
 using SyveVel.Environment.Light.NormalMap;
 using SyveVel.Environment.Mesh;
 using SyveVel.Environment.Mesh.Visitors;
-using SyveVel.Environment.Texture.Container;
 using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Util.FileSystem;
 using Microsoft.Xna.Framework;
@@ -17,7 +15,6 @@ using SyveVel.Dynamic;
 using SyveVel.Dynamic.Waves;
 using SyveVel.Environment.Camera;
 using Starter.Match.Maze;
-using SyveVel.Graph;
 using Starter.Match.Util;
 using SyveVel.Util;
 using SyveVel.Util.GlobalInfo;

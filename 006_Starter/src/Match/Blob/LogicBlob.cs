@@ -3,20 +3,11 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using SyveVel.Util.FileSystem;
-using Microsoft.Xna.Framework.Input.Touch;
-using SyveVel.Environment.Texture.Container;
-using SyveVel.Color;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Starter.Match.Maze;
-using SyveVel.Graph;
-using Starter.Match.Items.Wallet;
-using Starter.Match.Players.Commander;
 using Starter.Match.Util;
 using Starter.Match.Players;
-using SyveVel.Util.Input.Touchy;
-using SyveVel.Util.Menu.Touch;
-using SyveVel.Util.Math;
 #endregion
 
 namespace Starter.Match.Blob

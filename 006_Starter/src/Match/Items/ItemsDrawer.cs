@@ -19,7 +19,6 @@ using SyveVel.Environment.Texture;
 using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Util.RenderStates;
 using Starter.Match.Players;
-using Starter.Match.Partners;
 using SyveVel.Audio.SoundEffectImpl;
 using Starter.Match.Maze;
 using SyveVel.Util.FileSystem;

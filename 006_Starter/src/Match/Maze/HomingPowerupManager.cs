@@ -1,14 +1,12 @@
 using SyveVel.Environment.Camera;
 using SyveVel.Environment.Light;
 using SyveVel.Environment.Mesh;
-using SyveVel.Environment.Sprite;
 using SyveVel.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Starter.Match.Items;
 using Starter.Match.Items.Homing;
 using Starter.Match.Players;
-using Starter.Match.Players.Blob;
 using Starter.Match.Util;
 using System;
 using System.Collections.Generic;

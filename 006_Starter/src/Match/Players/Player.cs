@@ -2,7 +2,6 @@ using System;
 using SyveVel.Environment.Camera;
 using SyveVel.Environment.Terrain;
 using SyveVel.Environment.Texture.Feeder;
-using SyveVel.Environment.Texture.Loader;
 using SyveVel.Util.GlobalInfo;
 using SyveVel.Util.RenderStates;
 using Starter.Match.Items.Powerups;

@@ -2,13 +2,8 @@ using SyveVel.Util;
 using SyveVel.Util.FileSystem;
 using SyveVel.Environment.Animation;
 using SyveVel.Environment.Mesh;
-using SyveVel.Environment.Mesh.Skeletal.Program;
-using SyveVel.Environment.Mesh.Skeletal;
 using SyveVel.Util.Sort.Graph;
-using SyveVel.Environment.Space.FlatSurface;
-using SyveVel.Mathematics;
 using Microsoft.Xna.Framework;
-using SyveVel.Environment.Animation.Events;
 
 namespace Starter.Match.Items.Homing
 {

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Starter.Match.Maze;
 using Starter.Match.Players;
-using Starter.Match.Players.Blob;
 using Starter.Match.Util;
 using System;
 

@@ -2,7 +2,6 @@ using SyveVel.Environment.Animation;
 using SyveVel.Environment.Camera;
 using SyveVel.Environment.Light;
 using SyveVel.Environment.Mesh;
-using SyveVel.Environment.Particle;
 using SyveVel.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -5,7 +5,6 @@ using Starter.Match.Items.Powerups.Domain;
 using System;
 using Starter.Match.Blob;
 using Starter.Match.Items.Powerups.Rewind;
-using SyveVel.Util.Log;
 using Starter.Match.Items.Powerups.Speed;
 
 namespace Starter.Match.Items.Powerups

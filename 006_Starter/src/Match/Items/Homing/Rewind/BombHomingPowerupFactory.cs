@@ -1,7 +1,6 @@
 using SyveVel.Environment.Animation;
 using SyveVel.Environment.Light;
 using SyveVel.Environment.Mesh;
-using SyveVel.Environment.Particle;
 using SyveVel.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework.Graphics;
-using SyveVel.Util.Effects;
 using SyveVel.Util;
 
 namespace Starter.Match.Items.Homing.Rewind

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Util;
 using SyveVel.Environment.Particles;
 using SyveVel.Environment.Particles.Initializers;
-using SyveVel.Environment.Particles.Updaters;
-using Starter.Match.Collisions;
 using Starter.Match.Items.Homing;
 using Starter.Match.Items.Powerups.Rewind;
 using Starter.Match.Items.Powerups.Speed;
