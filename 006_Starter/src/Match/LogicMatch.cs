@@ -99,7 +99,7 @@ namespace Starter.Match
             winMessage = new BCTextureMultiTextComponent(device, game.menuFont, game.resourceManager,
             1, 1, Color.White, Color.White, 1);
             // The order matches player indices RED=0 to YELLOW=3.
-            winMessage.setMessages("RedWins", "BlueWins", "GreenWins", "YellowWins");
+            winMessage.setMessages(new string[] { "RedWins", "BlueWins", "GreenWins", "YellowWins" });
             forceContainer2.addComponent(winMessage);
 
             // Laid out once against the viewport at init; a change in viewport size after this is

@@ -36,6 +36,7 @@ namespace Starter.Menu {
 		public const int SELECT_SOUND = 2;
 		public const int BACK_SOUND = 3;
 		public const int ERROR_SOUND = 4;
+		public enum SoundIndexes { beep = MOVE_HORIZONTAL_SOUND, beep_menu = SELECT_SOUND, aviso = ERROR_SOUND }
 		
 		public BCContainer mainContainer;
 		public GameCreator gameCreator;
@@ -436,5 +437,13 @@ namespace Starter.Menu {
 		public override Song getSong() {
 			return themeSong;
 		}
+	}
+
+	/// <summary>
+	/// The menu sounds under the names the message screens use.
+	/// </summary>
+	public static class Sounds {
+		public const int MENU_SELECT = MenuState.SELECT_SOUND;
+		public const int MENU_BACK = MenuState.BACK_SOUND;
 	}
 }

@@ -116,7 +116,7 @@ namespace Starter.Menu
                 = new BCContainer(new BCPercentageDisplayLayoutManager(0.75f));
             areaContainer.addComponent(component);
 
-            BCContainer flowContainer = new BCContainer(new BCFlowLayoutManager(alignment));
+            BCContainer flowContainer = new BCContainer(new BCFlowLayoutManager(alignment, 0));
             flowContainer.addComponent(areaContainer);
 
             return flowContainer;
@@ -125,7 +125,7 @@ namespace Starter.Menu
         /// <summary>
         /// Combines addToFlowContainer with the animated frame background.
         /// </summary>
-        public BCComponent addFlowForeground(BCComponent component, int alignment)
+        public BCComponent addFlowForeground(BCComponent component, int alignment = 0)
         {
             BCComponent animatedComponent =
                 new BCTextureAnimatedComponent(selectionRate, unselectionRate,
@@ -136,7 +136,7 @@ namespace Starter.Menu
             areaContainer.addComponent(component);
 
             BCContainer flowContent
-                = new BCContainer(new BCFlowLayoutManager(alignment));
+                = new BCContainer(new BCFlowLayoutManager(alignment, 0));
             flowContent.addComponent(areaContainer);
 
             BCContainer foregroundContent
@@ -189,13 +189,13 @@ namespace Starter.Menu
 
             BCComponent leftArrow = createStaticTextureComponent("Content/gameAssets/Menu/leftArrow_32");
             // Alignment 0 is passed as a raw number here, while the right arrow uses the named
-            // RIGHT constant.
-            BCContainer leftArrowContainer = new BCContainer(new BCFlowLayoutManager(0));
+            // REVERSED_ALIGNMENT constant.
+            BCContainer leftArrowContainer = new BCContainer(new BCFlowLayoutManager(0, 0));
             leftArrowContainer.addComponent(createFontHeightComponent(leftArrow));
             primaryContainer.addComponent(leftArrowContainer, BCBorderLayoutPosition.LEFT);
             
             BCComponent rightArrow = createStaticTextureComponent("Content/gameAssets/Menu/rightArrow_32");
-            BCContainer rightArrowContainer = new BCContainer(new BCFlowLayoutManager(BCFlowLayoutManager.RIGHT));
+            BCContainer rightArrowContainer = new BCContainer(new BCFlowLayoutManager(BCFlowLayoutManager.REVERSED_ALIGNMENT, 0));
             rightArrowContainer.addComponent(createFontHeightComponent(rightArrow));
             primaryContainer.addComponent(rightArrowContainer, BCBorderLayoutPosition.RIGHT);
 

@@ -30,20 +30,20 @@ namespace Starter.Menu
                 new BCContainer(new BCGridLayoutManager(4, 1));
 
             messageContainer.addComponent(menuState.menuUtil.addToFlowContainer(
-                menuState.menuUtil.createTextComponent("NoStorageLine_1"), BCFlowLayoutManager.CENTERED));
+                menuState.menuUtil.createTextComponent("NoStorageLine_1"), BCFlowLayoutManager.CENTERED_ALIGNMENT));
             messageContainer.addComponent(menuState.menuUtil.addToFlowContainer(
-                menuState.menuUtil.createTextComponent("NoStorageLine_2"), BCFlowLayoutManager.CENTERED));
+                menuState.menuUtil.createTextComponent("NoStorageLine_2"), BCFlowLayoutManager.CENTERED_ALIGNMENT));
             messageContainer.addComponent(menuState.menuUtil.addToFlowContainer(
-                menuState.menuUtil.createTextComponent("NoStorageLine_3"), BCFlowLayoutManager.CENTERED));
+                menuState.menuUtil.createTextComponent("NoStorageLine_3"), BCFlowLayoutManager.CENTERED_ALIGNMENT));
 
             okLabel = menuState.menuUtil.addFlowForeground(
-                menuState.menuUtil.createTextComponent("Ok"), BCFlowLayoutManager.CENTERED);
+                menuState.menuUtil.createTextComponent("Ok"), BCFlowLayoutManager.CENTERED_ALIGNMENT);
             messageContainer.addComponent(okLabel);
 
             // The destination is the main menu by default; displayNoStorageMessage replaces toMenu
             // and toComponent with the caller's menu.
             transition =
-                new GamePadFadeTransitionListener(menuState, (int)MenuState.MenuIndexes.options, menuState.fadeLayout, okLabel,
+                new GamePadFadeTransitionListener(menuState, MenuState.SELECT_SOUND, menuState.fadeLayout, okLabel,
                 menuState.mainMenu.mainComponent, menuState.mainMenu.startGame); // to main menu, start game on play
             // A and B both dismiss the notice through the same transition.
             okLabel.addGamePadActivationListener(transition, BCGamePadGesture.A);

@@ -11,7 +11,7 @@ namespace Starter.Menu
         public ToOptionsTransitionListener(BCFadeLayoutManager fadeLayout,
             BCComponent fromComponent, BCComponent toMenu,
             BCComponent toComponent, Options options)
-            : base(options.menuState, (int)MenuState.MenuIndexes.options, fadeLayout, fromComponent,
+            : base(options.menuState, MenuState.SELECT_SOUND, fadeLayout, fromComponent,
                 toMenu, toComponent, options)
         {
         }

@@ -46,7 +46,7 @@ namespace Starter.Match.Items
             BCAddSequenceListener sequence = new BCAddSequenceListener();
             sequence.setNextAnimation(null, animation);
 
-            this.controller = new BCAnimationController(itemBoneCount);
+            this.controller = new BCAnimationController(itemBoneCount, BCAnimationController.SUPPORTED_POSES, BCAnimationController.SUPPORTED_MATRIXES, 1);
             this.controller.addSingle(animation, sequence, 0);
         }
 

@@ -133,7 +133,7 @@ namespace Starter.Match.Items.Homing
 
             BCParticleAccelerationPart accelerationPart = new BCParticleAccelerationPart("Particles.Parts.Acceleration", new Vector4());
             BCParticlePow2ResizePart resizePart = new BCParticlePow2ResizePart("Particles.Parts.ParticlePow2Resize", 10);
-            resizeDistance = new BCParticleDistanceResizePart("Particles.Parts.DistanceResize");
+            resizeDistance = new BCParticleDistanceResizePart("Particles.Parts.DistanceResize", 0);
             // Sizes particles by distance; the viewport height is set later in onActivated.
             resizeDistance.constantDecimator = 250;
             resizeDistance.linearDecimator = 1;
@@ -174,7 +174,7 @@ namespace Starter.Match.Items.Homing
 
             // Each power-up needs its own controller; the added sequence listener chains the
             // "move" animation back onto itself.
-            BCAnimationController controller = new BCAnimationController(mesh.skeleton.boneCount);
+            BCAnimationController controller = new BCAnimationController(mesh.skeleton.boneCount, BCAnimationController.SUPPORTED_POSES, BCAnimationController.SUPPORTED_MATRIXES, 1);
 
             controller.addSingle(CommonHomingAnimationHolder.instance.getCommonAnimation(), addSequenceListener, 0);
 
