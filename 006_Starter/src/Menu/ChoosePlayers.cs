@@ -244,7 +244,7 @@ namespace Starter.Menu
 
             firstRow.addComponent(menuState.menuUtil.createTextComponent("Press"));
 
-            BCTextureComponent aButton = menuState.menuUtil.createStaticTextureComponent("Content/gameAssets/Menu/Buttons/A");
+            BCTextureComponent aButton = (BCTextureComponent)menuState.menuUtil.createStaticTextureComponent("Content/gameAssets/Menu/Buttons/A");
             firstRow.addComponent(menuState.menuUtil.createFontHeightComponent(aButton));
 
             BCContainer secondRow = new BCContainer(new BCFlowLayoutManager());

@@ -277,7 +277,7 @@ namespace Starter.Pause
             BCContainer player = new BCContainer(new BCFlowLayoutManager());
             player.addComponent(menuUtil.createTextComponent("PausingPlayer"));
 
-            pausePlayerComponent = menuUtil.createMultiTextureComponent();
+            pausePlayerComponent = (BCTextureMultiComponent)menuUtil.createMultiTextureComponent();
 
             pausePlayerComponent.addTexture("1", "Content/gameAssets/Menu/Buttons/player_1");
             pausePlayerComponent.addTexture("2", "Content/gameAssets/Menu/Buttons/player_2");

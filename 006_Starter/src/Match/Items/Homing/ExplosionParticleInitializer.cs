@@ -1,6 +1,7 @@
 using System;
 using SyveVel.Environment.Particles.Initializers;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Environment.Particles;
 
 namespace Starter.Match.Items.Homing {
