@@ -2,11 +2,8 @@ using SyveVel.Common;
 using SyveVel.Environment.Animation;
 using SyveVel.Environment.Camera;
 using SyveVel.Environment.Light;
-using SyveVel.Environment.Sprite;
-using SyveVel.Environment.Text;
 using SyveVel.Util;
 using SyveVel.Util.FileSystem;
-using SyveVel.Util.Log;
 using SyveVel.Util.Menu;
 using SyveVel.Util.Menu.Texture;
 using Microsoft.Xna.Framework;
@@ -71,7 +68,7 @@ namespace Starter
         {
             // An unknown name gives whatever getValues yields for a missing key; the first call
             // needs a real state, since enterState is called on it directly.
-            State state = states.getValues(stateName);
+            State state = BCGeneralUtil.getValues(states, stateName);
             if (currentState == null)
             {
                 currentState = state;
@@ -133,7 +130,7 @@ namespace Starter
 
         public State getState(string name)
         {
-            return states.getValues(name);
+            return BCGeneralUtil.getValues(states, name);
         }
 
         public void onActivated()

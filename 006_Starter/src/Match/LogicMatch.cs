@@ -7,27 +7,16 @@ using Starter.Match.Maze;
 using Starter.Match.Players;
 using SyveVel.Environment;
 using SyveVel.Environment.Camera;
-using SyveVel.Environment.Skybox;
 using SyveVel.Util;
-using SyveVel.Util.BasicShapes;
-using SyveVel.Util.Collider;
-using SyveVel.Util.Collider.Structure;
-using SyveVel.Util.Drawing.Effects;
-using SyveVel.Util.Drawing.Models;
-using SyveVel.Util.Drawing.Models.ModelManager;
 using SyveVel.Util.Menu;
 using SyveVel.Util.Menu.Container;
 using SyveVel.Util.Menu.Container.LayoutManager;
-using SyveVel.Util.Menu.Layout;
-using SyveVel.Util.Menu.Render;
-using SyveVel.Util.Menu.Text;
 using SyveVel.Util.Menu.Texture;
 using Starter.Match.Players.Controls;
 using Starter.Pause;
 using Starter.Match.Players.AI;
 using Starter.Match.Items.Homing;
 using SyveVel.Util.Drawing.Viewports;
-using SyveVel.Util.Menu.Font;
 using SyveVel.Util.FileSystem;
 using Microsoft.Xna.Framework.Media;
 
@@ -110,7 +99,7 @@ namespace Starter.Match
             winMessage = new BCTextureMultiTextComponent(device, game.menuFont, game.resourceManager,
             1, 1, Color.White, Color.White, 1);
             // The order matches player indices RED=0 to YELLOW=3.
-            winMessage.setMessages("RedWins", "BlueWins", "GreenWins", "YellowWins");
+            winMessage.setMessages(new string[] { "RedWins", "BlueWins", "GreenWins", "YellowWins" });
             forceContainer2.addComponent(winMessage);
 
             // Laid out once against the viewport at init; a change in viewport size after this is
