@@ -68,7 +68,7 @@ namespace Starter
         {
             // An unknown name gives whatever getValues yields for a missing key; the first call
             // needs a real state, since enterState is called on it directly.
-            State state = BCGeneralUtil.getValues(states, stateName);
+            State state = states.getValues(stateName);
             if (currentState == null)
             {
                 currentState = state;
@@ -130,7 +130,7 @@ namespace Starter
 
         public State getState(string name)
         {
-            return BCGeneralUtil.getValues(states, name);
+            return states.getValues(name);
         }
 
         public void onActivated()

@@ -102,56 +102,56 @@ namespace Starter.Match.Maze
         {
             if (pX)
             {
-                parts[0] = BCGeneralUtil.getValues(partsDictionary, "connect_pX");
+                parts[0] = partsDictionary.getValues("connect_pX");
             }
             else
             {
-                parts[0] = BCGeneralUtil.getValues(partsDictionary, "cap_pX");
+                parts[0] = partsDictionary.getValues("cap_pX");
             }
 
             if (nX)
             {
-                parts[1] = BCGeneralUtil.getValues(partsDictionary, "connect_nX");
+                parts[1] = partsDictionary.getValues("connect_nX");
             }
             else
             {
-                parts[1] = BCGeneralUtil.getValues(partsDictionary, "cap_nX");
+                parts[1] = partsDictionary.getValues("cap_nX");
             }
 
             if (pY)
             {
-                parts[2] = BCGeneralUtil.getValues(partsDictionary, "connect_pY");
+                parts[2] = partsDictionary.getValues("connect_pY");
             }
             else
             {
-                parts[2] = BCGeneralUtil.getValues(partsDictionary, "cap_pY");
+                parts[2] = partsDictionary.getValues("cap_pY");
             }
 
             if (nY)
             {
-                parts[3] = BCGeneralUtil.getValues(partsDictionary, "connect_nY");
+                parts[3] = partsDictionary.getValues("connect_nY");
             }
             else
             {
-                parts[3] = BCGeneralUtil.getValues(partsDictionary, "cap_nY");
+                parts[3] = partsDictionary.getValues("cap_nY");
             }
 
             if (pZ)
             {
-                parts[4] = BCGeneralUtil.getValues(partsDictionary, "connect_pZ");
+                parts[4] = partsDictionary.getValues("connect_pZ");
             }
             else
             {
-                parts[4] = BCGeneralUtil.getValues(partsDictionary, "cap_pZ");
+                parts[4] = partsDictionary.getValues("cap_pZ");
             }
 
             if (nZ)
             {
-                parts[5] = BCGeneralUtil.getValues(partsDictionary, "connect_nZ");
+                parts[5] = partsDictionary.getValues("connect_nZ");
             }
             else
             {
-                parts[5] = BCGeneralUtil.getValues(partsDictionary, "cap_nZ");
+                parts[5] = partsDictionary.getValues("cap_nZ");
             }
 
             // Every slot is filled at this point, since each face receives either a connect part
