@@ -7,11 +7,11 @@ using SyveVel.Script;
 namespace Game.Game {
 	/// <summary>
 	/// Gives every scene a first person camera that player one's pad flies; the camera script holds
-	/// its look, position, fov (radians) and clipping distances.
+	/// its look (a unit vector), position, fov (radians) and clipping distances.
 	/// </summary>
 	public class GameCameraFactory : INCameraFactory {
 		public BCCamera createCamera(BCPropertyScript sceneScript, BCPropertyScript cameraScript) {
-			return new BCFirstPersonHumanCameraGamePad(Vector3.Normalize(cameraScript.getVector3("look")), cameraScript.getVector3("position"),
+			return new BCFirstPersonHumanCameraGamePad(cameraScript.getVector3("look"), cameraScript.getVector3("position"),
 				cameraScript.getFloat("fov"), INEngine.instance.ASPECT_RATIO, cameraScript.getFloat("z-near"), cameraScript.getFloat("z-far"));
 		}
 	}
