@@ -9,24 +9,12 @@ namespace SyveVel.AI.SteeringBehaviors
 	/// Base for steering behaviours; subclasses supply the raw force, which is then scaled by the
 	/// weight.
 	/// </summary>
-	public abstract class BCSteeringBehavior
+	public abstract partial class BCSteeringBehavior
 	{
 		#region Members
-		public BCSkirmishAgent agent;
-		public float behaviorWeight;
-		public float behaviorMaxForce;
-		public bool behaviorActive;
-		#endregion
-
-		#region Constructor
-		public BCSteeringBehavior(BCSkirmishAgent agent, float behaviorMaxForce)
-		{
-			this.agent = agent;
-			this.behaviorMaxForce = behaviorMaxForce;
-			// Default weight of 1 leaves the force unscaled; behaviours start inactive.
-			this.behaviorWeight = 1;
-			this.behaviorActive = false;
-		}
+		// Default weight of 1 leaves the force unscaled; behaviours start inactive.
+		public float behaviorWeight = 1;
+		public bool behaviorActive = false;
 		#endregion
 
 		#region Public Methods
@@ -38,10 +26,6 @@ namespace SyveVel.AI.SteeringBehaviors
 			possibleSteer *= behaviorWeight;
 			steeringForce = possibleSteer;
 		}
-		#endregion
-
-		#region Protected Methods
-		protected abstract void getSteeringForceImpl(out Vector3 steeringForce, out bool isForceAuxiliary);
 		#endregion
 	}
 }

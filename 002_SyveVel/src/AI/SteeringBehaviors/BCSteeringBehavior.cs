@@ -14,7 +14,7 @@ namespace SyveVel.AI.SteeringBehaviors
     /// <summary>
     /// Base type for steering behaviours; it caches the last force so that it can be drawn.
     /// </summary>
-    public abstract class BCSteeringBehavior
+    public abstract partial class BCSteeringBehavior
     {
         /// <summary>
         /// The steering manager will receive the output of this and treat accordingly
