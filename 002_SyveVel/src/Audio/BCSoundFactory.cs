@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using SyveVel.Summoning.Implicits;
 using SyveVel.Script;
-using SyveVel.Resource;
 
 namespace SyveVel.Audio
 {

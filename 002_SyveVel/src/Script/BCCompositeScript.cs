@@ -1,4 +1,3 @@
-using SyveVel.Math;
 using SyveVel.Util;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using SyveVel.Effects;
-using SyveVel.Disposables;
 using SyveVel.Util.RenderStates;
 using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Effects.Composer;

@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Util.Sort.List;
 using SyveVel.Environment.Mesh;
-using SyveVel.Useful.Pool;
 using SyveVel.Effects;
-using SyveVel.Environment.Mesh.Feeders;
 using SyveVel.Util.GlobalInfo;
 using SyveVel.Common.Bounding;
 

@@ -1,10 +1,3 @@
-using SyveVel.Core;
-using SyveVel.Util.Geometry;
-using SyveVel.Util.Inscriber;
-using SyveVel.Util.Procedural.CubeModeler;
-using SyveVel.Util.Procedural.CylinderModeler;
-using SyveVel.Util.Procedural.PlaneModeler;
-using SyveVel.Util.Procedural.SphereModeler;
 
 namespace SyveVel.Util.Procedural
 {

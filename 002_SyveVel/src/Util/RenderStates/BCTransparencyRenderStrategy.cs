@@ -1,4 +1,3 @@
-using SyveVel.Render;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace SyveVel.Util.RenderStates

@@ -1,5 +1,4 @@
 using SyveVel.Util;
-using SyveVel.AI.FuzzyLogic.FuzzySets.Block;
 using Microsoft.Xna.Framework;
 
 namespace SyveVel.AI.FuzzyLogic.FuzzySets {

@@ -1,4 +1,3 @@
-using SyveVel.Util.Text;
 
 namespace SyveVel.AI.FuzzyLogic.FuzzyTerms
 {

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using SyveVel.Common.Interfaces;
 using SyveVel.Util;
 
 namespace SyveVel.AI.SteeringBehaviors.CombinationStrategies

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Effects;
-using DalnoRio.SyveVel.Effects.Composer.Functions;
 using SyveVel.Effects.Composer;
 using SyveVel.Environment.Texture.Feeder;
 

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Media;
-using SyveVel.Util.Drawing.Renderer;
 using SyveVel.Util.Drawing.Viewports;
 namespace SyveVel.Util.Drawing.Viewports
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyveVel.Util.Interfaces;
 
 namespace SyveVel.Util.Sort.List
 {

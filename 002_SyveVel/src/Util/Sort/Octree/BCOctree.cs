@@ -6,7 +6,6 @@ using SyveVel.Common.Bounding;
 using SyveVel.Common.Bounding.Cube;
 using SyveVel.Common.Bounding.OrientedCube;
 using SyveVel.Common.Threading.Pool;
-using SyveVel.Common.Util;
 using SyveVel.Common.Vertex;
 using SyveVel.Environment.Mesh;
 using SyveVel.Game;
@@ -15,7 +14,6 @@ using SyveVel.Game.Entity;
 using SyveVel.Util.Procedural;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SyveVel.Util.Generic;
 
 namespace SyveVel.Util.Sort.Octree
 {

@@ -5,7 +5,6 @@ using SyveVel.Common.Bounding.Cube;
 using Microsoft.Xna.Framework;
 using SyveVel.Common.Threading;
 using Microsoft.Xna.Framework.Graphics;
-using SyveVel.Util.Tree;
 
 namespace SyveVel.Util.Sort.Octree
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SyveVel.Util.Drawing.Renderer;
 namespace SyveVel.Util.Menu.Container.LayoutManager
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using SyveVel.Util.Sound;
 
 namespace SyveVel.Util.Menu.Control.Events
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SyveVel.Common.Bounding.OrientedCube;
-using SyveVel.Util.Bounding;
 
 namespace SyveVel.Util.Sort.Octree.Intersection
 {
