@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -145,17 +146,27 @@ namespace SyveVel.AI.SkirmishSpace
                 Matrix m = obstacles[i].transform;
                 Vector3 center = new Vector3(m.M41, m.M42, m.M43);
                 Vector3 extent = new Vector3(obstacles[i].radius, obstacles[i].radius, obstacles[i].radius);
-                min = Vector3.Min(min, center - extent);
-                max = Vector3.Max(max, center + extent);
+                widen(ref min, ref max, center - extent);
+                widen(ref min, ref max, center + extent);
             }
             if (walls != null)
             {
                 for (int i = 0; i < walls.Length; i++)
                 {
-                    min = Vector3.Min(min, Vector3.Min(walls[i].a, walls[i].b));
-                    max = Vector3.Max(max, Vector3.Max(walls[i].a, walls[i].b));
+                    widen(ref min, ref max, walls[i].a);
+                    widen(ref min, ref max, walls[i].b);
                 }
             }
+        }
+
+        private static void widen(ref Vector3 min, ref Vector3 max, Vector3 point)
+        {
+            min.X = Math.Min(min.X, point.X);
+            min.Y = Math.Min(min.Y, point.Y);
+            min.Z = Math.Min(min.Z, point.Z);
+            max.X = Math.Max(max.X, point.X);
+            max.Y = Math.Max(max.Y, point.Y);
+            max.Z = Math.Max(max.Z, point.Z);
         }
 
         /// <summary>

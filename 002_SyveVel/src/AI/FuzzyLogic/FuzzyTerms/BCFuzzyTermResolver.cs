@@ -3,7 +3,7 @@ using System;
 namespace SyveVel.AI.FuzzyLogic.FuzzyTerms
 {
     /// <summary>
-    /// Parses prefix fuzzy expressions such as "(AND (x) (y))" into term trees.
+    /// Parses fuzzy expressions such as "((x) AND (y))" or "(NOT (x))" into term trees.
     /// </summary>
     public abstract class BCFuzzyTermResolver
     {
