@@ -30,6 +30,7 @@ namespace Microsoft.Xna.Framework
         public static Matrix CreateTranslation(float x, float y, float z) { return From(M4.CreateTranslation(x, y, z)); }
         public static Matrix CreateScale(float scale) { return From(M4.CreateScale(scale)); }
         public static Matrix CreateScale(Vector3 scales) { return From(M4.CreateScale(scales.N)); }
+        public static Matrix CreateScale(float xScale, float yScale, float zScale) { return From(M4.CreateScale(xScale, yScale, zScale)); }
         public static Matrix CreateRotationX(float radians) { return From(M4.CreateRotationX(radians)); }
         public static Matrix CreateRotationY(float radians) { return From(M4.CreateRotationY(radians)); }
         public static Matrix CreateRotationZ(float radians) { return From(M4.CreateRotationZ(radians)); }

@@ -12,6 +12,7 @@ namespace Microsoft.Xna.Framework
         public float Z;
         public Vector3(float x, float y, float z) { X = x; Y = y; Z = z; }
         public Vector3(float value) { X = Y = Z = value; }
+        public Vector3(Vector2 value, float z) { X = value.X; Y = value.Y; Z = z; }
 
         internal NVector3 N { get { return Unsafe.BitCast<Vector3, NVector3>(this); } }
         internal static Vector3 From(NVector3 v) { return Unsafe.BitCast<NVector3, Vector3>(v); }
