@@ -27,6 +27,7 @@ namespace SyveVel.Dynamic
 
 	public class BCInstancedTransformFeeder : BCEffectFeeder
 	{
+		public const string INSTANCED_TRANSFORM = "Actuator.InstancedTransform";
 
         /// <summary>
         /// Stays null with the parameterless constructor until processAdaptParametersDescriptor

@@ -20,6 +20,7 @@ namespace SyveVel.Environment
 
     public class BCColorSet : BCEffectFeeder
     {
+        public const string NAME = "Shader.ColorSet";
         public Vector4 baseColor;
 
         public BCColorSet()

@@ -4,11 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace SyveVel.Common.Bounding
 {
-    public interface BCBoundingResolver
+    public partial interface BCBoundingResolver
     {
-        /// <summary>
-        /// Builds bounding data for a mesh part; minSize sets the smallest size.
-        /// </summary>
-        void resolve(BCMeshPartBase part, float minSize);
     }
 }

@@ -5,7 +5,7 @@ namespace SyveVel.Common.Bounding
 	/// <summary>
 	/// Computes and assigns a bounding volume for a mesh part.
 	/// </summary>
-	public interface BCBoundingResolver
+	public partial interface BCBoundingResolver
 	{
 		void resolve(BCMeshPartBase part, float minSize);
 	}

@@ -16,6 +16,16 @@ namespace SyveVel.Common.Vertex
             return comp;
         }
 
+        public static BCVertexComponent init(BCVertexUsage usage, float x, float y)
+        {
+            return init(usage, new float[] { x, y });
+        }
+
+        public static BCVertexComponent init(BCVertexUsage usage, float x, float y, float z)
+        {
+            return init(usage, new float[] { x, y, z });
+        }
+
         public override string ToString()
         {
             // Handles one to four values; empty data throws, and anything beyond four values is

@@ -11,6 +11,7 @@ using SyveVel.Environment.Animation;
 		/// </summary>
 		public class BCSkinnedMeshTextureFeeder : BCEffectFeeder
 		{
+			public const string INSTANCED_SKINNING_MESH_PROGRAM = "Actuator.Skinned.SkinnedMeshTexturedInstanced";
 			private BCAnimationSetBase animationSet;
 			
 			public BCSkinnedMeshTextureFeeder ()

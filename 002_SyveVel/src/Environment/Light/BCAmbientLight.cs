@@ -18,6 +18,7 @@ namespace SyveVel.Environment.Light
 	
 	public class BCAmbientLight : BCEffectFeeder
 	{
+		public const string NAME = "Shader.Light.Ambient";
 		public Color ambientBase = new Color(0, 0, 0, 0);
 		public Color ambientMultiplier = new Color(64, 64, 64, 255);
 		

@@ -72,6 +72,7 @@ namespace SyveVel.Environment.Light
     /// </summary>
     public class BCBasicLight : BCEffectFeeder, BCNode, BCParamPrefixer, BCLightParamStrategy
     {
+        public const string CLASSIC_PIXEL_DIRECTION_LIGHT_FUNCTION = "Shader.Light.Classic.PixelDirectionLight";
         public const int DIRECTIONAL_LIGHT = 0;
         public const int POSITIONAL_LIGHT = 1;
         public const int SPOT_LIGHT = 2;

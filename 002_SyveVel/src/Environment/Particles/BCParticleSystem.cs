@@ -31,6 +31,7 @@ namespace SyveVel.Environment.Particles
     /// </summary>
     public class BCParticleSystem : BCEffectFeeder, BCNode, BCParameterHolder
     {
+        public const string BASE_EFFECT_FUNCTION = "Particles.Base";
         public BCParticleSystem()
         {
         }

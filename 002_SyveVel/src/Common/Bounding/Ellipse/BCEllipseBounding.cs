@@ -1130,7 +1130,7 @@ namespace SyveVel.Common.Bounding.Ellipse
             {
                 BCCubeBounding cube = (BCCubeBounding)volume;
 
-                result = cube.getTransformedBounding().Contains(getTransformedBounding());
+                result = getTransformedBounding().Contains(cube.getTransformedBounding());
                 known = true;
             }
             else
@@ -1139,7 +1139,7 @@ namespace SyveVel.Common.Bounding.Ellipse
                 {
                     BCEllipseBounding ellipse = (BCEllipseBounding)volume;
 
-                    result = ellipse.getTransformedBounding().Contains(getTransformedBounding());
+                    result = getTransformedBounding().Contains(ellipse.getTransformedBounding());
                     known = true;
                 }
                 else

@@ -108,13 +108,13 @@ namespace SyveVel.Common.Bounding.Sphere {
       // Type codes follow the casts: 0 is a cube, 1 an ellipse and 2 a sphere. Any other type is
       // reported as known and Disjoint.
       if (volume.type == 0) {
-        result = ((BCCubeBounding)volume).getTransformedBounding().Contains(this.getTransformedBounding());
+        result = this.getTransformedBounding().Contains(((BCCubeBounding)volume).getTransformedBounding());
         known = true;
       } else if (volume.type == 1) {
-        result = ( (SyveVel.Common.Bounding.Ellipse.BCEllipseBounding) volume ).getTransformedBounding().Contains(this.getTransformedBounding());
+        result = this.getTransformedBounding().Contains(( (SyveVel.Common.Bounding.Ellipse.BCEllipseBounding) volume ).getTransformedBounding());
         known = true;
       } else if (volume.type == 2) {
-        result = ((BCSphereBounding)volume).getTransformedBounding().Contains(this.getTransformedBounding());
+        result = this.getTransformedBounding().Contains(((BCSphereBounding)volume).getTransformedBounding());
         known = true;        
       } else {
         result = ContainmentType.Disjoint;

@@ -50,6 +50,7 @@ namespace SyveVel.Environment.Texture.Feeder
 
     public class BCTextureFeeder : BCEffectFeeder
     {
+        public const string NAME = "Shader.Texture.Texture";
         private Dictionary<string, BCSampler> samplers = new Dictionary<string, BCSampler>();
         private List<string> sampTexCorresp = new List<string>();
 

@@ -18,6 +18,8 @@ namespace SyveVel.Util.Menu.Container.LayoutManager
         public const int FORWARD_ALIGNMENT = 0;
         public const int CENTERED_ALIGNMENT = 1;
         public const int REVERSED_ALIGNMENT = 2;
+        public const int CENTERED = CENTERED_ALIGNMENT;
+        public const int RIGHT = REVERSED_ALIGNMENT;
         /// <summary>
         /// Direction 0 places components along X; any other value stacks them along Y.
         /// </summary>
