@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SyveVel.Util;
-using SyveVel.Math;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SyveVel.Mesh;
 using SyveVel.Effects;
-using SyveVel.Effects.DynamicVariables.Distribution;
 using SyveVel.Environment.Texture.Feeder;
 
 namespace SyveVel.Dynamic.Waves

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SyveVel.Util.FileSystem;
-using SyveVel.Util.Common;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 

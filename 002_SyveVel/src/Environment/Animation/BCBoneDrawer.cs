@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SyveVel.Useful.Draw.Base;
 
 namespace SyveVel.Environment.Animation
 {

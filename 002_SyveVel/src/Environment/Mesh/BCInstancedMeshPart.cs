@@ -4,7 +4,6 @@ using SyveVel.Common.Vertex;
 using Microsoft.Xna.Framework;
 using SyveVel.Effects;
 using SyveVel.Common.Index;
-using SyveVel.Effects.Parameters.ShadingStates;
 using SyveVel.Util;
 
 namespace SyveVel.Environment.Mesh

@@ -12,7 +12,6 @@ using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Util.GlobalInfo;
 using SyveVel.Common.Bounding;
 using SyveVel.Util.RenderStates;
-using SyveVel.Effects.Composer.Utils;
 
 namespace SyveVel.Environment.Particles
 {

@@ -12,7 +12,6 @@ using SyveVel.Common.Threading;
 using SyveVel.Common;
 using SyveVel.Effects.Composer;
 using SyveVel.Effects;
-using SyveVel.Environment.Surface;
 using SyveVel.Common.Bounding.Cube;
 
 #endregion

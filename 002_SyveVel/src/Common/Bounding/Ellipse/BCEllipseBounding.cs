@@ -9,8 +9,6 @@ using SyveVel.Common.Bounding.Cube;
 using SyveVel.Environment.Mesh;
 using SyveVel.Environment.Mesh.Collision;
 using SyveVel.Util;
-using SyveVel.Environment.World;
-using SyveVel.Environment.World.Face;
 
 namespace SyveVel.Common.Bounding.Ellipse
 {

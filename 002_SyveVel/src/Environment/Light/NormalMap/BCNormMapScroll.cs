@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Effects;
-using SyveVel.Effects.DynamicVariables.Distribution;
 using SyveVel.Environment.Texture.Feeder;
 
 namespace SyveVel.Environment.Light.NormalMap

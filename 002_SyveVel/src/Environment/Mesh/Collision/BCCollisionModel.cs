@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using SyveVel.Configuration.Mesh.Array;
 using SyveVel.Common.Vertex;
-using SyveVel.ContentPipeline.Mesh.Collision;
 
 
 namespace SyveVel.Environment.Mesh.Collision {

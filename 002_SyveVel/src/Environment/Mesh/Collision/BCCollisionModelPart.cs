@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using SyveVel.Util.Filter.BinaryDataWrappers;
-using SyveVel.Util.Filter.BinaryDataWrappers.BC;
 using Microsoft.Xna.Framework;
 using SyveVel.Common.Vertex;
 using SyveVel.Common;
 using SyveVel.Util;
-using SyveVel.Util.Filter;
 using SyveVel.Common.Bounding;
 
 namespace SyveVel.Environment.Mesh.Collision

@@ -1,8 +1,5 @@
 using SyveVel.Effects;
 using SyveVel.Effects.Composer;
-using SyveVel.Effects.VertexEffect;
-using SyveVel.Effects.VertexEffect.VertexParameter;
-using SyveVel.Math;
 using SyveVel.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

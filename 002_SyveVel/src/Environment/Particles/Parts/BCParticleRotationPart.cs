@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Effects;
-using SyveVel.Effects.Composer.Utils;
 using SyveVel.Effects.Composer;
 
 namespace SyveVel.Environment.Particles.Parts

@@ -1,7 +1,4 @@
 using SyveVel.Effects;
-using SyveVel.Effects.FragmentEffect;
-using SyveVel.Effects.FragmentEffect.FragmentParameters;
-using SyveVel.Environment.Lighting;
 using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Util;
 using DalnoRio.SyveVel.Environment.Texture;

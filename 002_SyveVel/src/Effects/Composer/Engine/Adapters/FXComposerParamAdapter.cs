@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SyveVel.Util.GlobalInfo;
-using DorteBex.Util;
 
 namespace SyveVel.Effects.Composer.Engine.Adapters
 {

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using System.IO;
 using SyveVel.Util.GlobalInfo;
 using SyveVel.Effects.Composer.Engine;
-using DorteBex.Util;
 
 namespace SyveVel.Effects.Composer.Engine.FunctionStrategies.Prefix
 {

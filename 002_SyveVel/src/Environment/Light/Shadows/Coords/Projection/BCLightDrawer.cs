@@ -4,8 +4,6 @@ using SyveVel.Util.Sort.Octree;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using SyveVel.Util.Drawing.Viewports;
-using SyveVel.Environment.Entity;
-using SyveVel.Environment.Light.Type;
 using SyveVel.Effects;
 using SyveVel.Common.Bounding;
 
