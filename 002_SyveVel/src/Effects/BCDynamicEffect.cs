@@ -39,7 +39,7 @@ namespace SyveVel.Effects
 
         public BCParamAdapter paramAdapter = new FXComposerParamAdapter();
 
-        public BCDynamicEffect(GraphicsDevice device, BCFunction[] functions)
+        public BCDynamicEffect(GraphicsDevice device, params BCFunction[] functions)
         {
             this.device = device;
             for (int i = 0; i < functions.Length; i++) {
