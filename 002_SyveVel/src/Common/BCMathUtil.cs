@@ -10,7 +10,7 @@ using SyveVel.Environment.Camera;
 
 namespace SyveVel.Common
 {
-    public class BCMathUtil
+    public static class BCMathUtil
     {
         public static float EPSILON = 0.001f;
 
@@ -227,7 +227,7 @@ namespace SyveVel.Common
         /// <summary>
         /// Translation sits in row 4 (M41 to M43) under XNA's row-vector layout.
         /// </summary>
-        public static Vector3 extractPosition(Matrix transform)
+        public static Vector3 extractPosition(this Matrix transform)
         {
             return new Vector3(transform.M41, transform.M42, transform.M43);
         }
