@@ -1,6 +1,5 @@
 using System;
 using SyveVel.Util.Menu;
-using Starter.Menu.Power;
 using SyveVel.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -21,7 +20,6 @@ using SyveVel.Environment.Particles;
 using SyveVel.Util.Menu.Texture;
 using SyveVel.Audio;
 using SyveVel.Audio.SoundEffectImpl;
-using Starter.Util.ScreenManager;
 
 namespace Starter.Menu {
 	/// <summary>
@@ -38,6 +36,7 @@ namespace Starter.Menu {
 		public const int SELECT_SOUND = 2;
 		public const int BACK_SOUND = 3;
 		public const int ERROR_SOUND = 4;
+		public enum SoundIndexes { beep = MOVE_HORIZONTAL_SOUND, beep_menu = SELECT_SOUND, aviso = ERROR_SOUND }
 		
 		public BCContainer mainContainer;
 		public GameCreator gameCreator;
@@ -438,5 +437,13 @@ namespace Starter.Menu {
 		public override Song getSong() {
 			return themeSong;
 		}
+	}
+
+	/// <summary>
+	/// The menu sounds under the names the message screens use.
+	/// </summary>
+	public static class Sounds {
+		public const int MENU_SELECT = MenuState.SELECT_SOUND;
+		public const int MENU_BACK = MenuState.BACK_SOUND;
 	}
 }
