@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Common.Bounding.Ellipse;
@@ -29,7 +30,8 @@ namespace SyveVel.Common.Bounding.Cube
 		/// </summary>
 		public BCCubeBounding(Vector3 min, Vector3 max, BCNode parent) : base(BoundingInt.CUBE, parent)
 		{
-			original = new BoundingBox(Vector3.Min(min, max), Vector3.Max(min, max));
+			original = new BoundingBox(min, min);
+			widen(ref original, max);
 			worker = original;
 		}
 
@@ -49,11 +51,22 @@ namespace SyveVel.Common.Bounding.Cube
 				corner.X = (i & 1) == 0 ? original.Min.X : original.Max.X;
 				corner.Y = (i & 2) == 0 ? original.Min.Y : original.Max.Y;
 				corner.Z = (i & 4) == 0 ? original.Min.Z : original.Max.Z;
-				corner = Vector3.Transform(corner, transform);
-				worker.Min = Vector3.Min(worker.Min, corner);
-				worker.Max = Vector3.Max(worker.Max, corner);
+				widen(ref worker, Vector3.Transform(corner, transform));
 			}
 			return worker;
+		}
+
+		/// <summary>
+		/// Grows the box on each axis just enough to hold the point.
+		/// </summary>
+		public static void widen(ref BoundingBox box, Vector3 point)
+		{
+			box.Min.X = Math.Min(box.Min.X, point.X);
+			box.Min.Y = Math.Min(box.Min.Y, point.Y);
+			box.Min.Z = Math.Min(box.Min.Z, point.Z);
+			box.Max.X = Math.Max(box.Max.X, point.X);
+			box.Max.Y = Math.Max(box.Max.Y, point.Y);
+			box.Max.Z = Math.Max(box.Max.Z, point.Z);
 		}
 
 		/// <summary>

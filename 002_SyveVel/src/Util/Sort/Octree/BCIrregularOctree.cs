@@ -193,8 +193,8 @@ namespace SyveVel.Util.Sort.Octree
                 if (children[s] != null)
                 {
                     BoundingBox box = children[s].bounding.getTransformedBounding();
-                    result.Min = Vector3.Min(result.Min, box.Min);
-                    result.Max = Vector3.Max(result.Max, box.Max);
+                    BCCubeBounding.widen(ref result, box.Min);
+                    BCCubeBounding.widen(ref result, box.Max);
                 }
             }
             return result;
