@@ -9,8 +9,6 @@ using SyveVel.Common.Bounding.Cube;
 using SyveVel.Environment.Mesh;
 using SyveVel.Environment.Mesh.Collision;
 using SyveVel.Util;
-using SyveVel.Environment.World;
-using SyveVel.Environment.World.Face;
 
 namespace SyveVel.Common.Bounding.Ellipse
 {
@@ -1130,7 +1128,7 @@ namespace SyveVel.Common.Bounding.Ellipse
             {
                 BCCubeBounding cube = (BCCubeBounding)volume;
 
-                result = cube.getTransformedBounding().Contains(getTransformedBounding());
+                result = getTransformedBounding().Contains(cube.getTransformedBounding());
                 known = true;
             }
             else
@@ -1139,7 +1137,7 @@ namespace SyveVel.Common.Bounding.Ellipse
                 {
                     BCEllipseBounding ellipse = (BCEllipseBounding)volume;
 
-                    result = ellipse.getTransformedBounding().Contains(getTransformedBounding());
+                    result = getTransformedBounding().Contains(ellipse.getTransformedBounding());
                     known = true;
                 }
                 else
