@@ -112,6 +112,16 @@ namespace Microsoft.Xna.Framework
             if (Radius + sphere.Radius < d) return ContainmentType.Disjoint;
             return Radius - sphere.Radius < d ? ContainmentType.Intersects : ContainmentType.Contains;
         }
+        public ContainmentType Contains(BoundingBox box)
+        {
+            if (!Intersects(box)) return ContainmentType.Disjoint;
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 corner = new Vector3((i & 1) == 0 ? box.Min.X : box.Max.X, (i & 2) == 0 ? box.Min.Y : box.Max.Y, (i & 4) == 0 ? box.Min.Z : box.Max.Z);
+                if (Contains(corner) == ContainmentType.Disjoint) return ContainmentType.Intersects;
+            }
+            return ContainmentType.Contains;
+        }
         public bool Intersects(BoundingBox box) { return box.Intersects(this); }
         public bool Intersects(BoundingSphere sphere)
         {

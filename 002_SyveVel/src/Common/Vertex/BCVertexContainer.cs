@@ -19,7 +19,7 @@ namespace SyveVel.Common.Vertex
         void init(int size);
         int getSize();
 
-        void addVertex(BCVertexComponent[] components);
+        void addVertex(params BCVertexComponent[] components);
         void setVertex(int pos, BCVertexComponent[] components);
         /// <summary>
         /// Returns the vertex-specific array, typed as object so each layout can use its own
