@@ -43,7 +43,7 @@ namespace SyveVel.Environment.Texture.Feeder
         {
         }
 
-        public BCInstancedMultiTextureFeeder(BCSampler[] samplers)
+        public BCInstancedMultiTextureFeeder(params BCSampler[] samplers)
         {
             this.samplers = samplers;
         }
