@@ -12,7 +12,6 @@ using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Util.GlobalInfo;
 using SyveVel.Common.Bounding;
 using SyveVel.Util.RenderStates;
-using SyveVel.Effects.Composer.Utils;
 
 namespace SyveVel.Environment.Particles
 {
@@ -31,6 +30,7 @@ namespace SyveVel.Environment.Particles
     /// </summary>
     public class BCParticleSystem : BCEffectFeeder, BCNode, BCParameterHolder
     {
+        public const string BASE_EFFECT_FUNCTION = "Particles.Base";
         public BCParticleSystem()
         {
         }
