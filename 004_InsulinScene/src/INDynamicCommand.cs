@@ -1,11 +1,8 @@
 using SyveVel.Environment;
 using SyveVel.Environment.Mesh;
-using SyveVel.Environment.Mesh.FingerPrint;
 using SyveVel.Environment.Mesh.Collision;
-using SyveVel.Environment.Mesh.Collision.Bullet;
 using SyveVel.Environment.Mesh.Visitors;
 using SyveVel.Script;
-using SyveVel.Common.LOD;
 using SyveVel.Util;
 
 namespace Insulin.Scene {

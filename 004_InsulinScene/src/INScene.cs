@@ -4,9 +4,6 @@ namespace Insulin.Scene
     using SyveVel.Common.Threading.Pool;
     using SyveVel.Effects;
     using SyveVel.Environment.Camera;
-    using SyveVel.Host.Protocol.Command;
-    using SyveVel.Host.Protocol.Process;
-    using SyveVel.Host.Protocol.Process.Sync;
     using SyveVel.Script;
     using SyveVel.Util;
     using SyveVel.Util.GlobalInfo;
@@ -16,13 +13,11 @@ namespace Insulin.Scene
     using Insulin.Scene.Conditions;
     using Insulin.Scene.Conditions.ConcreteConditions.Neutral;
     using Insulin.Scene.Conditions.EffectBuilding;
-    using Insulin.Scene.Conditions.EffectBuilding.GenericBuilders;
     using Insulin.Scene.Object;
     using Insulin.Scene.Object.Collision;
     using Insulin.Scene.Object.Dynamic;
     using Insulin.Scene.Process;
     using Insulin.Scene.Util;
-    using Insulin.States;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using System;

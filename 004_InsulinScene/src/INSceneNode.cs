@@ -10,7 +10,6 @@ using SyveVel.Util.Sort;
 using SyveVel.Util.Sort.Octree;
 using SyveVel.AI;
 using SyveVel.AI.SkirmishSpace;
-using SyveVel.AI.StateMachine;
 using SyveVel.Environment;
 using SyveVel.Environment.Light.Shadows;
 using SyveVel.Common.Bounding;

@@ -1,18 +1,11 @@
 using SyveVel.Script;
-using SyveVel.Common.LOD;
 using SyveVel.Util;
 using SyveVel.Environment;
 using SyveVel.Environment.Light;
 using SyveVel.Environment.Light.Shadows;
 using SyveVel.Environment.Mesh;
-using SyveVel.Environment.Mesh.Cube;
 using SyveVel.Environment.Mesh.Collision;
-using SyveVel.Environment.Mesh.FingerPrint;
-using SyveVel.Environment.Mesh.Composite;
-using SyveVel.Environment.Mesh.VertexEffect;
-using SyveVel.Environment.Primitive;
 using SyveVel.Environment.Terrain;
-using SyveVel.Environment.Fire;
 using Insulin.Scene.Object;
 
 namespace Insulin.Scene {

@@ -3,18 +3,13 @@ namespace Insulin.Scene.Conditions
     using System.Collections.Generic;
     using Insulin.Scene.Conditions.Model;
     using SyveVel.Effects;
-    using SyveVel.Environment.Transformation;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using SyveVel.Util;
     using SyveVel.Environment.Light;
-    using SyveVel.Environment.Texture.Manager;
     using SyveVel.Util.GlobalInfo;
-    using SyveVel.Util.GlobalInfo.General;
-    using SyveVel.Util.View.Perspective;
     using SyveVel.Script;
     using Insulin.Scene.Conditions.EffectBuilding;
-    using Insulin.Scene.Conditions.Entity;
     using SyveVel.Environment.Texture;
     using SyveVel.Environment.Texture.Feeder;
 

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using System.Collections.Generic;
 using SyveVel.Environment.Mesh;
 using SyveVel.Effects;
-using SyveVel.Common.LOD;
 using SyveVel.Util.Sort;
 using SyveVel.Script;
 using Insulin.Scene.Object;

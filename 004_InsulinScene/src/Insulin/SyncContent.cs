@@ -4,7 +4,6 @@ using SyveVel.Environment.Mesh;
 
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using SyveVel.Environment.Texture.Composer;
 
 namespace Insulin
 {

@@ -1,7 +1,6 @@
 using SyveVel.Common;
 using SyveVel.Common.Bounding;
 using SyveVel.Environment.Light;
-using SyveVel.Environment.Mesh.Model;
 using SyveVel.Util;
 using Insulin.Scene.Conditions;
 using Insulin.Scene.Conditions.ConcreteConditions.PointLight;

@@ -1,5 +1,4 @@
 using SyveVel.Common.Threading.Pool;
-using SyveVel.Common.Threading.Process;
 
 namespace Insulin.Scene.Process {
     /// <summary>

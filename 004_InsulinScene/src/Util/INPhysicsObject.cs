@@ -7,9 +7,6 @@ using SyveVel.Common;
 
 using Insulin.Scene.Object;
 using SyveVel.Util;
-using SyveVel.Environment.Mesh.Collision.AccelerationStructure;
-using SyveVel.Environment.Mesh.Workers.Phantom;
-using SyveVel.Util.Log;
 
 namespace Insulin.Scene.Util
 {

@@ -6,12 +6,9 @@ using SyveVel.Util;
 using SyveVel.Util.Sort;
 using SyveVel.Util.Sort.Octree;
 using SyveVel.Environment;
-using SyveVel.Environment.Rain;
 using SyveVel.Environment.Light;
 using SyveVel.Environment.Light.Shadows;
 using SyveVel.Environment.Mesh;
-using SyveVel.Environment.Mesh.FingerPrint;
-using SyveVel.Environment.Text;
 using SyveVel.Environment.Terrain;
 using SyveVel.Environment.Camera;
 using SyveVel.Effects;
@@ -19,8 +16,6 @@ using SyveVel.Effects.Composer;
 using SyveVel.Script;
 using Insulin.Scene.Object;
 using Insulin.Scene.Conditions;
-using Insulin.Scene.Graph;
-using Insulin.Scene.Graph.Scripting;
 using Insulin.Scene.Util;
 
 namespace Insulin.Scene.Util {

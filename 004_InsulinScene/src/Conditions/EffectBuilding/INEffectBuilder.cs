@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SyveVel.Script;
-using SyveVel.Common.LOD;
 using SyveVel.Effects.Composer;
 
 namespace Insulin.Scene.Conditions.EffectBuilding {

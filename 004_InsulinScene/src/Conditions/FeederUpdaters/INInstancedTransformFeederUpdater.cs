@@ -1,4 +1,3 @@
-using SyveVel.Environment.Feeder;
 using SyveVel.Dynamic;
 
 using Microsoft.Xna.Framework;

@@ -2,7 +2,6 @@ using System;
 
 using SyveVel.Script;
 using SyveVel.Environment.Mesh;
-using Insulin.Scene.Conditions.ConcreteEffects;
 
 namespace Insulin.Scene.Conditions.Model
 {

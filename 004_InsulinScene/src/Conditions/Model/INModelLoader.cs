@@ -1,10 +1,7 @@
 using System;
 using SyveVel.Script;
-using SyveVel.Environment.Mesh.Loader;
 using SyveVel.Environment.Mesh;
 using SyveVel.Environment.Mesh.Visitors;
-using SyveVel.Util.Factory;
-using SyveVel.Util.Log;
 using Insulin.Scene.Conditions.EffectBuilding;
 using SyveVel.Common;
 using SyveVel.Effects;

@@ -1,6 +1,5 @@
 using System;
 using SyveVel.Environment.Camera;
-using SyveVel.Environment.Mesh.Renderer;
 using SyveVel.Script;
 using Microsoft.Xna.Framework;
 

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 using SyveVel.AI.FuzzyLogic;
 using SyveVel.AI.FuzzyLogic.Defuzzification;
 using SyveVel.AI.Goal;
-using SyveVel.Environment.BigWorld;
 using SyveVel.Script;
 using SyveVel.AI.FSM;
 

@@ -5,7 +5,6 @@ using SyveVel.Util;
 using SyveVel.Util.Sort.Octree;
 using Insulin.Scene;
 using Microsoft.Xna.Framework;
-using Insulin.Scene.Draw.Culling;
 
 namespace Insulin.Scene.Object.Dynamic
 {

@@ -6,14 +6,10 @@ using SyveVel.Common;
 using SyveVel.Environment.Light.Shadows.Coords.Projection;
 using SyveVel.Script;
 using SyveVel.Util.RenderStates;
-using SyveVel.Util.Log;
 using Insulin.Scene.Conditions.ConcreteConditions.DirectLight.Builders;
 using SyveVel.Util.Drawing.Filters;
 using SyveVel.Util.Drawing.Viewports;
 using SyveVel.Common.Bounding.OrientedCube;
-using SyveVel.Util.Math;
-using SyveVel.Common.Math;
-using SyveVel.Common.Util;
 using SyveVel.Util.Content;
 
 namespace Insulin.Scene.Conditions.ConcreteConditions.DirectLight

@@ -1,9 +1,6 @@
 using SyveVel.Script;
 using System;
-using SyveVel.Environment.Texture.Manager;
-using SyveVel.Environment.Texture.Feeder.Basic;
 using Insulin.Scene.Util;
-using SyveVel.Environment.Light.Operations;
 using Insulin.Scene.Conditions.EffectBuilding;
 
 namespace Insulin.Scene.Conditions.ConcreteConditions.Neutral

@@ -1,5 +1,4 @@
 using SyveVel.Environment.Light;
-using SyveVel.Environment.Mesh.Model;
 using SyveVel.Util;
 using Insulin.Scene.Conditions.ConcreteConditions.PointLight;
 using Insulin.Scene.Object;

@@ -6,8 +6,6 @@ namespace Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders
     using SyveVel.Environment.Light;
     using SyveVel.Script;
     using Insulin.Scene.Conditions.EffectBuilding;
-    using Insulin.Scene.Conditions.EffectBuilding.GenericBuilders;
-    using Insulin.Scene.Conditions.EffectBuilding.Shader;
     using Microsoft.Xna.Framework.Graphics;
     using System.Collections.Generic;
 

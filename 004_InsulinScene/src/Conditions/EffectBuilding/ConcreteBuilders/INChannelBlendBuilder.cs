@@ -1,7 +1,6 @@
 using SyveVel.Effects;
 using SyveVel.Effects.Composer;
 using SyveVel.Environment.Texture.Feeder;
-using SyveVel.Scene.Texture.Feeder;
 using SyveVel.Script;
 using System.Collections.Generic;
 

@@ -5,9 +5,6 @@ namespace Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders
     using SyveVel.Environment;
     using SyveVel.Script;
     using Insulin.Scene.Conditions.EffectBuilding;
-    using Insulin.Scene.Conditions.EffectBuilding.ConcreteAtoms;
-    using Insulin.Scene.Conditions.EffectBuilding.GenericBuilders;
-    using Insulin.Scene.Conditions.EffectBuilding.Shader;
     using Microsoft.Xna.Framework.Graphics;
     using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SyveVel.Scene.Condition;
 using SyveVel.Script;
 using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Effects;

@@ -1,25 +1,18 @@
 using System.Collections.Generic;
 using SyveVel.Script;
-using Insulin.Scene.Conditions.Common.INLight;
 using SyveVel.Environment.Light.Shadows.Coords.Projection;
 using SyveVel.Environment.Light;
 using Insulin.Scene.Object;
 using Microsoft.Xna.Framework.Graphics;
-using SyveVel.Util.Log;
 using Microsoft.Xna.Framework;
 using SyveVel.Environment.Texture;
-using SyveVel.Common.Math;
-using SyveVel.Scene.Texture.Feeder;
 using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Effects;
 using SyveVel.Effects.Composer;
 using SyveVel.Common.Bounding.OrientedCube;
 using SyveVel.Common;
-using SyveVel.Util.Render.FullScreen;
-using SyveVel.Util.Common;
 using SyveVel.Environment.Animation;
 using SyveVel.Dynamic.Skinned;
-using SyveVel.Environment.Position.Update;
 
 namespace Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders
 {

@@ -6,8 +6,6 @@ using SyveVel.Environment.Texture.Feeder;
 using Insulin.Scene.Object;
 using SyveVel.Effects;
 using SyveVel.Effects.Composer;
-using SyveVel.Util.Log;
-using SyveVel.Environment.Color;
 using SyveVel.Environment.Mesh.Visitors;
 
 namespace Insulin.Scene.Conditions.ModelRegistrator.Instanced

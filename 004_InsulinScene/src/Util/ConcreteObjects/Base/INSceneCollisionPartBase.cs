@@ -7,7 +7,6 @@ using SyveVel.Environment.Mesh;
 using SyveVel.Script;
 using Insulin.Scene.Object;
 using Insulin.Scene.Conditions.ModelRegistrator;
-using Insulin.Scene.Object.Static;
 using Microsoft.Xna.Framework;
 
 using Insulin.Scene.Object.Dynamic;
@@ -15,10 +14,7 @@ using SyveVel.Common;
 using SyveVel.Util.Sort.Octree;
 using SyveVel.Util;
 using SyveVel.Dynamic;
-using SyveVel.Util.Geometry;
 using SyveVel.Environment.Mesh.Collision;
-using Insulin.Scene.Map;
-using SyveVel.Common.Response;
 
 namespace Insulin.Scene.Util.ConcreteObjects.Base
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SyveVel.Environment.Camera;
 using SyveVel.Environment.Mesh.Collision;
-using SyveVel.Environment.Mesh.Renderer;
 using SyveVel.Script;
 using SyveVel.Util;
 using SyveVel.Util.Content;

@@ -7,7 +7,6 @@ using SyveVel.Util;
 
 using Insulin.Scene.Object;
 using Insulin.Scene.Conditions.Model;
-using Insulin.Scene.Conditions.ConcreteConditions.AuxLight.Updaters;
 
 namespace Insulin.Scene.Conditions.ConcreteConditions.AuxLight.Locators
 {

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework.Graphics;
 
-using SyveVel.Graphics;
 using SyveVel.Environment.Light;
 using SyveVel.Environment.Light.Shadows.Coords.Projection;
 using SyveVel.Effects;
-using SyveVel.Grid;
 using SyveVel.Script;
 using SyveVel.Environment.Texture;
-using SyveVel.Geometry.Frame;
 
 using Insulin.Scene.Conditions.EffectBuilding;
 using Insulin.Scene.Conditions.ConcreteConditions.AuxLight;

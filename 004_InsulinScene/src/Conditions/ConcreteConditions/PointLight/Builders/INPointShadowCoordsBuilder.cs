@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 
 using Insulin.Scene.Conditions.EffectBuilding;
-using Insulin.Scene.Conditions.ConcreteConditions.Common.Updaters.Static;
 
 using SyveVel.Script;
 using SyveVel.Effects;

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Insulin.Scene.Conditions.ConcreteConditions.PointLight;
-using Insulin.Scene.Object.Static;
 using SyveVel.Environment.Light;
 using SyveVel.Environment.Light.Shadows.Coords.Projection;
 using SyveVel.Environment.Mesh;

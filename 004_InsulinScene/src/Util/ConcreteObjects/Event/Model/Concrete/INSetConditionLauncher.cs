@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 using SyveVel.Common;
 using SyveVel.Environment.Mesh;
 using SyveVel.Environment.Mesh.Collision;
-using SyveVel.Environment.Mesh.Collision.AccelerationStructure;
-using SyveVel.Environment.Mesh.Worker;
 using SyveVel.Script;
 
 using Insulin.Scene.Object.Collision;
@@ -14,7 +12,6 @@ using Insulin.Scene.Object.Collision;
 using Insulin.Scene.Conditions;
 using Insulin.Scene.Conditions.ConcreteConditions.Neutral;
 using Insulin.Scene.Object;
-using Insulin.Scene.Object.Concrete;
 using Insulin.Scene.Util.ConcreteObjects.Base;
 using Insulin.Scene.Util.ConcreteObjects.Event.Plane;
 
