@@ -30,7 +30,7 @@ namespace Insulin
     /// Game root: owns the states, fades between them with a black shade, caches input once per
     /// update, and turns any exception into an on-screen trace.
     /// </summary>
-    public class INEngine : Game
+    public class INEngine : Microsoft.Xna.Framework.Game
     {
         public static INEngine instance;
 

@@ -205,7 +205,7 @@ namespace Insulin.Scene.Object
         /// </summary>
         /// <param name="featureName">The name of the feature to get.</param>
         /// <returns>The requested feature.</returns>
-        public virtual Object getFeature(String featureName)
+        public virtual object getFeature(String featureName)
         {
             // Returns the first form's LOD 0 mesh part; before a condition is set it returns null.
             if (featureName.Equals("default-mesh-part") && drawRegistrator != null)

@@ -28,7 +28,7 @@ namespace Insulin.Scene.Util {
 		void onRemoval();
 		void update(GameTime time);
 		void onSetScene(INScene<D> newScene);
-		void handleEvent(Object gameEvent);
+		void handleEvent(object gameEvent);
         void handleGroundChange(INScenePart<D> newGround);
 		void reset();
 	}
