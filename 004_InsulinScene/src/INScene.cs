@@ -143,7 +143,7 @@ namespace Insulin.Scene
                 dataSet = dataSet2;
             }
 
-            camera.getViewAndFrustum(ref dataSet.viewMatrix, ref dataSet.frustum, INEngine.instance.currentDraw);
+            camera.getViewAndFrustum(out dataSet.viewMatrix, out dataSet.frustum, INEngine.instance.currentDraw);
 
             // Each command is removed only after it has run; a command queued while draining is
             // also run here, because the loop rechecks the count.
@@ -197,7 +197,7 @@ namespace Insulin.Scene
             {
                 dataSet = dataSet1;
             }
-            camera.getViewAndFrustum(ref dataSet.viewMatrix, ref dataSet.frustum, INEngine.instance.currentDraw);
+            camera.getViewAndFrustum(out dataSet.viewMatrix, out dataSet.frustum, INEngine.instance.currentDraw);
             dataSet.visibleNodes.clear();
             // Visibility stops sceneDrawDepth levels above the leaves, e.g. depth 6 and draw depth
             // 2 gives level 4.

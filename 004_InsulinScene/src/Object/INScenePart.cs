@@ -22,6 +22,7 @@ namespace Insulin.Scene.Object
         /// </summary>
         public const int VISUAL_PART = 0;
         public const int COLLISION_PART = 1;
+        public enum Type { DYNAMIC_VIS_TYPE = VISUAL_PART, COLLISION_TYPE = COLLISION_PART }
 
         /// <summary>
         /// Special uassigned type constant.

@@ -24,6 +24,7 @@ namespace Insulin.Scene.Util.ConcreteObjects.Base
     /// </summary>
     public class INSceneVisualPartBase<D> : INDynamicSceneObjectPart<D>
     {
+        private new INSceneObjectBase<D> owner;
         private int partNumber;
 
         private Vector3 center;
