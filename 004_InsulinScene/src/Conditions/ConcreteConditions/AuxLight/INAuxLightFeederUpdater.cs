@@ -3,6 +3,7 @@ using System.Linq;
 using SyveVel.Script;
 using SyveVel.Effects;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Insulin.Scene.Object;
 using SyveVel.Environment.Light;
 
