@@ -234,7 +234,7 @@ namespace Insulin.Scene.Conditions
                     // different use-main-effects share the first one built.
                     effectsByType.Add(effectType, createEffect(script));
                 }
-                return BCGeneralUtil.getValues(effectsByType, effectType);
+                return effectsByType.getValues(effectType);
             }
         }
 

@@ -28,7 +28,7 @@ namespace Insulin.Scene.Conditions.Model
             object flag = modelDataFlags.getFlag(entityId);
             lock (flag)
             {
-                Dictionary<string, Dictionary<string, BCPair<INModelData<D>, INModelData<D>>>> sceneStore = BCGeneralUtil.getValues(loadedModels, scene.getSceneId());
+                Dictionary<string, Dictionary<string, BCPair<INModelData<D>, INModelData<D>>>> sceneStore = loadedModels.getValues(scene.getSceneId());
 
                 if (sceneStore == null)
                 {
@@ -36,7 +36,7 @@ namespace Insulin.Scene.Conditions.Model
                     loadedModels.Add(scene.getSceneId(), sceneStore);
                 }
 
-                Dictionary<string, BCPair<INModelData<D>, INModelData<D>>> conditionStore = BCGeneralUtil.getValues(sceneStore, condition);
+                Dictionary<string, BCPair<INModelData<D>, INModelData<D>>> conditionStore = sceneStore.getValues(condition);
                 if (conditionStore == null)
                 {
                     conditionStore = new Dictionary<string, BCPair<INModelData<D>, INModelData<D>>>();
@@ -45,7 +45,7 @@ namespace Insulin.Scene.Conditions.Model
 
                 // String concatenation: entity "tree" with form 12 gives "tree12", which collides
                 // with "tree1" form 2.
-                BCPair<INModelData<D>, INModelData<D>> dataToReturn = BCGeneralUtil.getValues(conditionStore, entityId + form);
+                BCPair<INModelData<D>, INModelData<D>> dataToReturn = conditionStore.getValues(entityId + form);
                 if (dataToReturn == null)
                 {
                     dataToReturn = new BCPair<INModelData<D>, INModelData<D>>();
