@@ -13,7 +13,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SyveVel.Environment.Light.NormalMap;
 
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics.PackedVector;
 using Insulin.Scene.Conditions.ConcreteConditions;
 
 namespace Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders
