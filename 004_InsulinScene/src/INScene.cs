@@ -4,9 +4,6 @@ namespace Insulin.Scene
     using SyveVel.Common.Threading.Pool;
     using SyveVel.Effects;
     using SyveVel.Environment.Camera;
-    using SyveVel.Host.Protocol.Command;
-    using SyveVel.Host.Protocol.Process;
-    using SyveVel.Host.Protocol.Process.Sync;
     using SyveVel.Script;
     using SyveVel.Util;
     using SyveVel.Util.GlobalInfo;
@@ -16,13 +13,11 @@ namespace Insulin.Scene
     using Insulin.Scene.Conditions;
     using Insulin.Scene.Conditions.ConcreteConditions.Neutral;
     using Insulin.Scene.Conditions.EffectBuilding;
-    using Insulin.Scene.Conditions.EffectBuilding.GenericBuilders;
     using Insulin.Scene.Object;
     using Insulin.Scene.Object.Collision;
     using Insulin.Scene.Object.Dynamic;
     using Insulin.Scene.Process;
     using Insulin.Scene.Util;
-    using Insulin.States;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using System;
@@ -148,7 +143,7 @@ namespace Insulin.Scene
                 dataSet = dataSet2;
             }
 
-            camera.getViewAndFrustum(ref dataSet.viewMatrix, ref dataSet.frustum, INEngine.instance.currentDraw);
+            camera.getViewAndFrustum(out dataSet.viewMatrix, out dataSet.frustum, INEngine.instance.currentDraw);
 
             // Each command is removed only after it has run; a command queued while draining is
             // also run here, because the loop rechecks the count.
@@ -202,7 +197,7 @@ namespace Insulin.Scene
             {
                 dataSet = dataSet1;
             }
-            camera.getViewAndFrustum(ref dataSet.viewMatrix, ref dataSet.frustum, INEngine.instance.currentDraw);
+            camera.getViewAndFrustum(out dataSet.viewMatrix, out dataSet.frustum, INEngine.instance.currentDraw);
             dataSet.visibleNodes.clear();
             // Visibility stops sceneDrawDepth levels above the leaves, e.g. depth 6 and draw depth
             // 2 gives level 4.

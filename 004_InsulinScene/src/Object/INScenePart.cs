@@ -1,7 +1,6 @@
 using SyveVel.Common;
 using SyveVel.Common.Bounding;
 using SyveVel.Environment.Light;
-using SyveVel.Environment.Mesh.Model;
 using SyveVel.Util;
 using Insulin.Scene.Conditions;
 using Insulin.Scene.Conditions.ConcreteConditions.PointLight;
@@ -23,6 +22,7 @@ namespace Insulin.Scene.Object
         /// </summary>
         public const int VISUAL_PART = 0;
         public const int COLLISION_PART = 1;
+        public enum Type { DYNAMIC_VIS_TYPE = VISUAL_PART, COLLISION_TYPE = COLLISION_PART }
 
         /// <summary>
         /// Special uassigned type constant.
@@ -206,7 +206,7 @@ namespace Insulin.Scene.Object
         /// </summary>
         /// <param name="featureName">The name of the feature to get.</param>
         /// <returns>The requested feature.</returns>
-        public virtual Object getFeature(String featureName)
+        public virtual object getFeature(String featureName)
         {
             // Returns the first form's LOD 0 mesh part; before a condition is set it returns null.
             if (featureName.Equals("default-mesh-part") && drawRegistrator != null)
