@@ -35,14 +35,14 @@ namespace SyveVel.Common.Threading.Pool
         }
 
         /// <summary>
-        /// Aborts every worker thread outright; tasks still running are cut off rather than
-        /// finished.
+        /// Interrupts every worker thread (this runtime has no Thread.Abort); a worker waiting for
+        /// or running a task is cut off rather than finished.
         /// </summary>
         private void kill()
         {
             for (int i = 0; i < workers.Length; i++)
             {
-                workers[i].thread.Abort();
+                workers[i].thread.Interrupt();
             }
         }
 
