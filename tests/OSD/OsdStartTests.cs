@@ -20,8 +20,8 @@ namespace Tests.OSD
         [Fact]
         public void GameInitializerMakesTheSceneStateCurrentAndItsFramesAdvance()
         {
-            // A pool another test left cannot be terminated here (BCThreadPool.kill calls
-            // Thread.Abort, which .NET does not support), so the engine is left to start its own.
+            // Terminating a pool another test left would report its interrupted workers as the
+            // global exception, so the engine is left to start its own.
             BCThreadPool.instance = null;
             INEngine engine = new INEngine(new GameInitializer(), "Content/gameAssets/whiteBackground");
             for (int frame = 1; frame <= 3; frame++)
