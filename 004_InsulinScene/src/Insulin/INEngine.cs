@@ -9,14 +9,12 @@ using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using SyveVel.Debug;
-using SyveVel.Environment.State;
 using SyveVel.Util.Menu;
 using SyveVel.Environment.Camera;
 using SyveVel.Util.Menu.Texture;
 using Insulin.Scene.Object;
 using Insulin.State;
 using SyveVel.Common.Bounding.Ellipse;
-using SyveVel.Environment.Texture.Composer;
 using SyveVel.Util.GlobalInfo.Content;
 using SyveVel.Util.FileSystem;
 using SyveVel.Util.RenderStates;
@@ -32,7 +30,7 @@ namespace Insulin
     /// Game root: owns the states, fades between them with a black shade, caches input once per
     /// update, and turns any exception into an on-screen trace.
     /// </summary>
-    public class INEngine : Game
+    public class INEngine : Microsoft.Xna.Framework.Game
     {
         public static INEngine instance;
 
