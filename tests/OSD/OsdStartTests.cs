@@ -8,13 +8,6 @@ using Xunit;
 
 namespace Tests.OSD
 {
-    /// <summary>
-    /// The engine and SyveVel's thread pool are process-wide, so this runs apart from other tests.
-    /// </summary>
-    [CollectionDefinition("OSD engine", DisableParallelization = true)]
-    public class OsdEngineCollection { }
-
-    [Collection("OSD engine")]
     public class OsdStartTests
     {
         [Fact]
@@ -23,6 +16,7 @@ namespace Tests.OSD
             // Terminating a pool another test left would report its interrupted workers as the
             // global exception, so the engine is left to start its own.
             BCThreadPool.instance = null;
+            ProgramFolder.use("OSD");
             INEngine engine = new INEngine(new GameInitializer(), "Content/gameAssets/whiteBackground");
             for (int frame = 1; frame <= 3; frame++)
             {

@@ -44,7 +44,7 @@ namespace Starter.Menu
             bottom.addComponent(bottomTop, BCBorderLayoutPosition.TOP);
             BCContainer bottomTopTop = new BCContainer(new BCBorderLayoutManager());
             bottomTop.addComponent(bottomTopTop, BCBorderLayoutPosition.TOP);
-            challengesImage = menuState.menuUtil.createStaticTextureComponent("content/gameAssets/Menu/FullGameDescription/challenges");
+            challengesImage = menuState.menuUtil.createStaticTextureComponent("Content/gameAssets/Menu/FullGameDescription/challenges");
             bottomTopTop.addComponent(menuState.menuUtil.addToPreserveAspectContainer(challengesImage), BCBorderLayoutPosition.CENTER);
             BCContainer challengesText = new BCContainer(new BCGridLayoutManager(4, 1));
             bottomTopTop.addComponent(challengesText, BCBorderLayoutPosition.RIGHT);
@@ -54,7 +54,7 @@ namespace Starter.Menu
             challengesText.addComponent(menuState.menuUtil.addToFlowContainer(menuState.menuUtil.createTextComponent("ChallengesLine_4"), 0));
             BCContainer bottomTopBottom = new BCContainer(new BCBorderLayoutManager());
             bottomTop.addComponent(bottomTopBottom, BCBorderLayoutPosition.BOTTOM);
-            customGameImage = menuState.menuUtil.createStaticTextureComponent("content/gameAssets/Menu/FullGameDescription/customGame");
+            customGameImage = menuState.menuUtil.createStaticTextureComponent("Content/gameAssets/Menu/FullGameDescription/customGame");
             bottomTopBottom.addComponent(menuState.menuUtil.addToPreserveAspectContainer(customGameImage), BCBorderLayoutPosition.CENTER);
             BCContainer customGameText = new BCContainer(new BCGridLayoutManager(4, 1));
             bottomTopBottom.addComponent(customGameText, BCBorderLayoutPosition.LEFT);
