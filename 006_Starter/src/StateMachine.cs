@@ -176,7 +176,7 @@ namespace Starter
             }
             else
             {
-                MediaPlayer.Volume = game.getMusicVolume() / 10;
+                MediaPlayer.Volume = game.getMusicVolume() / 10f;
             }
         }
     }

@@ -280,7 +280,7 @@ namespace Starter.Menu {
 		/// Effects volume is divided by 10, so a setting of 10 plays at full volume and 5 at half.
 		/// </summary>
 		public void playSound(int sound) {
-			sounds[sound].play(lastGameTime, game.getEffectsVolume() / 10);
+			sounds[sound].play(lastGameTime, game.getEffectsVolume() / 10f);
 		}
 		
 		/// <summary>
