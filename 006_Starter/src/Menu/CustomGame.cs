@@ -15,9 +15,10 @@ namespace Starter.Menu
     public class CustomGame
     {
         /// <summary>
-        /// Smallest size on each axis; the maze needs two cells per axis for its corners.
+        /// Smallest size on each axis; each maze corner joins only its neighbour along x, so with
+        /// two cells along x the corners would pair off and the ends could not be reached.
         /// </summary>
-        private const int MINIMUM_SIZE = 2;
+        private const int MINIMUM_SIZE = 3;
 
         public SyveVel.Util.Menu.BCComponent mainComponent;
         /// <summary>

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Starter;
+using Starter.Match;
+using Starter.Match.Maze;
+using Starter.Match.Players;
+using SyveVel.Util;
+using SyveVel.Util.Sort.Graph;
+using Xunit;
+
+namespace Tests.Starter
+{
+    /// <summary>
+    /// The rules a match rests on: the generated maze joins every cell, and the computer players find
+    /// the way out.
+    /// </summary>
+    public class MazeRulesTests
+    {
+        private class WinnerListener : MatchEndListener
+        {
+            public Player winner;
+
+            public void atMatchEnd(Player winner)
+            {
+                this.winner = winner;
+            }
+        }
+
+        [Fact]
+        public void EveryCellOfAGeneratedMazeIsReachedAndTheSearchLeadsFromCornerToCorner()
+        {
+            Game1 game = StarterGame.start();
+            Assert.NotNull(StarterGame.tickUntil<global::Starter.Presentation.PresentationState>(game, 30));
+            foreach (int[] size in new int[][] { new int[] { 3, 3, 3 }, new int[] { 3, 4, 5 }, new int[] { 6, 3, 3 }, new int[] { 5, 5, 5 } })
+            {
+                LogicMaze maze = new LogicMaze(size[0], size[1], size[2], BackgroundManager.instane.getBackground(), false, game.GraphicsDevice);
+                int cells = size[0] * size[1] * size[2];
+
+                // Walks the passages from the first corner; a spanning tree has one passage less
+                // than it has cells, each seen from both ends.
+                bool[] reached = new bool[cells];
+                Queue<int> open = new Queue<int>();
+                open.Enqueue(maze.nodeMaze[0][0][0].getId());
+                reached[maze.nodeMaze[0][0][0].getId()] = true;
+                int reachedCount = 1, edgeEnds = 0;
+                while (open.Count > 0)
+                {
+                    BCGraphNode<MazeNode, float> node = maze.mazeGraph.getNode(open.Dequeue());
+                    BCPooledListIterator<BCGraphEdge<float>> iter = node.popEdgeIterator();
+                    for (; !iter.hasEnded(); iter.next())
+                    {
+                        edgeEnds++;
+                        int next = iter.getValue().getDestination();
+                        Assert.Equal(10f, Vector3.Distance(node.getData().position, maze.mazeGraph.getNode(next).getData().position), 3);
+                        if (!reached[next])
+                        {
+                            reached[next] = true;
+                            reachedCount++;
+                            open.Enqueue(next);
+                        }
+                    }
+                    node.pushEdgeIterator(iter);
+                }
+                Assert.Equal(cells, reachedCount);
+                Assert.Equal(2 * (cells - 1), edgeEnds);
+
+                // The route the players search runs edge by edge from a corner to the opposite one.
+                int start = maze.nodeMaze[size[0] - 1][0][0].getId();
+                int end = maze.nodeMaze[0][size[1] - 1][size[2] - 1].getId();
+                BCPooledLinkedList<BCGraphEdge<float>> route = new BCPooledLinkedList<BCGraphEdge<float>>();
+                bool success;
+                float cost;
+                maze.performImmediateSearch(start, end, route, out success, out cost);
+                Assert.True(success);
+                int at = start;
+                for (LinkedListNode<BCGraphEdge<float>> it = route.First(); it != null; it = it.Next)
+                {
+                    Assert.Equal(at, it.Value.getSource());
+                    at = it.Value.getDestination();
+                }
+                Assert.Equal(end, at);
+                Assert.Equal(route.Count(), cost);
+            }
+        }
+
+        [Fact]
+        public void ComputerPlayersFindTheWayOutAtEveryDifficulty()
+        {
+            Game1 game = MatchTests.toMenu();
+            LogicMatch match = (LogicMatch)game.stateMachine.getState(Game1.GAME);
+            for (int difficulty = 0; difficulty <= 4; difficulty++)
+            {
+                game.setDifficulty(difficulty);
+                WinnerListener listener = new WinnerListener();
+                // A match of computer players alone, on the first challenge's maze.
+                match.recreateMaze(3, 3, 3, new PlayerData[] {
+                    new PlayerData(new int[] { 0, 0, 0 }, new int[] { 2, 2, 2 }, Color.Blue, "BlueWins"),
+                    new PlayerData(new int[] { 2, 0, 0 }, new int[] { 0, 2, 2 }, Color.Green, "GreenWins") },
+                    false, listener, false);
+                game.stateMachine.setState(Game1.GAME);
+                Assert.True(MatchTests.tickWhile(game, () => listener.winner == null, 60 * 180));
+                Assert.True(Vector3.DistanceSquared(listener.winner.getBlob().getPosition(), listener.winner.getBlob().getDestination()) < 25);
+            }
+            game.setDifficulty(2);
+            MatchTests.deleteSave();
+        }
+    }
+}
