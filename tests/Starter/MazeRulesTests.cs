@@ -5,6 +5,7 @@ using Starter;
 using Starter.Match;
 using Starter.Match.Maze;
 using Starter.Match.Players;
+using Starter.Menu;
 using SyveVel.Util;
 using SyveVel.Util.Sort.Graph;
 using Xunit;
@@ -101,6 +102,9 @@ namespace Tests.Starter
                 game.stateMachine.setState(Game1.GAME);
                 Assert.True(MatchTests.tickWhile(game, () => listener.winner == null, 60 * 180));
                 Assert.True(Vector3.DistanceSquared(listener.winner.getBlob().getPosition(), listener.winner.getBlob().getDestination()) < 25);
+                // Back to the menu before the next match is built, as the game leaves GAME to load one.
+                game.stateMachine.setState(Game1.MENU);
+                Assert.NotNull(StarterGame.tickUntil<MenuState>(game, 5));
             }
             game.setDifficulty(2);
             MatchTests.deleteSave();
