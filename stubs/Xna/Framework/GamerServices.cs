@@ -25,14 +25,20 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>True (an unpaid copy) unless a test sets it to false.</summary>
         public static bool SimulateTrialMode { get; set; }
         public static bool IsTrialMode { get { return SimulateTrialMode; } }
-        public static bool IsVisible { get { return false; } }
+        /// <summary>Stand-in only: a test sets it to make the guide visible, so the storage selector cannot show.</summary>
+        public static bool SimulateGuideVisible { get; set; }
+        public static bool IsVisible { get { return SimulateGuideVisible; } }
+        /// <summary>Stand-in only: a test sets it to make the storage selector end with no device (the player cancelled).</summary>
+        public static bool SimulateNoStorageDevice { get; set; }
 
         public static void ShowMarketplace(PlayerIndex player) { throw new GamerPrivilegeException(); }
 
-        /// <summary>Completes at once (the callback runs before this returns) with the device for Storage/.</summary>
+        /// <summary>Completes at once (the callback runs before this returns) with the device for Storage/;
+        /// throws while the guide is visible, as XNA does.</summary>
         public static IAsyncResult BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
         {
-            StorageResult result = new StorageResult(state, new StorageDevice("Storage/"));
+            if (IsVisible) throw new InvalidOperationException("The guide is already visible.");
+            StorageResult result = new StorageResult(state, SimulateNoStorageDevice ? null : new StorageDevice("Storage/"));
             if (callback != null) callback(result);
             return result;
         }
