@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.Xna.Framework.Input;
 using Starter;
 using Starter.Menu;
@@ -28,6 +29,7 @@ namespace Tests.Starter
             LevelSelect levelSelect = menu.levelSelect;
             MenuSteps.shows(menu, levelSelect.mainComponent, levelSelect.selectLevelMessage);
             Assert.Equal(5, levelSelect.selectLevelNumber.getValue());
+            Assert.Contains("<challenge>5</challenge>", File.ReadAllText(MenuSteps.SAVES + "/Starter2.xml"));
 
             int[] shown = new int[10];
             for (int i = 0; i < shown.Length; i++)
