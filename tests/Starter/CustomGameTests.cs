@@ -27,16 +27,17 @@ namespace Tests.Starter
         {
             Game1 game;
             MenuState menu = MenuSteps.toMainMenu(out game);
+            game.setCurrentChallenge(2);
             MenuSteps.go(game, Buttons.DPadDown, Buttons.A);
             CustomGame custom = menu.customGame;
             MenuSteps.shows(menu, custom.mainComponent, custom.firstComponent);
-            Assert.Equal(20, custom.maximumSize.getValue());
+            Assert.Equal(54, custom.maximumSize.getValue());
 
-            // Players 2 -> 3; size 2x2x2 -> 3x2x2, then 3x3x2, and 3x3x3 = 27 is past the maximum.
+            // Players 2 -> 3; size 3x3x3 -> 4x3x3, then 4x4x3, and 4x4x4 = 64 is past the maximum.
             MenuSteps.go(game, Buttons.DPadRight, Buttons.DPadDown, Buttons.DPadRight, Buttons.DPadDown, Buttons.DPadRight,
                 Buttons.DPadDown, Buttons.DPadRight, Buttons.DPadDown, Buttons.A, Buttons.DPadDown, Buttons.A);
             Assert.Equal(3, custom.numberOfPlayers.getValue());
-            Assert.Equal(new[] { 3, 3, 2, 18 }, new[] { custom.sizeX.getValue(), custom.sizeY.getValue(), custom.sizeZ.getValue(), custom.totalSize.getValue() });
+            Assert.Equal(new[] { 4, 4, 3, 48 }, new[] { custom.sizeX.getValue(), custom.sizeY.getValue(), custom.sizeZ.getValue(), custom.totalSize.getValue() });
             Assert.Equal("NO", custom.viewAIPlayers.getCurrentTexture());
             Assert.Equal("NO", custom.usePowerups.getCurrentTexture());
 
