@@ -25,15 +25,7 @@ namespace Tests.Starter
         /// <summary>Starts the game and goes through the title screen to the main menu, its fades done.</summary>
         private static void toMainMenu()
         {
-            game = StarterGame.start();
-            StarterGame.tickUntil<PresentationState>(game, 30);
-            menu = null;
-            for (int i = 0; i < 60 && menu == null; i++)
-            {
-                StarterGame.press(game, Buttons.Start);
-                menu = StarterGame.tickUntil<MenuState>(game, 1);
-            }
-            StarterGame.tick(game, 60);
+            menu = MenuSteps.toMainMenu(out game);
         }
 
         /// <summary>Presses the buttons in turn, each followed by time for a screen fade.</summary>

@@ -46,7 +46,7 @@ namespace Tests.Starter
             game.setCurrentChallenge(1);
             GameStorageHelper.instance.synchronize(true);
             Assert.Equal(2, game.getCurrentChallenge());
-            deleteSave();
+            MenuSteps.deleteSaves();
         }
 
         [Fact]
@@ -61,7 +61,7 @@ namespace Tests.Starter
             StarterGame.tick(game, 60);
             Assert.Same(menu.fullGameDescription.mainComponent, menu.fadeLayout.getPresentedComponent());
             Assert.Equal(game.maxTrialChallenge, game.getCurrentChallenge());
-            deleteSave();
+            MenuSteps.deleteSaves();
         }
 
         [Fact]
@@ -99,7 +99,7 @@ namespace Tests.Starter
             finally
             {
                 Guide.SimulateTrialMode = true;
-                deleteSave();
+                MenuSteps.deleteSaves();
             }
         }
 
@@ -108,17 +108,9 @@ namespace Tests.Starter
         /// </summary>
         internal static Game1 toMenu()
         {
-            deleteSave();
-            Game1 game = StarterGame.start();
-            Assert.NotNull(StarterGame.tickUntil<global::Starter.Presentation.PresentationState>(game, 30));
-            MenuState menu = null;
-            for (int i = 0; i < 60 && menu == null; i++)
-            {
-                StarterGame.press(game, Buttons.Start);
-                menu = StarterGame.tickUntil<MenuState>(game, 1);
-            }
-            Assert.NotNull(menu);
-            StarterGame.tick(game, 60);
+            MenuSteps.deleteSaves();
+            Game1 game;
+            MenuSteps.toMainMenu(out game);
             return game;
         }
 
@@ -156,14 +148,6 @@ namespace Tests.Starter
                 game.Tick();
             }
             return !condition();
-        }
-
-        internal static void deleteSave()
-        {
-            if (Directory.Exists("Storage/Starter"))
-            {
-                Directory.Delete("Storage/Starter", true);
-            }
         }
     }
 }

@@ -107,7 +107,7 @@ namespace Tests.Starter
                 Assert.NotNull(StarterGame.tickUntil<MenuState>(game, 5));
             }
             game.setDifficulty(2);
-            MatchTests.deleteSave();
+            MenuSteps.deleteSaves();
         }
     }
 }

@@ -17,14 +17,7 @@ namespace Tests.Starter
         /// </summary>
         public static LogicMatch startMatch(Game1 game)
         {
-            Assert.NotNull(StarterGame.tickUntil<global::Starter.Presentation.PresentationState>(game, 30));
-            MenuState menu = null;
-            for (int i = 0; i < 60 && menu == null; i++)
-            {
-                StarterGame.press(game, Buttons.Start);
-                menu = StarterGame.tickUntil<MenuState>(game, 1);
-            }
-            StarterGame.tick(game, 30);
+            MenuState menu = MenuSteps.toMainMenu(game);
             StarterGame.press(game, Buttons.A);
             StarterGame.tick(game, 30);
             StarterGame.press(game, Buttons.DPadDown);
