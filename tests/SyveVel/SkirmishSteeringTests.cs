@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using SyveVel.AI.SkirmishSpace;
-using SyveVel.AI.SkirmishSpace.ConcreteAgentVisitors;
 using SyveVel.AI.SteeringBehaviors;
 using SyveVel.AI.SteeringBehaviors.CombinationStrategies;
 using SyveVel.Common;
@@ -59,23 +58,17 @@ namespace SyveVelTests
         }
 
         [Fact]
-        public void SpaceDropsAgentsNotUpdatedForADrawAndSearchFindsLaterAgents()
+        public void SpaceDropsAgentsNotUpdatedForADraw()
         {
             BCObstacle rock;
             BCSkirmishSpace space = spaceWithRock(out rock);
             Agent stays = new Agent(Vector3.Zero), leaves = new Agent(Vector3.One);
             space.updateAgent(1, leaves);
             space.updateAgent(1, stays);
-
-            BCSearchVisitor search = new BCSearchVisitor(stays);
-            space.visitAgents(search);
-            Assert.True(search.exists);
+            Assert.Equal(1, leaves.world.Count());
 
             space.updateAgent(2, stays);
             space.updateAgent(3, stays);
-            search.desired = leaves;
-            space.visitAgents(search);
-            Assert.False(search.exists);
             Assert.Equal(0, leaves.world.Count());
             Assert.Equal(1, stays.world.Count());
         }

@@ -27,8 +27,6 @@ namespace SyveVel.AI.SkirmishSpace
         private Dictionary<BCSkirmishAgent, long> agentDraws = new Dictionary<BCSkirmishAgent, long>();
         private long lastDraw;
 
-        private List<BCSkirmishAgentChangeListener> listeners = new List<BCSkirmishAgentChangeListener>();
-
         /// <summary>
         /// obstacles, walls and normals may be null for a space without them.
         /// </summary>
@@ -64,11 +62,6 @@ namespace SyveVel.AI.SkirmishSpace
             normals = this.normals;
         }
 
-        public void addAgentChangeListener(BCSkirmishAgentChangeListener listener)
-        {
-            listeners.Add(listener);
-        }
-
         /// <summary>
         /// Marks the agent as standing here during drawNumber, adding it to the space (and the space
         /// to the agent) if it is new. The first update of a later draw first removes the agents
@@ -93,10 +86,6 @@ namespace SyveVel.AI.SkirmishSpace
             {
                 agents.Add(agent);
                 agent.addToSpace(this);
-                for (int i = 0; i < listeners.Count; i++)
-                {
-                    listeners[i].onAgentAddition(this, agent);
-                }
             }
             agentDraws[agent] = drawNumber;
         }
@@ -110,26 +99,6 @@ namespace SyveVel.AI.SkirmishSpace
             if (agentDraws.Remove(agent))
             {
                 agents.Remove(agent);
-                for (int i = 0; i < listeners.Count; i++)
-                {
-                    listeners[i].onAgentRemoval(this, agent);
-                }
-            }
-        }
-
-        /// <summary>
-        /// Calls visitor.reset, then visits the agents in arrival order until one visit returns
-        /// false.
-        /// </summary>
-        public void visitAgents(BCSkirmishAgentVisitor visitor)
-        {
-            visitor.reset();
-            for (int i = 0; i < agents.Count; i++)
-            {
-                if (!visitor.visit(agents[i]))
-                {
-                    return;
-                }
             }
         }
 

@@ -17,10 +17,10 @@ namespace SyveVel.AI.SkirmishSpace.ConcreteAgentVisitors {
         public bool visit(BCSkirmishAgent agent) {
             if(agent == desired) {
                 exists = true;
-                // Returning false stops the traversal at the match.
-                return false;
+                // Returning true signals a match.
+                return true;
             }
-            return true;
+            return false;
         }
     }
 }
