@@ -33,7 +33,6 @@ namespace Microsoft.Xna.Framework.Audio
         // The content reader makes sounds from "SoundEffect <seconds>".
         internal SoundEffect(TimeSpan duration) { Duration = duration; Name = ""; }
 
-        public static float MasterVolume { get; set; } = 1;
         public TimeSpan Duration { get; private set; }
         public string Name { get; set; }
         public bool IsDisposed { get; private set; }
@@ -144,7 +143,6 @@ namespace Microsoft.Xna.Framework.Media
         }
 
         public static bool IsRepeating { get; set; }
-        public static bool IsMuted { get; set; }
 
         public static void Play(Song song)
         {

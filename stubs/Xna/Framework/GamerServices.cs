@@ -67,8 +67,6 @@ namespace Microsoft.Xna.Framework.Storage
         private readonly string root;
         internal StorageDevice(string root) { this.root = root; }
 
-        public bool IsConnected { get { return true; } }
-        public long FreeSpace { get { return new DriveInfo(Path.GetFullPath(".")).AvailableFreeSpace; } }
 
         /// <summary>The container's Path is "Storage/&lt;titleName&gt;/", created if missing.</summary>
         public StorageContainer OpenContainer(string titleName)

@@ -90,7 +90,6 @@ namespace Microsoft.Xna.Framework.Input
         private Keys[] pressed;
         public KeyboardState(params Keys[] keys) { pressed = (Keys[])keys.Clone(); }
         public bool IsKeyDown(Keys key) { return pressed != null && Array.IndexOf(pressed, key) >= 0; }
-        public bool IsKeyUp(Keys key) { return !IsKeyDown(key); }
     }
 
     public static class Keyboard

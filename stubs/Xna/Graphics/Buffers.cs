@@ -49,6 +49,5 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             GraphicsDevice = graphicsDevice; this.elements = (VertexElement[])elements.Clone();
         }
-        public VertexElement[] GetVertexElements() { return (VertexElement[])elements.Clone(); }
     }
 }

@@ -66,15 +66,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Vector3[] value) { this.value = value.Clone(); }
         public void SetValue(Vector4[] value) { this.value = value.Clone(); }
         public void SetValue(Matrix[] value) { this.value = value.Clone(); }
-
-        public bool GetValueBoolean() { return value is bool b && b; }
-        public int GetValueInt32() { return value is int i ? i : 0; }
-        public float GetValueSingle() { return value is float f ? f : 0f; }
-        public Vector2 GetValueVector2() { return value is Vector2 v ? v : default(Vector2); }
-        public Vector3 GetValueVector3() { return value is Vector3 v ? v : default(Vector3); }
-        public Vector4 GetValueVector4() { return value is Vector4 v ? v : default(Vector4); }
-        public Matrix GetValueMatrix() { return value is Matrix m ? m : default(Matrix); }
-        public Texture2D GetValueTexture2D() { return value as Texture2D; }
     }
 
     public sealed class EffectTechniqueCollection
