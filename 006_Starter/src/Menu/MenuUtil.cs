@@ -116,7 +116,7 @@ namespace Starter.Menu
                 = new BCContainer(new BCPercentageDisplayLayoutManager(0.75f));
             areaContainer.addComponent(component);
 
-            BCContainer flowContainer = new BCContainer(new BCFlowLayoutManager(alignment, 0));
+            BCContainer flowContainer = new BCContainer(new BCFlowLayoutManager(alignment));
             flowContainer.addComponent(areaContainer);
 
             return flowContainer;
@@ -136,7 +136,7 @@ namespace Starter.Menu
             areaContainer.addComponent(component);
 
             BCContainer flowContent
-                = new BCContainer(new BCFlowLayoutManager(alignment, 0));
+                = new BCContainer(new BCFlowLayoutManager(alignment));
             flowContent.addComponent(areaContainer);
 
             BCContainer foregroundContent
@@ -189,13 +189,13 @@ namespace Starter.Menu
 
             BCComponent leftArrow = createStaticTextureComponent("Content/gameAssets/Menu/leftArrow_32");
             // Alignment 0 is passed as a raw number here, while the right arrow uses the named
-            // REVERSED_ALIGNMENT constant.
-            BCContainer leftArrowContainer = new BCContainer(new BCFlowLayoutManager(0, 0));
+            // RIGHT constant.
+            BCContainer leftArrowContainer = new BCContainer(new BCFlowLayoutManager(0));
             leftArrowContainer.addComponent(createFontHeightComponent(leftArrow));
             primaryContainer.addComponent(leftArrowContainer, BCBorderLayoutPosition.LEFT);
             
             BCComponent rightArrow = createStaticTextureComponent("Content/gameAssets/Menu/rightArrow_32");
-            BCContainer rightArrowContainer = new BCContainer(new BCFlowLayoutManager(BCFlowLayoutManager.REVERSED_ALIGNMENT, 0));
+            BCContainer rightArrowContainer = new BCContainer(new BCFlowLayoutManager(BCFlowLayoutManager.RIGHT));
             rightArrowContainer.addComponent(createFontHeightComponent(rightArrow));
             primaryContainer.addComponent(rightArrowContainer, BCBorderLayoutPosition.RIGHT);
 

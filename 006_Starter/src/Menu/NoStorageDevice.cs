@@ -30,14 +30,14 @@ namespace Starter.Menu
                 new BCContainer(new BCGridLayoutManager(4, 1));
 
             messageContainer.addComponent(menuState.menuUtil.addToFlowContainer(
-                menuState.menuUtil.createTextComponent("NoStorageLine_1"), BCFlowLayoutManager.CENTERED_ALIGNMENT));
+                menuState.menuUtil.createTextComponent("NoStorageLine_1"), BCFlowLayoutManager.CENTERED));
             messageContainer.addComponent(menuState.menuUtil.addToFlowContainer(
-                menuState.menuUtil.createTextComponent("NoStorageLine_2"), BCFlowLayoutManager.CENTERED_ALIGNMENT));
+                menuState.menuUtil.createTextComponent("NoStorageLine_2"), BCFlowLayoutManager.CENTERED));
             messageContainer.addComponent(menuState.menuUtil.addToFlowContainer(
-                menuState.menuUtil.createTextComponent("NoStorageLine_3"), BCFlowLayoutManager.CENTERED_ALIGNMENT));
+                menuState.menuUtil.createTextComponent("NoStorageLine_3"), BCFlowLayoutManager.CENTERED));
 
             okLabel = menuState.menuUtil.addFlowForeground(
-                menuState.menuUtil.createTextComponent("Ok"), BCFlowLayoutManager.CENTERED_ALIGNMENT);
+                menuState.menuUtil.createTextComponent("Ok"), BCFlowLayoutManager.CENTERED);
             messageContainer.addComponent(okLabel);
 
             // The destination is the main menu by default; displayNoStorageMessage replaces toMenu

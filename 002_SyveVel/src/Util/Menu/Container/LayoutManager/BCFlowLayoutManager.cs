@@ -42,6 +42,10 @@ namespace SyveVel.Util.Menu.Container.LayoutManager
         {
         }
 
+        public BCFlowLayoutManager(int alignment) : this(alignment, 0)
+        {
+        }
+
         public void setAlignment(int alignment)
         {
             this.alignment = alignment;
