@@ -45,16 +45,9 @@ namespace Microsoft.Xna.Framework.Graphics
         // Screen space (pixels, depth between MinDepth and MaxDepth) back to object space (row vectors, as XNA).
         public Vector3 Unproject(Vector3 source, Matrix projection, Matrix view, Matrix world)
         {
-            System.Numerics.Matrix4x4.Invert(ToNumerics(world) * ToNumerics(view) * ToNumerics(projection), out System.Numerics.Matrix4x4 inverse);
-            System.Numerics.Vector4 v = System.Numerics.Vector4.Transform(new System.Numerics.Vector4((source.X - X) / Width * 2f - 1f,
-                1f - (source.Y - Y) / Height * 2f, (source.Z - MinDepth) / (MaxDepth - MinDepth), 1f), inverse);
+            Vector4 v = Vector4.Transform(new Vector4((source.X - X) / Width * 2f - 1f,
+                1f - (source.Y - Y) / Height * 2f, (source.Z - MinDepth) / (MaxDepth - MinDepth), 1f), Matrix.Invert(world * view * projection));
             return new Vector3(v.X / v.W, v.Y / v.W, v.Z / v.W);
-        }
-
-        private static System.Numerics.Matrix4x4 ToNumerics(Matrix m)
-        {
-            return new System.Numerics.Matrix4x4(m.M11, m.M12, m.M13, m.M14, m.M21, m.M22, m.M23, m.M24,
-                m.M31, m.M32, m.M33, m.M34, m.M41, m.M42, m.M43, m.M44);
         }
     }
 
