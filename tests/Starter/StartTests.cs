@@ -1,5 +1,3 @@
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using Starter.Menu;
 using Starter.Presentation;
 using Xunit;
@@ -16,13 +14,8 @@ namespace Tests.Starter
             // Without Start the presentation screens go round (30 s of game time) and the menu never comes.
             StarterGame.tick(game, 60 * 30);
             Assert.IsType<PresentationState>(game.stateMachine.getCurrentState());
-            MenuState menu = null;
-            for (int i = 0; i < 60 && menu == null; i++)
-            {
-                StarterGame.press(game, Buttons.Start);
-                menu = StarterGame.tickUntil<MenuState>(game, 1);
-            }
-            Assert.NotNull(menu);
+            MenuState menu = MenuSteps.toMainMenu(game);
+            Assert.Same(menu, game.stateMachine.getCurrentState());
         }
     }
 }
