@@ -2,6 +2,9 @@ using System;
 using Microsoft.Xna.Framework;
 using Insulin;
 using Insulin.Scene;
+using Insulin.Scene.Conditions;
+using Insulin.Scene.Conditions.ConcreteConditions.PointLight;
+using Insulin.Scene.Object.Collision;
 using Insulin.State;
 using SyveVel.Script;
 using SyveVel.Util.Sort.Octree;
@@ -13,6 +16,10 @@ namespace Game.Game {
 	/// </summary>
 	public class SceneState : INState {
 		public const int ID = 1;
+		/// <summary>
+		/// Lists of tested collision ids prepared for the scene's parts.
+		/// </summary>
+		private const int COLLISION_POOL_SIZE = 128;
 
 		private string sceneScript;
 		private string octreeDescriptor;
@@ -24,6 +31,11 @@ namespace Game.Game {
 		}
 
 		public override void enterState() {
+			// The per-D pools the scene's conditions and parts hand out from.
+			INEffect<object>.prepareBatchLists();
+			INCollisionVerifier<object>.resetPools(COLLISION_POOL_SIZE);
+			INCollisionVerifier<object>.preparePools();
+			INPointLightCondition<object>.init();
 			scene = new INScene<object>(new BCPropertyScript(sceneScript), new GameCameraFactory(),
 				engine.content.Load<BCIrregularOctreeDescriptor>(octreeDescriptor));
 			// Conditions set up their device resources here, on the engine's thread.
@@ -45,6 +57,7 @@ namespace Game.Game {
 		/// scene.
 		/// </summary>
 		public override void draw(GameTime time) {
+			INCollisionVerifier<object>.replentish();
 			scene.processScene(time);
 		}
 
