@@ -2,9 +2,11 @@ using Microsoft.Xna.Framework.Input;
 using Starter;
 using Starter.Match;
 using Starter.Match.Blob;
+using Starter.Match.Items.Homing;
 using Starter.Match.Items.Powerups;
 using Starter.Match.Players;
 using Starter.Menu;
+using Starter.Pause;
 using Xunit;
 
 namespace Tests.Starter
@@ -17,7 +19,11 @@ namespace Tests.Starter
         /// </summary>
         public static LogicMatch startMatch(Game1 game)
         {
-            MenuState menu = MenuSteps.toMainMenu(game);
+            return beginMatch(game, MenuSteps.toMainMenu(game));
+        }
+
+        public static LogicMatch beginMatch(Game1 game, MenuState menu)
+        {
             StarterGame.press(game, Buttons.A);
             StarterGame.tick(game, 30);
             StarterGame.press(game, Buttons.DPadDown);
@@ -91,6 +97,32 @@ namespace Tests.Starter
             }
             Assert.Equal(0.25f, blue.gerSlipperyTurnModulator());
             Assert.Same(match, game.stateMachine.getCurrentState());
+        }
+
+        [Fact]
+        public void AfterTwoMatchesWithABombFiredInEachTheBombPoolHandsOutNoObjectTwice()
+        {
+            Game1 game = StarterGame.start();
+            LogicMatch match = startMatch(game);
+            for (int played = 1; played <= 2; played++)
+            {
+                match.getPlayer(LogicMatch.RED_PLAYER).getBlob().setPowerup(PowerupRepository.instance.powerup_bomb);
+                StarterGame.tick(game, 90);
+                StarterGame.press(game, Buttons.X);
+                // Quit from the pause menu, then Begin again: the new match recycles the bombs.
+                StarterGame.press(game, Buttons.Start);
+                Assert.NotNull(StarterGame.tickUntil<PauseState>(game, 5));
+                StarterGame.press(game, Buttons.DPadDown);
+                StarterGame.press(game, Buttons.DPadDown);
+                StarterGame.press(game, Buttons.DPadDown);
+                StarterGame.press(game, Buttons.A);
+                MenuState menu = StarterGame.tickUntil<MenuState>(game, 5);
+                StarterGame.tick(game, 60);
+                match = beginMatch(game, menu);
+            }
+
+            HomingPowerupFactory bombs = HomingPowerupRepository.instance.bombFactory;
+            Assert.NotSame(bombs.getPowerup(), bombs.getPowerup());
         }
     }
 }

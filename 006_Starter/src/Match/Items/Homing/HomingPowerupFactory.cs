@@ -36,8 +36,7 @@ namespace Starter.Match.Items.Homing
         }
 
         /// <summary>
-        /// The list is never cleared, so calling recycle again pushes the same objects into the
-        /// pool again.
+        /// recycle empties the list, so each object returns to the pool once.
         /// </summary>
         private BCPooledLinkedList<HomingPowerup> toRecycle = new BCPooledLinkedList<HomingPowerup>();
 
@@ -55,6 +54,7 @@ namespace Starter.Match.Items.Homing
             {
                 node.Value.recycle();
             }
+            toRecycle.clear();
         }
     }
 }
