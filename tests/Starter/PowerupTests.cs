@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Starter;
 using Starter.Match;
@@ -7,6 +8,8 @@ using Starter.Match.Items.Powerups;
 using Starter.Match.Players;
 using Starter.Menu;
 using Starter.Pause;
+using SyveVel.Util;
+using SyveVel.Util.Sort.Graph;
 using Xunit;
 
 namespace Tests.Starter
@@ -123,6 +126,105 @@ namespace Tests.Starter
 
             HomingPowerupFactory bombs = HomingPowerupRepository.instance.bombFactory;
             Assert.NotSame(bombs.getPowerup(), bombs.getPowerup());
+        }
+
+        /// <summary>
+        /// Gives player one the powerup at the given strength, as items do, and fires it with X.
+        /// </summary>
+        private static void fire(Game1 game, Player red, Powerup powerup, int strength)
+        {
+            for (int i = 0; i <= strength; i++)
+            {
+                red.getBlob().setPowerup(powerup);
+            }
+            StarterGame.tick(game, 90);
+            StarterGame.press(game, Buttons.X);
+            Assert.Null(red.getBlob().getPowerup());
+        }
+
+        private static Vector3 startOf(Player player)
+        {
+            return player.getMaze().mazeGraph.getNode(player.getStart()).getData().position;
+        }
+
+        /// <summary>
+        /// Length of the way through the maze from the node the player's blob heads for to its end.
+        /// </summary>
+        private static float routeLength(Player player)
+        {
+            bool found;
+            float cost;
+            player.getMaze().performImmediateSearch(player.getBlob().getCurrentEndNode(), player.getEnd(), new BCPooledLinkedList<BCGraphEdge<float>>(), out found, out cost);
+            return cost;
+        }
+
+        [Fact]
+        public void SpeedBoostsTheFirersBlobForItsTimeAndSolveDrivesItToItsEnd()
+        {
+            Game1 game = StarterGame.start();
+            LogicMatch match = startMatch(game);
+            LogicBlob red = match.getPlayer(LogicMatch.RED_PLAYER).getBlob();
+            // The computer's blob is held, so that only player one can end the match.
+            match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob().setBombed(100);
+
+            // Strength 0: 4 s of boost, the last second fading out.
+            fire(game, match.getPlayer(LogicMatch.RED_PLAYER), PowerupRepository.instance.powerup_speed, 0);
+            Assert.Equal(1f, red.gerSpeedBoostModulator());
+            StarterGame.tick(game, 60 * 4);
+            Assert.Equal(0f, red.gerSpeedBoostModulator());
+
+            // A solve at strength 5 drives the blob 12 s along its way out, with the pad left alone.
+            Player player = match.getPlayer(LogicMatch.RED_PLAYER);
+            Assert.Equal(startOf(player), red.getPosition());
+            float before = routeLength(player);
+            fire(game, player, PowerupRepository.instance.powerup_solve, Powerup.MAX_POWERUP_STRENGTH);
+            StarterGame.tick(game, 60 * 12);
+            Assert.True(routeLength(player) < before);
+        }
+
+        [Fact]
+        public void ABombFreezesTheComputersBlobAndARewindDrivesItBackToItsStart()
+        {
+            Game1 game = StarterGame.start();
+            LogicMatch match = startMatch(game);
+            Player red = match.getPlayer(LogicMatch.RED_PLAYER);
+            Player blue = match.getPlayer(LogicMatch.BLUE_PLAYER);
+
+            // Strength 5: frozen for 17.5 s once hit; left alone it never stands still that long.
+            Assert.True(MatchTests.tickWhile(game, () => blue.getBlob().getPosition() == startOf(blue), 60 * 5));
+            fire(game, red, PowerupRepository.instance.powerup_bomb, Powerup.MAX_POWERUP_STRENGTH);
+            int still = 0;
+            Vector3 last = blue.getBlob().getPosition();
+            for (int i = 0; i < 60 * 24 && still < 60 * 4; i++)
+            {
+                game.Tick();
+                still = blue.getBlob().getPosition() == last ? still + 1 : 0;
+                last = blue.getBlob().getPosition();
+            }
+            Assert.Equal(60 * 4, still);
+
+            // A rewind overrides the bomb and drives the frozen blob back.
+            Assert.True(Vector3.Distance(blue.getBlob().getPosition(), startOf(blue)) > 0.01f);
+            fire(game, red, PowerupRepository.instance.powerup_rewind, Powerup.MAX_POWERUP_STRENGTH);
+            Assert.True(MatchTests.tickWhile(game, () => Vector3.Distance(blue.getBlob().getPosition(), startOf(blue)) > 0.01f, 60 * 24));
+        }
+
+        [Fact]
+        public void ADomainFiredByTheComputerHandsPlayerOnesControlsToIt()
+        {
+            Game1 game = StarterGame.start();
+            LogicMatch match = startMatch(game);
+            Player red = match.getPlayer(LogicMatch.RED_PLAYER);
+
+            // With the pad left alone player one's blob stays on its start corner until the
+            // computer, which fires what it holds, steers it. At strength 5 the domain lives 24 s.
+            for (int i = 0; i <= Powerup.MAX_POWERUP_STRENGTH; i++)
+            {
+                match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob().setPowerup(PowerupRepository.instance.powerup_domain);
+            }
+            Assert.True(MatchTests.tickWhile(game, () => match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob().getPowerup() == PowerupRepository.instance.powerup_domain, 60 * 10));
+            Assert.Equal(startOf(red), red.getBlob().getPosition());
+            Assert.True(MatchTests.tickWhile(game, () => Vector3.Distance(red.getBlob().getPosition(), startOf(red)) < 1, 60 * 24));
         }
     }
 }
