@@ -143,12 +143,14 @@ namespace SyveVel.AI.SteeringBehaviors.Util
 			if (clockWiseSum < ccwSum)
 			{
 				// When already within minSeekDistance of the corner, the target moves on to the
-				// following corner so the agent does not stall on it.
+				// following corner, or to the end point on its segment, so the agent does not stall.
 				if (Vector3.DistanceSquared(startingPosition, obstacle.perimeter[startingSegment].b) < minSeekDistance * minSeekDistance)
 				{
 					startingSegment += 1;
 					if (startingSegment == obstacle.perimeter.Length)
 						startingSegment = 0;
+					if (startingSegment == endingSegment)
+						return new Vector2(endingPosition.X, endingPosition.Z);
 				}
 
 				temp.X = obstacle.perimeter[startingSegment].b.X;
@@ -162,6 +164,8 @@ namespace SyveVel.AI.SteeringBehaviors.Util
 					startingSegment -= 1;
 					if (startingSegment == -1)
 						startingSegment = obstacle.perimeter.Length - 1;
+					if (startingSegment == endingSegment)
+						return new Vector2(endingPosition.X, endingPosition.Z);
 				}
 
 				temp.X = obstacle.perimeter[startingSegment].a.X;
