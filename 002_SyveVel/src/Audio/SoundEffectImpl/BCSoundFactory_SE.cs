@@ -79,11 +79,11 @@ namespace SyveVel.Audio.SoundEffectImpl
                 }
                 if (script.hasKey(prefix + "-pitch"))
                 {
-                    result.setVolume(script.getFloat(prefix + "-pitch"));
+                    result.setPitch(script.getFloat(prefix + "-pitch"));
                 }
                 if (script.hasKey(prefix + "-pan"))
                 {
-                    result.setVolume(script.getFloat(prefix + "-pan"));
+                    result.setPan(script.getFloat(prefix + "-pan"));
                 }
 
                 return result;
