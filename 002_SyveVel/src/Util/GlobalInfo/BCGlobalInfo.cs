@@ -78,20 +78,20 @@ namespace SyveVel.Util.GlobalInfo {
 
             flags[WORLD_VIEW_PROJECTION_INDEX] = WORLD_VIEW_PROJECTION;
             matrixes[WORLD_VIEW_PROJECTION_INDEX] = new WVPMatrixResolver(
-                0L, 0L, 0L
+                -1L, -1L, -1L
             );
             names[WORLD_VIEW_PROJECTION_INDEX] = "worldViewProjection";
 
             flags[VIEW_PROJECTION_INDEX] = VIEW_PROJECTION;
-            matrixes[VIEW_PROJECTION_INDEX] = new VPMatrixResolver(0L, 0L);
+            matrixes[VIEW_PROJECTION_INDEX] = new VPMatrixResolver(-1L, -1L);
             names[VIEW_PROJECTION_INDEX] = "viewProjection";
 
             flags[VIEW_INVERSE_INDEX] = VIEW_INVERSE;
-            matrixes[VIEW_INVERSE_INDEX] = new VIMatrixResolver(0);
+            matrixes[VIEW_INVERSE_INDEX] = new VIMatrixResolver(-1);
             names[VIEW_INVERSE_INDEX] = "viewInverse";
 
             flags[NORMAL_TRANSFORMATION_INDEX] = NORMAL_TRANSFORMATION;
-            matrixes[NORMAL_TRANSFORMATION_INDEX] = new NTMatrixResolver(0L);
+            matrixes[NORMAL_TRANSFORMATION_INDEX] = new NTMatrixResolver(-1L);
             names[NORMAL_TRANSFORMATION_INDEX] = "normalTransformation";
         }
 
