@@ -35,9 +35,9 @@ namespace SyveVel.Behavior.Procedural
 			ax += this.dx * (float)time.ElapsedGameTime.Milliseconds / decimator;
 			ay += this.dy * (float)time.ElapsedGameTime.Milliseconds / decimator;
 			az += this.dz * (float)time.ElapsedGameTime.Milliseconds / decimator;
-			ax = ax < Math.PI * 2 ? ax : (ax % 2.0f) * (float)Math.PI / decimator;
-			ay = ay < Math.PI * 2 ? ay : (ay % 2.0f) * (float)Math.PI / decimator;
-			az = az < Math.PI * 2 ? az : (az % 2.0f) * (float)Math.PI / decimator;
+			ax = ax < Math.PI * 2 ? ax : ax % (2.0f * (float)Math.PI);
+			ay = ay < Math.PI * 2 ? ay : ay % (2.0f * (float)Math.PI);
+			az = az < Math.PI * 2 ? az : az % (2.0f * (float)Math.PI);
 		}
 	
 		public Matrix getRotationMatrix()
