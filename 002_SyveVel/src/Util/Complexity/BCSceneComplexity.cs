@@ -17,7 +17,7 @@ namespace SyveVel.Util.Complexity {
       cover  = SyveVel.Util.Procedural.ProceduralModelers.BILLBOARD_MODELER.createStaticBillboard(new Vector3[]{ new Vector3(0.0f, 0.0f, 0.0f)}, 2, 2, new BCVertexPosNorTexContainer());
       SyveVel.Environment.Mesh.BCMeshGraphicUtil.init(cover, device);
       colorSet = new SyveVel.Environment.BCColorSet(Color.Black);
-      cover.visit(new SyveVel.Environment.Mesh.Visitors.BCDynamicEffectVisitor(colorSet.getFunction(null), colorSet, 0));
+      cover.visit(new SyveVel.Environment.Mesh.Visitors.BCDynamicEffectVisitor(colorSet.getFunction("Shader.ColorSet"), colorSet, 0));
     }
 
     private void buildOrthMatrix() {
