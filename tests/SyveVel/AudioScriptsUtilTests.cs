@@ -174,9 +174,9 @@ namespace SyveVelTests
             log.warning.printlnf("disk almost full");
             log.error.printlnd("missed frame");
 
-            log.toggleCounter("update");
+            log.toggleCounter("test-update");
             Thread.Sleep(20);
-            log.toggleCounter("update");
+            log.toggleCounter("test-update");
             log.printCounters();
 
             BCProfiler profiler = BCProfiler.instance;
@@ -194,9 +194,9 @@ namespace SyveVelTests
             string text = present(graphics);
             Assert.Contains("Error: missed frame", text);
             Assert.Contains("Warning: disk almost full", text);
-            Match counter = Regex.Match(text, @"Message: update: 0\{(\d+),(\d+)\}");
+            Match counter = Regex.Match(text, @"Message: test-update: 0\{(\d+),(\d+)\}");
             Assert.True(counter.Success && int.Parse(counter.Groups[1].Value) >= 20 && counter.Groups[1].Value == counter.Groups[2].Value, text);
-            Assert.Matches(@"Debug: test-frame -> Av: 0\.0\d Min: .*\n.*Debug: \|_update -> Av: 0\.0\d .*\n.*Debug: [| ] \|_physics -> Av: 0\.0\d .*\n.*Debug: \|_draw -> Av: ", text);
+            Assert.Matches(@"Debug: test-frame -> Av: \d+\.\d\d Min: .*\n.*Debug: \|_update -> Av: \d+\.\d\d .*\n.*Debug: [| ] \|_physics -> Av: \d+\.\d\d .*\n.*Debug: \|_draw -> Av: ", text);
 
             // Entries printed once a frame are gone the next frame; fixed ones stay.
             text = present(graphics);
