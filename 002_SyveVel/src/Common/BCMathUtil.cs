@@ -88,9 +88,8 @@ namespace SyveVel.Common
         /// <returns>Either the EPSILON value or the value as is, if it was not an epsilonic value</returns>
         public static float epsilonize(float f)
         {
-            // The comparison is against EPSILON, not zero, so any value within EPSILON of EPSILON
-            // comes back as exactly EPSILON, while values near zero pass through unchanged.
-            if (eq(f, EPSILON))
+            // Any value within EPSILON of zero comes back as exactly EPSILON, so it can be divided by.
+            if (eq(f, 0))
                 return EPSILON;
             else
                 return f;
@@ -137,11 +136,10 @@ namespace SyveVel.Common
 
         public static bool between(float min, float max, float val)
         {
-            // The second test is lwe(max, val), meaning max <= val, so the result is false only
-            // when val is at or above both min and max, and true otherwise.
-            if ((gte(val, min)) && (lwe(max, val)))
-                return false;
-            return true;
+            // True when val lies within [min, max], each bound within EPSILON.
+            if ((gte(val, min)) && (lwe(val, max)))
+                return true;
+            return false;
         }
 
 
@@ -789,13 +787,12 @@ namespace SyveVel.Common
             float arc;
             for (int i = 0; i < segments; ++i)
             {
-                // The angle step is divided by segments - 1, so the last segment passes 2π and
-                // overlaps the first. A value of 1 for segments divides by zero, giving NaN or
-                // infinity.
-                arc = ((float)i / (float)(segments - 1)) * MathHelper.TwoPi;
+                // The angle step is divided by segments, so the last segment ends where the first
+                // starts and the circle closes.
+                arc = ((float)i / (float)(segments)) * MathHelper.TwoPi;
                 results[i*2] = new Vector3(center.X + (float)Math.Cos(arc) * radius, 0, center.Z + (float)Math.Sin(arc) * radius);
 
-                arc = ((float)(i + 1) / (float)(segments - 1)) * MathHelper.TwoPi;
+                arc = ((float)(i + 1) / (float)(segments)) * MathHelper.TwoPi;
                 results[i*2 + 1] = new Vector3(center.X + (float)Math.Cos(arc) * radius, 0, center.Z + (float)Math.Sin(arc) * radius);
 
                 results[i*2].Y = 0;
