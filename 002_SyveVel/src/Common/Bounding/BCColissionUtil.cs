@@ -34,14 +34,13 @@ namespace SyveVel.Common.Bounding {
 		 */
 		public static bool SegmentVsSegment1DIntersection(float s1Start, float s1End, float s2Start, float s2End) {
 			// Open-interval overlap test. For example, [0,2] against [2,4] gives false because
-			// they only touch. Identical intervals such as [0,2] against [0,2] also give false,
-			// since every comparison is strict.
+			// they only touch, while [0,2] against [0,3] or against [0,2] overlaps.
 			float swp;
 			if (s1Start > s1End) {swp = s1Start; s1Start = s1End; s1End = swp;}
 			if (s2Start > s2End) {swp = s2Start; s2Start = s2End; s2End = swp;}
 
-			if ( (s1Start < s2Start && s1End > s2Start)
-				|| (s1Start < s2End && s1End > s2End)
+			if ( (s1Start <= s2Start && s1End > s2Start)
+				|| (s1Start < s2End && s1End >= s2End)
 				|| (s1Start > s2Start && s1End < s2End)) {
 				return true;
 			}
