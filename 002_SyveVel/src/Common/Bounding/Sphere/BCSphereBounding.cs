@@ -106,7 +106,7 @@ namespace SyveVel.Common.Bounding.Sphere {
 
     protected override void ContainsImpl(BCBoundingVolume volume, out ContainmentType result, out bool known) {
       // Type codes follow the casts: 0 is a cube, 1 an ellipse and 2 a sphere. Any other type is
-      // reported as known and Disjoint.
+      // reported as not known, so the other volume answers.
       if (volume.type == 0) {
         result = this.getTransformedBounding().Contains(((BCCubeBounding)volume).getTransformedBounding());
         known = true;
@@ -118,7 +118,7 @@ namespace SyveVel.Common.Bounding.Sphere {
         known = true;        
       } else {
         result = ContainmentType.Disjoint;
-        known = true;
+        known = false;
       }
     }
 
@@ -133,8 +133,8 @@ namespace SyveVel.Common.Bounding.Sphere {
         result = ((BCSphereBounding)volume).getTransformedBounding().Intersects(this.getTransformedBounding());
         known = true;
       } else {
-        // Unlike ContainsImpl, an unknown type here reports known = false, leaving the decision to
-        // the caller.
+        // As in ContainsImpl, an unknown type reports known = false, leaving the decision to the
+        // caller.
         result = false;
         known = false;
       }
