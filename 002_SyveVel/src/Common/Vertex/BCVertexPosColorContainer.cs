@@ -149,7 +149,7 @@ namespace SyveVel.Common.Vertex
             BCVertexComponent[] components =
             {
 				BCVertexComponent.init(BCVertexUsage.POSITION, BCVertexUtil.toFloatArray(vertices[pos].pos)),
-				BCVertexComponent.init(BCVertexUsage.COLOR, BCVertexUtil.toFloatArray(vertices[pos].color))
+				BCVertexComponent.init(BCVertexUsage.COLOR, BCVertexUtil.toFloatArray(vertices[pos].color.ToVector4()))
 			};
 
             return components;
