@@ -12,11 +12,12 @@ namespace Microsoft.Xna.Framework.Graphics
         public Effect(GraphicsDevice graphicsDevice, byte[] effectCode, CompilerOptions options, EffectPool pool)
         {
             GraphicsDevice = graphicsDevice;
+            Techniques = new EffectTechniqueCollection(this);
             CurrentTechnique = Techniques["Default"];
         }
 
         public EffectParameterCollection Parameters { get; } = new EffectParameterCollection();
-        public EffectTechniqueCollection Techniques { get; } = new EffectTechniqueCollection();
+        public EffectTechniqueCollection Techniques { get; private set; }
         public EffectTechnique CurrentTechnique { get; set; }
         public void Begin() { }
         public void End() { }
@@ -71,6 +72,8 @@ namespace Microsoft.Xna.Framework.Graphics
     public sealed class EffectTechniqueCollection
     {
         private readonly List<EffectTechnique> list = new List<EffectTechnique>();
+        private readonly Effect effect;
+        internal EffectTechniqueCollection(Effect effect) { this.effect = effect; }
 
         public EffectTechnique this[string name]
         {
@@ -79,7 +82,7 @@ namespace Microsoft.Xna.Framework.Graphics
                 lock (list)
                 {
                     EffectTechnique technique = list.Find(t => t.Name == name);
-                    if (technique == null) list.Add(technique = new EffectTechnique(name));
+                    if (technique == null) list.Add(technique = new EffectTechnique(name, effect));
                     return technique;
                 }
             }
@@ -88,23 +91,27 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public sealed class EffectTechnique
     {
-        internal EffectTechnique(string name) { Name = name; Passes = new EffectPassCollection(); }
+        internal EffectTechnique(string name, Effect effect) { Name = name; Passes = new EffectPassCollection(effect); }
         public string Name { get; private set; }
         public EffectPassCollection Passes { get; private set; }
     }
 
     public sealed class EffectPassCollection : IEnumerable<EffectPass>
     {
-        private readonly EffectPass[] passes = { new EffectPass() };
+        private readonly EffectPass[] passes;
+        internal EffectPassCollection(Effect effect) { passes = new[] { new EffectPass(effect) }; }
         public EffectPass this[int index] { get { return passes[index]; } }
         public int Count { get { return passes.Length; } }
         public IEnumerator<EffectPass> GetEnumerator() { return ((IEnumerable<EffectPass>)passes).GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return passes.GetEnumerator(); }
     }
 
+    // While a pass is begun, its effect's textures are what the device's Draw*Primitives calls draw.
     public sealed class EffectPass
     {
-        public void Begin() { }
-        public void End() { }
+        private readonly Effect effect;
+        internal EffectPass(Effect effect) { this.effect = effect; }
+        public void Begin() { effect.GraphicsDevice.passEffect = effect; }
+        public void End() { effect.GraphicsDevice.passEffect = null; }
     }
 }

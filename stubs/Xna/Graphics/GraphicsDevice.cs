@@ -1,5 +1,6 @@
 // Stand-in for XNA Framework 3.1: the null graphics device. Nothing is drawn; the device keeps what it is told
-// (render states, render target, depth buffer, viewport, buffers) so code reading it back works.
+// (render states, render target, depth buffer, viewport, buffers) so code reading it back works. Drawn text travels
+// with the render target's texture and joins the frame's text when that texture is drawn on the back buffer.
 using System;
 using System.Collections.Generic;
 
@@ -95,7 +96,9 @@ namespace Microsoft.Xna.Framework.Graphics
     public class GraphicsDevice : IDisposable
     {
         private RenderTarget2D renderTarget;
-        // DrawString lines drawn on the back buffer this frame, and the text last written out.
+        // The effect whose pass is begun: its texture parameters' text is drawn by the Draw*Primitives calls.
+        internal Effect passEffect;
+        // Text drawn on the back buffer this frame (DrawString lines and drawn textures' text), and the text last written out.
         private readonly List<string> frameText = new List<string>();
         private string shownText = "";
 
@@ -119,9 +122,11 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         // As in XNA, setting a target (null: the back buffer) sets the viewport to its whole size.
+        // A target set starts afresh (XNA 3.1 discards its contents), so its texture's text is dropped.
         public void SetRenderTarget(int renderTargetIndex, RenderTarget2D renderTarget)
         {
             this.renderTarget = renderTarget;
+            if (renderTarget != null) lock (frameText) renderTarget.GetTexture().text.Clear();
             Viewport = new Viewport { Width = renderTarget != null ? renderTarget.Width : PresentationParameters.BackBufferWidth,
                 Height = renderTarget != null ? renderTarget.Height : PresentationParameters.BackBufferHeight, MaxDepth = 1f };
         }
@@ -130,25 +135,40 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void Clear(Color color) { }
         public void Clear(ClearOptions options, Color color, float depth, int stencil) { }
-        public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { }
-        public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct { }
+        public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { AddPassText(); }
+        public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct { AddPassText(); }
         public void DrawUserIndexedPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int numVertices,
-            int[] indexData, int indexOffset, int primitiveCount) where T : struct { }
+            int[] indexData, int indexOffset, int primitiveCount) where T : struct { AddPassText(); }
 
-        // SpriteBatch.DrawString hands its text here; only text drawn on the back buffer is kept.
+        // Text drawn now belongs to the render target's texture, or on the back buffer to this frame.
+        private List<string> TargetText() { return renderTarget != null ? renderTarget.GetTexture().text : frameText; }
+
+        // SpriteBatch.DrawString hands its text here.
         internal void AddText(string text)
         {
-            if (renderTarget == null) lock (frameText) frameText.Add(text);
+            lock (frameText) TargetText().Add(text);
         }
 
-        // Ends a frame: Game.EndDraw calls it. The frame's text goes to standard output when it differs from the last frame's.
+        // A texture drawn (SpriteBatch.Draw, or a texture parameter of the begun pass's effect) brings its text along.
+        internal void AddText(Texture texture)
+        {
+            lock (frameText) if (texture != null && texture.text != TargetText()) TargetText().AddRange(texture.text);
+        }
+
+        private void AddPassText()
+        {
+            Effect effect = passEffect;
+            if (effect != null) foreach (EffectParameter parameter in effect.Parameters) AddText(parameter.value as Texture);
+        }
+
+        // Ends a frame: Game.EndDraw calls it. The frame's text goes to standard output when it differs from the last printed one.
         public void Present()
         {
             string text;
             lock (frameText) { text = string.Join(Environment.NewLine, frameText); frameText.Clear(); }
-            if (text == shownText) return;
+            if (text.Length == 0 || text == shownText) return;
             shownText = text;
-            if (text.Length > 0) Console.WriteLine(text);
+            Console.WriteLine(text);
         }
 
         public void Dispose() { }

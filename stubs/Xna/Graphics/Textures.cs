@@ -1,5 +1,6 @@
 // Stand-in for XNA Framework 3.1: graphics resources, textures, render targets, depth buffers and sprite fonts.
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Microsoft.Xna.Framework.Graphics
@@ -29,7 +30,11 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public abstract class Texture : GraphicsResource { }
+    public abstract class Texture : GraphicsResource
+    {
+        // The text drawn into it (a render target's texture), shown when it is drawn on the back buffer.
+        internal readonly List<string> text = new List<string>();
+    }
 
     public class Texture2D : Texture
     {
