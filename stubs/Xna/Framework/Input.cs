@@ -112,8 +112,9 @@ namespace Microsoft.Xna.Framework.Input
 
     /// <summary>
     /// Reads standard input (a terminal or a redirected stream) on a background thread and presses player one's
-    /// buttons and keys for 0.2 s per key, one key after another: arrows: DPad; Enter or space: A; Backspace: B;
-    /// x, y: X, Y; s: Start; Escape: Back. Letters also press their key on the keyboard.
+    /// buttons, sticks and keys for 0.2 s per key, one key after another: arrows: DPad; Enter or space: A; Backspace: B;
+    /// x, y: X, Y; s: Start; Escape: Back; i j k l: left thumbstick up, left, down, right; t f g h: right thumbstick
+    /// up, left, down, right; q, e: left and right shoulder. a, s, x and y also press their key on the keyboard.
     /// </summary>
     internal static class ConsoleInput
     {
@@ -162,6 +163,7 @@ namespace Microsoft.Xna.Framework.Input
         {
             Buttons button = 0;
             Keys keyboardKey = 0;
+            Vector2 left = new Vector2(0, 0), right = new Vector2(0, 0);
             switch (key)
             {
                 case ConsoleKey.UpArrow: button = Buttons.DPadUp; keyboardKey = Keys.Up; break;
@@ -176,9 +178,19 @@ namespace Microsoft.Xna.Framework.Input
                 case ConsoleKey.Y: button = Buttons.Y; keyboardKey = Keys.Y; break;
                 case ConsoleKey.S: button = Buttons.Start; keyboardKey = Keys.S; break;
                 case ConsoleKey.A: keyboardKey = Keys.A; break;
+                case ConsoleKey.I: left = new Vector2(0, 1); break;
+                case ConsoleKey.J: left = new Vector2(-1, 0); break;
+                case ConsoleKey.K: left = new Vector2(0, -1); break;
+                case ConsoleKey.L: left = new Vector2(1, 0); break;
+                case ConsoleKey.T: right = new Vector2(0, 1); break;
+                case ConsoleKey.F: right = new Vector2(-1, 0); break;
+                case ConsoleKey.G: right = new Vector2(0, -1); break;
+                case ConsoleKey.H: right = new Vector2(1, 0); break;
+                case ConsoleKey.Q: button = Buttons.LeftShoulder; break;
+                case ConsoleKey.E: button = Buttons.RightShoulder; break;
                 default: return;
             }
-            GamePad.SetState(PlayerIndex.One, new GamePadState(new Vector2(0, 0), new Vector2(0, 0), 0, 0, button));
+            GamePad.SetState(PlayerIndex.One, new GamePadState(left, right, 0, 0, button));
             Keyboard.SetState(PlayerIndex.One, new KeyboardState(keyboardKey));
             Thread.Sleep(200);
             GamePad.SetState(PlayerIndex.One, GamePad.Released());
