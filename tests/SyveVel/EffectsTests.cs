@@ -47,6 +47,10 @@ namespace SyveVelTests
             config.setValue("common-headers-folder", output + "Data/Effects/");
             config.setValue("generated-effects-folder", shippedFolders ? shipped.getString("generated-effects-folder") : output + "Effects/Generated/");
             config.setValue("generated-headers-folder", shippedFolders ? shipped.getString("generated-headers-folder") : output + "Effects/Generated/Include/");
+            if (Directory.Exists(config.getString("generated-effects-folder")))
+            {
+                Directory.Delete(config.getString("generated-effects-folder"), true);  // no header of an earlier run
+            }
             Directory.CreateDirectory(config.getString("generated-headers-folder"));
             BCGlobalInfo.instance.effectCompositionConfig = config;
         }
