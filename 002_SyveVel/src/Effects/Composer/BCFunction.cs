@@ -58,8 +58,8 @@ namespace SyveVel.Effects.Composer
                 if (adapter != null)
                 {
                     // Each strategy adapts the result of the previous one. A null strategy from
-                    // the factory is skipped.
-                    this.bcEffectHeader = BCGlobalInfo.instance.effectCompositionConfig.getString("generated-effects-folder") + adapter.adaptHeader(this.bcEffectHeader, asociatedFeeder);
+                    // the factory is skipped. A returned path that is already rooted is kept.
+                    this.bcEffectHeader = Path.Combine(BCGlobalInfo.instance.effectCompositionConfig.getString("generated-effects-folder"), adapter.adaptHeader(this.bcEffectHeader, asociatedFeeder));
                 }
             }
 
