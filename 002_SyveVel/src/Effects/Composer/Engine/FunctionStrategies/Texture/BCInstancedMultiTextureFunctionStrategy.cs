@@ -148,9 +148,9 @@ namespace SyveVel.Effects.Composer.Engine.FunctionStrategies.Texture
             instructions.Add(new BCInstruction("    MipFilter=" + sampler.MipFilter + ";"));
             postfix += sampler.MipFilter.Substring(0, 1).ToUpper();
 
-            // MaxAnisotropy is written only when a filter is "Anisotropic"; anisotropicLevel is
+            // MaxAnisotropy is written only when a filter is "Anisotropic" (any case); anisotropicLevel is
             // read only in that case.
-            if (sampler.MinFilter.Equals("Anisotropic") || sampler.MagFilter.Equals("Anisotropic"))
+            if (sampler.MinFilter.Equals("Anisotropic", StringComparison.OrdinalIgnoreCase) || sampler.MagFilter.Equals("Anisotropic", StringComparison.OrdinalIgnoreCase))
             {
                 instructions.Add(new BCInstruction("    MaxAnisotropy=" + sampler.anisotropicLevel + ";"));
                 postfix += sampler.anisotropicLevel.Substring(0, 1).ToUpper();

@@ -127,10 +127,10 @@ namespace SyveVel.Effects.Composer.Engine.FunctionStrategies.Texture
 			suffix += sampler.MagFilter.Substring(0,1).ToUpper();
 			instructions.Add(new BCInstruction("    MipFilter="+sampler.MipFilter+";"));
 			suffix += sampler.MipFilter.Substring(0,1).ToUpper();
-			// MaxAnisotropy is written only when the min or mag filter is Anisotropic, and the
+			// MaxAnisotropy is written only when the min or mag filter is Anisotropic (any case), and the
 			// border colour only when an address mode is BORDER, so the suffix changes only in
 			// those cases.
-			if (sampler.MinFilter.Equals("Anisotropic") || sampler.MagFilter.Equals("Anisotropic")) {
+			if (sampler.MinFilter.Equals("Anisotropic", StringComparison.OrdinalIgnoreCase) || sampler.MagFilter.Equals("Anisotropic", StringComparison.OrdinalIgnoreCase)) {
 				instructions.Add(new BCInstruction("    MaxAnisotropy="+sampler.anisotropicLevel+";"));
 				suffix += sampler.anisotropicLevel.Substring(0, 1).ToUpper();
 			}
