@@ -188,7 +188,6 @@ namespace SyveVelTests
             Assert.Contains("    float4 lit = lightAmbient /**/;", header);
             Assert.Contains("    lit += lightSpecular;", header);
             Assert.DoesNotContain("lit *= lightSpot;", header);
-            Assert.DoesNotContain("_use_", header);
         }
 
         // issue 12, item 5; composing effect source

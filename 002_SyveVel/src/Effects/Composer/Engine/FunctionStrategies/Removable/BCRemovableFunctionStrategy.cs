@@ -47,10 +47,13 @@ namespace SyveVel.Effects.Composer.Engine.FunctionStrategies.Removable
                 {
                     for (int j = 0; j < parameters.Length; j++)
                     {
-                        // Assumes every parameter's inline pair appears on the line. When a marker
-                        // is missing, IndexOf returns -1.
+                        // A parameter whose inline pair is not on the line is skipped.
                         int startPos = line.IndexOf(startLines[j]);
                         int endPos = line.IndexOf(endLines[j]) + endLines[j].Length;
+                        if (startPos == -1)
+                        {
+                            continue;
+                        }
                         line = line.Substring(0, startPos) + line.Substring(endPos, line.Length - endPos);
                     }
                     instructions.Add(new BCInstruction(line));
@@ -70,9 +73,9 @@ namespace SyveVel.Effects.Composer.Engine.FunctionStrategies.Removable
                     }
 
                     line = reader.ReadLine();
-                    // Each block ends at the first "//use_end" line. The end markers themselves
-                    // are never copied.
-                    while (!line.Contains("//use_end"))
+                    // Each block ends at the first "_use_end" line, its "//name_use_end" marker.
+                    // The end markers themselves are never copied.
+                    while (!line.Contains("_use_end"))
                     {
                         if (use)
                         {
