@@ -26,6 +26,7 @@ namespace SyveVel.Effects.Composer.Engine
                 addAll(result.v2p.members, function.vsComponent.outParams, matrixes);
                 addAll(result.v2p.members, function.vsComponent.inoutParams, matrixes);
                 addAll(result.p2s.members, function.psComponent.outParams, matrixes);
+                addAll(result.p2s.members, function.psComponent.inoutParams, matrixes);
             }
             foreach (int matrix in matrixes)
             {
