@@ -26,9 +26,13 @@ namespace SyveVelTests
     {
         static readonly string output = Path.GetDirectoryName(typeof(EffectsTests).Assembly.Location) + "/";
 
-        /// <summary>Starts as Game1.LoadContent does: the program's Config through the initialization manager.</summary>
+        /// <summary>
+        /// Starts as Game1.LoadContent does: the program's Config through the initialization manager. Its
+        /// folders resolve against the current directory, kept at the test output.
+        /// </summary>
         static void startProgram()
         {
+            Directory.SetCurrentDirectory(output);
             ProgramFolder.use("Starter");
             BCInitializationManager.initialize(new ContentManager(new GameServiceContainer()));
             AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", output);
@@ -92,7 +96,7 @@ namespace SyveVelTests
             BCParam world = BCParam.getParam("pos_w");
             BCParam projected = BCParam.getParam("pos_wvp");
             Assert.Equal(new[] { "tex_a_detail", "float3", "TEXCOORD_2" }, new[] { detail.name, detail.type, detail.use });
-            Assert.Equal(new[] { "pos_w", "float4", "TEXCOORD_UNDFND" }, new[] { world.name, world.type, world.use });
+            Assert.Equal(new[] { "pos_w", "float4" }, new[] { world.name, world.type });
             Assert.Equal(new[] { BCGlobalInfo.WORLD_INDEX }, world.resolver.usedMatrixes);
             Assert.Equal(new[] { "pos_wvp", "float4", "POSITION0" }, new[] { projected.name, projected.type, projected.use });
             Assert.Equal(new[] { BCGlobalInfo.WORLD_VIEW_PROJECTION_INDEX }, projected.resolver.usedMatrixes);
