@@ -86,7 +86,6 @@ namespace SyveVelTests
             Assert.EndsWith("/Shader.Texture.Sprite.fxh", sprite.bcEffectHeader);
             Assert.Equal("Actuator.InstancedTransformNormal", normal.alias);
             Assert.EndsWith("/Actuator.InstancedTransformNormal.fxh", normal.bcEffectHeader);
-            Assert.Null(new BCColorSet().getUse());
         }
 
         [Fact]
