@@ -97,10 +97,11 @@ namespace Insulin.Scene.Object
          */
         public void setScene(INScene<D> owner, String[] conditionsToCache)
         {
-            // owner must be set before parts hear onSetScene and before any condition lookup,
-            // since setDisplayCondition resolves names through owner.
-            this.owner = owner;
+            // owner is set once the object's own onSetScene has accepted the scene, and before
+            // parts hear onSetScene and before any condition lookup, since setDisplayCondition
+            // resolves names through owner.
             this.onSetScene(owner);
+            this.owner = owner;
             for (int i = 0; i < this.getVisualPartCount(); i++)
             {
                 this.getVisualPart(i).onSetScene(owner);

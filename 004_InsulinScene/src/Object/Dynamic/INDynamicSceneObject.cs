@@ -108,12 +108,13 @@ namespace Insulin.Scene.Object.Dynamic
         /// <param name="allConditions"></param>
         public void resetScene(INScene<D> scene, string condition, bool allConditions)
         {
-            // The first placement uses only scene and condition; allConditions is ignored in this
-            // branch.
+            // The first placement uses only scene and condition, then adds the object;
+            // allConditions is ignored in this branch.
             if (owner == null)
             {
                 setScene(scene);
                 setDisplayCondition(condition);
+                scene.addDynamicObject(this);
             }else scene.resetDynamicObject(this, condition, allConditions, true);
         }
 

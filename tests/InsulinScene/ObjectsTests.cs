@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using Game;
+using Game.Game;
+using Insulin;
+using Insulin.Scene;
+using Insulin.Scene.Conditions.ModelRegistrator;
+using Insulin.Scene.Conditions.ModelRegistrator.Empty;
+using Insulin.Scene.Object;
+using Insulin.Scene.Object.Dynamic;
+using Microsoft.Xna.Framework;
+using SyveVel.Common.Bounding;
+using SyveVel.Common.Bounding.Cube;
+using SyveVel.Common.Threading.Pool;
+using SyveVel.Script;
+using SyveVel.Util.GlobalInfo;
+using SyveVel.Util.Sort.Octree;
+using Tests;
+using Xunit;
+
+namespace InsulinSceneTests
+{
+    public class ObjectsTests
+    {
+        /// <summary>Starts OSD as its start test does and returns its running scene state.</summary>
+        private static (INEngine, SceneState) startOsd()
+        {
+            BCThreadPool.instance = null;
+            ProgramFolder.use("OSD");
+            INEngine engine = new INEngine(new GameInitializer(), "Content/gameAssets/whiteBackground");
+            engine.Tick();
+            return (engine, (SceneState)engine.getState(SceneState.ID));
+        }
+
+        private static void tick(INEngine engine)
+        {
+            engine.Tick();
+            Assert.Null(BCGlobalInfo.instance.getGlobalApplicationException());
+        }
+
+        private static INSceneNode<object> leafAt(INScene<object> scene, Vector3 point)
+        {
+            List<BCOctree<INSceneNode<object>>> nodes = new List<BCOctree<INSceneNode<object>>>();
+            scene.getLogicIntersectingNodes(nodes, new BCCubeBounding(point, point, null));
+            return nodes[0].getData();
+        }
+
+        private static bool holds(SyveVel.Util.BCPooledLinkedList<INScenePart<object>> list, INScenePart<object> part)
+        {
+            for (var it = list.First(); it != null; it = it.Next) if (it.Value == part) return true;
+            return false;
+        }
+
+        private class Probe : INDynamicSceneObject<object>
+        {
+            public ProbePart visual, collision;
+            public int updates, draws;
+            public Probe(Vector3 at) : base(1)
+            {
+                visual = new ProbePart(this, INScenePart<object>.VISUAL_PART, at);
+                collision = new ProbePart(this, INScenePart<object>.COLLISION_PART, at);
+            }
+            public override int getVisualPartCount() { return visual == null ? 0 : 1; }
+            public override INScenePart<object> getVisualPart(int index) { return visual; }
+            public override int getCollisionPartCount() { return 1; }
+            public override INScenePart<object> getCollisionPart(int index) { return collision; }
+            public override void handleEvent(object evt) { }
+            protected override void onUpdate(GameTime gameTime) { updates++; }
+            protected override void resolveRegistrators(out INModelRegistrator<object>[] draw, out INModelRegistrator<object>[] shadow)
+            {
+                draw = new INModelRegistrator<object>[] { new INEmptyRegistrator<object>() };
+                shadow = new INModelRegistrator<object>[] { new INEmptyRegistrator<object>() };
+            }
+            protected override void slowerDrawImpl(GameTime gameTime) { draws++; }
+            protected override void slowerShadowMapDrawImpl(GameTime gameTime) { }
+        }
+
+        private class ProbePart : INDynamicSceneObjectPart<object>
+        {
+            public Vector3 center;
+            public ProbePart(INSceneObject<object> owner, int type, Vector3 center) : base(owner, type, 0) { this.center = center; }
+            public override Vector3 getCenter() { return center; }
+            public override Matrix getTransform() { return Matrix.CreateTranslation(center); }
+            public override BCBoundingVolume getBounding() { return new BCCubeBounding(center - Vector3.One, center + Vector3.One, null); }
+            protected override void update(GameTime gameTime) { }
+            protected override void onSceneUpdateEnd(GameTime gameTime) { }
+            protected override void resolveRegistrators(out INModelRegistrator<object>[] draw, out INModelRegistrator<object>[] shadow)
+            {
+                draw = new INModelRegistrator<object>[] { new INEmptyRegistrator<object>() };
+                shadow = new INModelRegistrator<object>[] { new INEmptyRegistrator<object>() };
+            }
+            protected override void slowerDrawImpl(GameTime gameTime) { }
+            protected override void slowerShadowMapDrawImpl(GameTime gameTime) { }
+        }
+
+        [Fact]
+        public void DynamicObjectIsAddedDrawnUpdatedMovedRemovedAndResetIntoTheScene()
+        {
+            var (engine, state) = startOsd();
+            INScene<object> scene = state.scene;
+            Vector3 left = new Vector3(-5, 1, -5), right = new Vector3(5, 1, -5);
+            Probe probe = new Probe(left);
+            probe.setScene(scene);
+            probe.setDisplayCondition("direct-light");
+            scene.addDynamicObject(probe);
+            tick(engine);
+            INSceneNode<object> leftNode = leafAt(scene, left), rightNode = leafAt(scene, right);
+            Assert.Same(probe, scene.dynamicSceneObjects.First().Value);
+            Assert.True(holds(leftNode.getDynamicVisualParts(), probe.visual));
+            Assert.True(holds(leftNode.getDynamicCollisionParts(), probe.collision));
+            tick(engine);
+            tick(engine);
+            // Drawn and updated once a frame.
+            Assert.Equal(probe.updates, probe.draws);
+            Assert.InRange(probe.draws, 2, 3);
+
+            // Moved: the part leaves the left node for the right one.
+            var from = new SyveVel.Util.BCPooledLinkedList<INSceneNode<object>>(1);
+            var to = new SyveVel.Util.BCPooledLinkedList<INSceneNode<object>>(1);
+            from.AddLast(leftNode);
+            to.AddLast(rightNode);
+            probe.collision.center = right;
+            scene.updateDynamicPart(probe.collision, from, to);
+            tick(engine);
+            Assert.False(holds(leftNode.getDynamicCollisionParts(), probe.collision));
+            Assert.True(holds(rightNode.getDynamicCollisionParts(), probe.collision));
+
+            // One part removed, the object stays.
+            probe.visual.removeFromScene();
+            tick(engine);
+            Assert.False(holds(leftNode.getDynamicVisualParts(), probe.visual));
+            Assert.Equal(1, scene.dynamicSceneObjects.Count());
+
+            // A second scene is refused while the object is still in this one, and it stays owned here.
+            INScene<object> other = new INScene<object>(new BCPropertyScript("Content/scenes/scene"), new GameCameraFactory(),
+                engine.content.Load<BCIrregularOctreeDescriptor>("Content/scenes/octree"));
+            Assert.ThrowsAny<Exception>(() => probe.setScene(other));
+            Assert.Same(scene, probe.owner);
+
+            // Removed, then added again.
+            probe.removeFromScene(false);
+            tick(engine);
+            Assert.Equal(0, scene.dynamicSceneObjects.Count());
+            Assert.False(holds(rightNode.getDynamicCollisionParts(), probe.collision));
+            scene.addDynamicObject(probe);
+            tick(engine);
+            Assert.True(holds(rightNode.getDynamicCollisionParts(), probe.collision));
+
+            // Reset into the scene under another condition.
+            probe.resetScene(scene, "neutral", false);
+            tick(engine);
+            Assert.Equal("neutral", probe.getDisplayCondition().getName());
+            Assert.Same(probe, scene.dynamicSceneObjects.First().Value);
+            Assert.Equal(1, scene.dynamicSceneObjects.Count());
+
+            // An object with no scene is reset into one: it is added there.
+            Probe fresh = new Probe(left);
+            fresh.resetScene(scene, "direct-light", false);
+            tick(engine);
+            Assert.Same(scene, fresh.owner);
+            Assert.Equal(2, scene.dynamicSceneObjects.Count());
+            Assert.True(holds(leftNode.getDynamicCollisionParts(), fresh.collision));
+        }
+    }
+}
