@@ -4,10 +4,12 @@ using Game;
 using Game.Game;
 using Insulin;
 using Insulin.Scene;
+using Insulin.Scene.Conditions.Model;
 using Insulin.Scene.Conditions.ModelRegistrator;
 using Insulin.Scene.Conditions.ModelRegistrator.Empty;
 using Insulin.Scene.Object;
 using Insulin.Scene.Object.Dynamic;
+using Insulin.Scene.Util.ConcreteObjects.Base;
 using Microsoft.Xna.Framework;
 using SyveVel.Common.Bounding;
 using SyveVel.Common.Bounding.Cube;
@@ -160,6 +162,43 @@ namespace InsulinSceneTests
             Assert.Same(scene, fresh.owner);
             Assert.Equal(2, scene.dynamicSceneObjects.Count());
             Assert.True(holds(leftNode.getDynamicCollisionParts(), fresh.collision));
+        }
+            /// <summary>A scene object base whose visual parts count the models they register for drawing.</summary>
+        private class Box : INSceneObjectBase<object>
+        {
+            public List<INLODModelPart<object>> registered = new List<INLODModelPart<object>>();
+            public Box() : base(new BCPropertyScript("../../Data/Objects/box-entity"), 0, 0) { }
+            protected override INSceneVisualPartBase<object> createVisualPart(int partNumber) { return new BoxPart(this, partNumber); }
+        }
+
+        private class BoxPart : INSceneVisualPartBase<object>
+        {
+            private Box box;
+            public BoxPart(Box owner, int partNumber) : base(owner, partNumber, 0) { box = owner; }
+            public override void atDrawRegistration(INLODModelPart<object> registered) { box.registered.Add(registered); }
+        }
+
+        [Fact]
+        public void SceneObjectBaseFromContentIsDrawnInAFrameThatReturns()
+        {
+            var (engine, state) = startOsd();
+            Box box = new Box();
+            box.setScene(state.scene);
+            box.setDisplayCondition(box.getStartingCondition());
+            state.scene.addStaticObject(box);
+            tick(engine);
+            tick(engine);
+            // The part registers its mesh, through the batched registrator, once a drawn frame.
+            Assert.NotEmpty(box.registered);
+            Assert.Equal("box", box.registered[0].getMeshPart().getProperty("name"));
+            Assert.Equal("wood", box.getCollisionPart(0).materialProperties.name);
+            Assert.Equal(new Vector3(10, 0, 10), ((BCCubeBounding)box.getCollisionPart(0).getBounding()).getTransformedBounding().Max);
+
+            // No condition: the object is no longer drawn.
+            box.setDisplayCondition(null);
+            int drawn = box.registered.Count;
+            tick(engine);
+            Assert.Equal(drawn, box.registered.Count);
         }
     }
 }

@@ -245,6 +245,8 @@ namespace Insulin.Scene.Util.ConcreteObjects.Base {
 
 		//RENDERING
 		protected override void resolveRegistrators(out INModelRegistrator<D>[] drawRegistrator, out INModelRegistrator<D>[] shadowRegistrator) {
+			drawRegistrator = shadowRegistrator = null;
+			if(this.displayCondition == null) return;
 			string condition = this.displayCondition.getName();
 			Dictionary<string, BCPair<INModelRegistrator<D>[], INModelRegistrator<D>[]>> registratorPairs;
 			registratorPairs = BCGeneralUtil.getValues(loadedRegistrators, this.owner.getSceneId());

@@ -130,11 +130,13 @@ namespace Insulin.Scene.Util.ConcreteObjects.Base
         }
 
         /// <summary>
-        /// Looks up the arrays cached by onSetScene for the owner's current display condition.
-        /// There is no null check, so that condition must have been loaded for the current scene.
+        /// Looks up the arrays cached by onSetScene for the owner's current display condition,
+        /// which must have been loaded for the current scene; no condition gives no registrators.
         /// </summary>
         protected override void resolveRegistrators(out INModelRegistrator<D>[] drawRegistrator, out INModelRegistrator<D>[] shadowRegistrator)
         {
+            drawRegistrator = shadowRegistrator = null;
+            if (owner.displayCondition == null) return;
             String condition = owner.displayCondition.getName();
             Dictionary<String, BCPair<INModelRegistrator<D>[], INModelRegistrator<D>[]>> dic = BCGeneralUtil.getValues(loadedRegistrators, owner.owner.getSceneId());
 
