@@ -8,9 +8,13 @@ using Insulin.Scene.Conditions.Model;
 using Insulin.Scene.Conditions.ModelRegistrator;
 using Insulin.Scene.Conditions.ModelRegistrator.Empty;
 using Insulin.Scene.Object;
+using Insulin.Scene.Object.Collision;
 using Insulin.Scene.Object.Dynamic;
+using Insulin.Scene.Util;
+using Insulin.Scene.Util.ConcreteObjects;
 using Insulin.Scene.Util.ConcreteObjects.Base;
 using Microsoft.Xna.Framework;
+using SyveVel.Common;
 using SyveVel.Common.Bounding;
 using SyveVel.Common.Bounding.Cube;
 using SyveVel.Common.Threading.Pool;
@@ -82,8 +86,8 @@ namespace InsulinSceneTests
             public Vector3 center;
             public ProbePart(INSceneObject<object> owner, int type, Vector3 center) : base(owner, type, 0) { this.center = center; }
             public override Vector3 getCenter() { return center; }
-            public override Matrix getTransform() { return Matrix.CreateTranslation(center); }
-            public override BCBoundingVolume getBounding() { return new BCCubeBounding(center - Vector3.One, center + Vector3.One, null); }
+            public override Matrix getTransform() { return Matrix.CreateTranslation(getCenter()); }
+            public override BCBoundingVolume getBounding() { return new BCCubeBounding(getCenter() - Vector3.One, getCenter() + Vector3.One, null); }
             protected override void update(GameTime gameTime) { }
             protected override void onSceneUpdateEnd(GameTime gameTime) { }
             protected override void resolveRegistrators(out INModelRegistrator<object>[] draw, out INModelRegistrator<object>[] shadow)
@@ -167,7 +171,12 @@ namespace InsulinSceneTests
         private class Box : INSceneObjectBase<object>
         {
             public List<INLODModelPart<object>> registered = new List<INLODModelPart<object>>();
+            public List<INScenePart<object>> hitBy = new List<INScenePart<object>>();
             public Box() : base(new BCPropertyScript("../../Data/Objects/box-entity"), 0, 0) { }
+            public override void handleEvent(object evt)
+            {
+                if (evt is INBasicCollisionEvent<object>) lock (hitBy) hitBy.Add(((INBasicCollisionEvent<object>)evt).partOfOther);
+            }
             protected override INSceneVisualPartBase<object> createVisualPart(int partNumber) { return new BoxPart(this, partNumber); }
         }
 
@@ -199,6 +208,90 @@ namespace InsulinSceneTests
             int drawn = box.registered.Count;
             tick(engine);
             Assert.Equal(drawn, box.registered.Count);
+        }
+            /// <summary>A ball: an ellipse part moved by a physics object under a steady downward force, and one visual part.</summary>
+        private class Ball : INDynamicSceneObject<object>, INGroundChangeListener<object>
+        {
+            public INPhysicsObject<object> physics;
+            public INSceneEllipsePart<object> ellipse;
+            public ProbePart visual;
+            public List<INScenePart<object>> hit = new List<INScenePart<object>>();
+            public INScenePart<object> ground;
+            public Ball(Vector3 at) : base(1)
+            {
+                physics = new INPhysicsObject<object>(this, at, 1, 100, 0, 1, 0.01f);
+                physics.worker.addConstantForce(new Vector3(0, -50, 0));
+                ellipse = new INSceneEllipsePart<object>(this, new Vector3(0.5f), physics, 0.001f, 4, new FloorStrategy(), 0);
+                visual = new BallPart(this);
+                ellipse.visualParts.Add(visual);
+                ellipse.addGroundChangeListener(this);
+            }
+            public override int getVisualPartCount() { return 1; }
+            public override INScenePart<object> getVisualPart(int index) { return visual; }
+            public override int getCollisionPartCount() { return 1; }
+            public override INScenePart<object> getCollisionPart(int index) { return ellipse; }
+            public override void handleEvent(object evt)
+            {
+                if (evt is INBasicCollisionEvent<object>) lock (hit) hit.Add(((INBasicCollisionEvent<object>)evt).partOfOther);
+            }
+            public void onGroundChange(INScenePart<object> newGround) { ground = newGround; }
+            public void forceOnAir() { ground = null; }
+            protected override void resolveRegistrators(out INModelRegistrator<object>[] draw, out INModelRegistrator<object>[] shadow)
+            {
+                draw = new INModelRegistrator<object>[] { new INEmptyRegistrator<object>() };
+                shadow = new INModelRegistrator<object>[] { new INEmptyRegistrator<object>() };
+            }
+            protected override void slowerDrawImpl(GameTime gameTime) { }
+            protected override void slowerShadowMapDrawImpl(GameTime gameTime) { }
+        }
+
+        private class BallPart : ProbePart
+        {
+            private Ball ball;
+            public BallPart(Ball ball) : base(ball, INScenePart<object>.VISUAL_PART, Vector3.Zero) { this.ball = ball; }
+            public override Vector3 getCenter() { return BCMathUtil.extractPosition(ball.physics.getTransform()); }
+        }
+
+        /// <summary>The game's collision test: an ellipse of radius 0.5 stops on the plane y = 0 of a collision part base and slides along it.</summary>
+        private class FloorStrategy : INSceneCollisionStrategy<object>
+        {
+            public void doTest(int collisionId, INScenePart<object> ball, INScenePart<object> other, Vector3 movement, bool usePlane, Vector3 normalOfPlane, INSceneCollisionData<object> data)
+            {
+                Vector3 center = ball.getCenter();
+                float bottom = center.Y - 0.5f;
+                data.collided = other is INSceneCollisionPartBase<object> && movement.Y < 0 && bottom + movement.Y <= 0;
+                if (!data.collided) return;
+                data.t = Math.Clamp(bottom / -movement.Y, 0, 1);
+                data.collisionPoint = center + movement * data.t - new Vector3(0, 0.5f, 0);
+                data.newMovement = new Vector3(movement.X, 0, movement.Z) * (1 - data.t);
+                data.normalOfNewPlane = Vector3.Up;
+                data.collisionPart = other;
+            }
+        }
+
+        [Fact]
+        public void EllipsePartFallsOntoAFloorAndRestsOnItWithCollisionEvents()
+        {
+            var (engine, state) = startOsd();
+            INSceneEllipsePart<object>.onEncounterLoad();
+            Box floor = new Box();
+            floor.setScene(state.scene);
+            floor.setDisplayCondition("direct-light");
+            state.scene.addStaticObject(floor);
+            Ball ball = new Ball(new Vector3(5, 3, 5));
+            ball.setScene(state.scene);
+            ball.setDisplayCondition("direct-light");
+            state.scene.addDynamicObject(ball);
+            for (int frame = 0; frame < 40; frame++) tick(engine);
+
+            Vector3 at = BCMathUtil.extractPosition(ball.physics.getTransform());
+            Assert.Equal(0.5f, at.Y, 2);
+            Assert.Equal(5f, at.X, 3);
+            Assert.Equal(5f, at.Z, 3);
+            INScenePart<object> floorPart = floor.getCollisionPart(0);
+            Assert.Contains(floorPart, ball.hit);
+            Assert.Contains(ball.ellipse, floor.hitBy);
+            Assert.Same(floorPart, ball.ground);
         }
     }
 }
