@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Game;
 using Game.Game;
 using Insulin;
+using Insulin.AI;
 using Insulin.Scene;
 using Insulin.Scene.Conditions.Model;
 using Insulin.Scene.Conditions.ModelRegistrator;
@@ -12,8 +14,17 @@ using Insulin.Scene.Object.Collision;
 using Insulin.Scene.Object.Dynamic;
 using Insulin.Scene.Util;
 using Insulin.Scene.Util.ConcreteObjects;
+using Insulin.Scene.Util.ConcreteObjects.Event.Model.Concrete;
+using Insulin.Scene.Conditions.ConcreteConditions.AuxLight;
 using Insulin.Scene.Util.ConcreteObjects.Base;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using SyveVel.AI.FuzzyLogic;
+using SyveVel.AI.FuzzyLogic.Defuzzification;
+using SyveVel.AI.FSM;
+using SyveVel.AI.Goal;
+using SyveVel.Environment.Mesh.Collision;
+using SyveVel.Util.RenderStates;
 using SyveVel.Common;
 using SyveVel.Common.Bounding;
 using SyveVel.Common.Bounding.Cube;
@@ -292,6 +303,290 @@ namespace InsulinSceneTests
             Assert.Contains(floorPart, ball.hit);
             Assert.Contains(ball.ellipse, floor.hitBy);
             Assert.Same(floorPart, ball.ground);
+        }
+            private static BCPropertyScript script(params string[] keysAndValues)
+        {
+            BCPropertyScript result = new BCPropertyScript();
+            for (int i = 0; i < keysAndValues.Length; i += 2) result.setValue(keysAndValues[i], keysAndValues[i + 1]);
+            return result;
+        }
+
+        private static void onThread(string name, ThreadStart work)
+        {
+            Exception thrown = null;
+            Thread thread = new Thread(() => { try { work(); } catch (Exception e) { thrown = e; } }) { Name = name };
+            thread.Start();
+            thread.Join();
+            if (thrown != null) throw thrown;
+        }
+
+        private class Crisp : BCFuzzyVariable
+        {
+            public float value;
+            public Crisp(string name) : base(name) { }
+            public override float getValue() { return value; }
+        }
+
+        [Fact]
+        public void FuzzySetsAreBuiltFromText()
+        {
+            Crisp health = new Crisp("health");
+            Assert.True(INSetResolver.createSet(health, "low;left-wing;0,1:30:60"));
+            Assert.True(INSetResolver.createSet(health, "mid;triangle;25:50,1:75"));
+            Assert.True(INSetResolver.createSet(health, "high;right-wing;40:70,1:100"));
+            Assert.False(INSetResolver.createSet(health, "odd;bell;0:1:2"));
+            health.value = 45;
+            health.fuzzify();
+            Assert.Equal(0.5f, health.getDOM("low"), 3);
+            Assert.Equal(0.8f, health.getDOM("mid"), 3);
+            Assert.Equal(1 / 6f, health.getDOM("high"), 3);
+        }
+
+        [Fact]
+        public void DefuzzificationStrategiesAreResolvedByName()
+        {
+            INDefuzzificationStrategyResolver resolver = new INDefuzzificationStrategyResolver();
+            Assert.Same(BCMeanOfMaximumDefuzzification.instance, resolver.getStrategy("mean-of-maximum"));
+            Assert.Same(BCCentroidDefuzzification.instance, resolver.getStrategy("centroid"));
+            Assert.Same(BCAverageOfMaximaDefuzzification.instance, resolver.getStrategy("average-of-maxima"));
+            Assert.Null(resolver.getStrategy("median"));
+        }
+
+        /// <summary>A goal that notes its name when the chooser takes it on.</summary>
+        private class Named : BCGoal
+        {
+            private string name;
+            private List<string> taken;
+            public Named(string name, List<string> taken) { this.name = name; this.taken = taken; }
+            public override void reset(GameTime time) { taken.Add(name); }
+            public override void activate(GameTime time) { }
+            public override int process(GameTime time) { return 0; }
+            public override void terminate(GameTime time) { }
+            public override bool handleMessage(GameTime time, BCTelegram telegram) { return false; }
+        }
+
+        private class Resolvers : INGoalResolver, INVariableResolver
+        {
+            public List<string> taken = new List<string>();
+            public Dictionary<string, Crisp> inputs = new Dictionary<string, Crisp>();
+            public BCGoal createGoal(object agent, string type, BCPropertyScript script) { return new Named(type, taken); }
+            public BCFuzzyVariable createVariable(string type, string name, string parameters)
+            {
+                Crisp variable = new Crisp(name);
+                foreach (string set in parameters.Split('|')) INSetResolver.createSet(variable, set);
+                inputs[name] = variable;
+                return variable;
+            }
+        }
+
+        [Fact]
+        public void FuzzyChooserTakesAttackOrFleeByItsRules()
+        {
+            Resolvers resolvers = new Resolvers();
+            BCPropertyScript rules = script(
+                "fight-defuzzification-strategy", "centroid",
+                "fight-goals", "wander", "fight-goals-to-evaluate", "attack|flee", "fight-default-goal", "wander",
+                "wander-type", "wander", "attack-type", "attack", "flee-type", "flee",
+                "fight-goals-consequent-variable-type", "crisp",
+                "fight-goals-consequent-variable-parameters", "undesirable;left-wing;0,1:25:50|desirable;triangle;25:50,1:75|veryDesirable;right-wing;50:75,1:100",
+                "fight-variables", "health|enemy",
+                "health-type", "crisp", "health-parameters", "low;left-wing;0,1:30:60|high;right-wing;40:70,1:100",
+                "enemy-type", "crisp", "enemy-parameters", "near;left-wing;0,1:10:30|far;right-wing;10:30,1:100",
+                "fight-rules", "r1|r2|r3|r4",
+                "r1", "((SET health high) AND (SET enemy near)) THEN attack veryDesirable",
+                "r2", "((SET health low) AND (SET enemy near)) THEN flee veryDesirable",
+                "r3", "((SET health high) OR (SET enemy far)) THEN flee undesirable",
+                "r4", "(NOT (SET enemy near)) THEN attack undesirable");
+            INGoal_FuzzyChooser chooser = new INGoal_FuzzyChooser("fight", this, resolvers, resolvers, new INDefuzzificationStrategyResolver(), rules, 1);
+            GameTime time = new GameTime();
+            resolvers.inputs["health"].value = 90;
+            resolvers.inputs["enemy"].value = 5;
+            chooser.process(time);
+            Assert.Equal("attack", resolvers.taken[resolvers.taken.Count - 1]);
+            resolvers.inputs["health"].value = 10;
+            chooser.reset(time);
+            Assert.Equal("flee", resolvers.taken[resolvers.taken.Count - 1]);
+        }
+
+        [Fact]
+        public void RenderStrategiesAreResolvedFromTheirNames()
+        {
+            BCRenderStateSetStrategy[] strategies = INRenderStrategyResolver.resolveRenderStrategies(script(
+                "water-render-strategies", "additive-alpha|alpha-greater|transparency|no-cull",
+                "water-minimum-alpha", "128", "water-transparency-write-depth", "false"), "water");
+            Assert.IsType<BCAdditiveAlphaRenderStrategy>(strategies[0]);
+            Assert.Equal(128, ((BCAlphaGreaterRenderStrategy)strategies[1]).minimumAlpha);
+            Assert.IsType<BCTransparencyRenderStrategy>(strategies[2]);
+            Assert.IsType<BCNoCullRenderStrategy>(strategies[3]);
+            Assert.Empty(INRenderStrategyResolver.resolveRenderStrategies(script("render-strategies", "NONE"), ""));
+            Assert.IsType<BCWireFrameRenderStrategy>(INRenderStrategyResolver.resolveRenderStrategy(script("render-strategy", "draw-wire")));
+        }
+
+        [Fact]
+        public void DepthAndSurfaceFormatsAreResolvedFromTheirNames()
+        {
+            foreach (DepthFormat format in Enum.GetValues(typeof(DepthFormat)))
+                Assert.Equal(format, INDepthFormatResolver.resolveFormat(format.ToString()));
+            foreach (SurfaceFormat format in Enum.GetValues(typeof(SurfaceFormat)))
+                Assert.Equal(format, INSurfaceFormatResolver.resolveFormat(format.ToString()));
+            Assert.ThrowsAny<Exception>(() => INSurfaceFormatResolver.resolveFormat("color"));
+        }
+
+        [Fact]
+        public void MaterialPropertiesCarryTheirSounds()
+        {
+            startOsd();
+            INMaterialProperties material = new INMaterialProperties(script(
+                "material-name", "mud", "collision-part-drag", "0.75", "particles-texture", "splash",
+                "sound-type", "sound-effect",
+                "hit-sound-file", "../../Data/Objects/hit", "hit-sound-min-repeat-time", "0.1", "hit-sound-instance-count", "2", "hit-sound-loop", "false",
+                "walk-sound-file", "../../Data/Objects/walk", "walk-sound-min-repeat-time", "0", "walk-sound-instance-count", "1", "walk-sound-loop", "true",
+                "walk-sound-volume", "0.5", "walk-sound-pitch", "-0.25"));
+            Assert.Equal("mud", material.name);
+            Assert.Equal(0.75f, material.drag);
+            Assert.True(material.hasSplashInfo);
+            Assert.False(material.hitSound.isLooping());
+            Assert.True(material.walkSound.isLooping());
+            Assert.Equal(0.5f, material.walkSound.getVolume());
+            Assert.Equal(-0.25f, material.walkSound.getPitch());
+            Assert.Null(new INMaterialProperties(script("material-name", "stone", "collision-part-drag", "0")).hitSound);
+        }
+
+        [Fact]
+        public void SceneNodesListTheirPartsAndLights()
+        {
+            var (engine, state) = startOsd();
+            Box box = new Box();
+            box.setScene(state.scene);
+            box.setDisplayCondition("direct-light");
+            state.scene.addStaticObject(box);
+            INSceneNode<object> above = leafAt(state.scene, new Vector3(5, 5, 5));
+            INSceneNode<object> below = leafAt(state.scene, new Vector3(5, -5, 5));
+            // The box's visual part and its floor, which lies on the boundary between the two.
+            Assert.Equal(new[] { box.getVisualPart(0) }, above.getStaticVisualParts());
+            Assert.Equal(new[] { box.getCollisionPart(0) }, above.getStaticCollisionParts());
+            Assert.Equal(new[] { box.getCollisionPart(0) }, below.getStaticCollisionParts());
+            Assert.Equal(1, below.getStaticVisualPartsCount());
+
+            INAuxLight<object> light = INAuxLight<object>.getAuxLight(new Vector3(5, 5, 5), 3, 1, 1, 0, 0, Color.Red, state.scene);
+            Assert.False(above.hasAuxLights());
+            above.addAuxLight(light);
+            Assert.True(above.hasAuxLights());
+            var lights = above.popAuxLightsIterator();
+            Assert.Same(light, lights.getValue());
+            lights.next();
+            Assert.True(lights.hasEnded());
+            above.pushAuxLightsIterator(lights);
+        }
+
+        [Fact]
+        public void CollisionIdsAndTestedPartsAreKeptPerFrame()
+        {
+            var (engine, state) = startOsd();
+            Probe probe = new Probe(new Vector3(-5, 1, -5));
+            probe.setScene(state.scene);
+            probe.setDisplayCondition("direct-light");
+            state.scene.addDynamicObject(probe);
+            tick(engine);
+            INCollisionIdManager<object> ids = state.scene.nodesCollisionManager;
+            int first = ids.getCollisionId(), second = ids.getCollisionId();
+            Assert.Equal(first + 1, second);
+            Assert.False(probe.collision.testedForCollision(first));
+            Assert.True(probe.collision.testedForCollision(first));
+            Assert.False(probe.collision.testedForCollision(second));
+            // A node keeps one verifier per pool worker, found by the worker's name.
+            INSceneNode<object> node = leafAt(state.scene, new Vector3(-5, 1, -5));
+            bool[] answers = new bool[3];
+            onThread("0", () => { answers[0] = node.testedForCollision(first); answers[1] = node.testedForCollision(first); });
+            onThread("1", () => { answers[2] = node.testedForCollision(first); });
+            Assert.Equal(new[] { false, true, false }, answers);
+            // The frame's end forgets them and starts the ids again.
+            tick(engine);
+            Assert.Equal(0, ids.getCollisionId());
+            Assert.False(probe.collision.testedForCollision(first));
+        }
+
+        private class Held : INTransformationManager<object>
+        {
+            public Matrix ended;
+            public Held(Matrix transform) : base(null, transform) { }
+            public override Matrix calculateFutureTransform(GameTime gameTime) { return getTransform(); }
+            public override void onTransformEndImpl(Matrix transform) { ended = transform; }
+        }
+
+        [Fact]
+        public void TransformManagerShowsTheNewTransformOnlyToItsUpdaterUntilTheUpdateEnds()
+        {
+            Matrix start = Matrix.CreateTranslation(1, 0, 0), next = Matrix.CreateTranslation(2, 0, 0);
+            Held manager = new Held(start);
+            Matrix seenByUpdater = Matrix.Identity, seenByOther = Matrix.Identity;
+            onThread("1", () =>
+            {
+                manager.notifyUpdateStart();
+                manager.setTransform(next);
+                seenByUpdater = manager.getTransform();
+                onThread("2", () =>
+                {
+                    seenByOther = manager.getTransform();
+                    Assert.ThrowsAny<Exception>(() => manager.setTransform(start));
+                });
+            });
+            Assert.Equal(next, seenByUpdater);
+            Assert.Equal(start, seenByOther);
+            manager.notifyUpdateEnd();
+            Assert.Equal(next, manager.getTransform());
+            Assert.Equal(next, manager.ended);
+            Assert.ThrowsAny<Exception>(() => manager.setTransform(start));
+        }
+
+        [Fact]
+        public void PhysicsObjectMovesByItsForcesUpToItsCapAndTakesAForcedPosition()
+        {
+            GameTime second = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
+            INPhysicsObject<object> physics = new INPhysicsObject<object>(null, Vector3.Zero, 2, 10, 0, 1, 0.01f);
+            physics.userDesiredForce = new Vector3(100, 0, 0);
+            physics.userDesiredForceUV = Vector3.UnitX;
+            physics.worker.addConstantForce(new Vector3(0, -4, 0));
+            // 100 / 2 per second is capped at 10; 4 / 2 pulls down at 2 per second.
+            Matrix next = physics.calculateFutureTransform(second);
+            Assert.Equal(new Vector3(10, -2, 0), BCMathUtil.extractPosition(next));
+            physics.onTransformEnd(next);
+            physics.setMaxVelocityDecimator(0.5f);
+            Assert.Equal(15f, BCMathUtil.extractPosition(physics.calculateFutureTransform(second)).X, 3);
+
+            // A forced position wins over the update's own result.
+            physics.forceTransform(Matrix.CreateTranslation(3, 3, 3));
+            physics.onTransformEnd(Matrix.CreateTranslation(99, 99, 99));
+            Assert.Equal(new Vector3(3, 3, 3), BCMathUtil.extractPosition(physics.worker.getTransform()));
+            Assert.Equal(new Vector3(3, 3, 3), BCMathUtil.extractPosition(physics.getTransform()));
+        }
+
+        [Fact]
+        public void StaticLauncherSwitchesTheConditionOfWhatTouchesIt()
+        {
+            var (engine, state) = startOsd();
+            BCPropertyScript place = script("collision-model-front", "0,0,-1", "collision-model-up", "0,1,0", "collision-model-position", "0,0,0",
+                "material-name", "water", "collision-part-drag", "1");
+            BCCollisionModel floor = engine.content.Load<BCCollisionModel>("../../Data/Objects/floor");
+            INSetConditionLauncher<object> toNeutral = new INSetConditionLauncher<object>(place, floor, 0, "neutral");
+            INSetConditionLauncher<object> toUnknown = new INSetConditionLauncher<object>(place, floor, 0, "point-light");
+            foreach (var launcher in new[] { toNeutral, toUnknown })
+            {
+                launcher.setScene(state.scene);
+                state.scene.addStaticObject(launcher);
+            }
+            Assert.Contains(toNeutral.getCollisionPart(0), leafAt(state.scene, new Vector3(5, 5, 5)).getStaticCollisionParts());
+            Box box = new Box();
+            box.setScene(state.scene);
+            box.setDisplayCondition("direct-light");
+            tick(engine);
+
+            // Touched by a part of the box, as an ellipse part's touch events reach it.
+            toUnknown.handleEvent(new INTouchEvent<object>(box.getVisualPart(0)));
+            Assert.Equal("direct-light", box.getDisplayCondition().getName());
+            toNeutral.handleEvent(new INTouchEvent<object>(box.getVisualPart(0)));
+            Assert.Equal("neutral", box.getDisplayCondition().getName());
+            Assert.Same(box.getDisplayCondition(), box.getVisualPart(0).currentCondition);
         }
     }
 }

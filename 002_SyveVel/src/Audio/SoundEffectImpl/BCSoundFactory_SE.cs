@@ -79,7 +79,7 @@ namespace SyveVel.Audio.SoundEffectImpl
                 }
                 if (script.hasKey(prefix + "-pitch"))
                 {
-                    result.setVolume(script.getFloat(prefix + "-pitch"));
+                    result.setPitch(script.getFloat(prefix + "-pitch"));
                 }
                 if (script.hasKey(prefix + "-pan"))
                 {
