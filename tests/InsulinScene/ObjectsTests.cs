@@ -110,17 +110,29 @@ namespace InsulinSceneTests
             protected override void slowerShadowMapDrawImpl(GameTime gameTime) { }
         }
 
-        [Fact]
-        public void DynamicObjectIsAddedDrawnUpdatedMovedRemovedAndResetIntoTheScene()
+        private static Probe addProbe(INEngine engine, INScene<object> scene, Vector3 at)
         {
-            var (engine, state) = startOsd();
-            INScene<object> scene = state.scene;
-            Vector3 left = new Vector3(-5, 1, -5), right = new Vector3(5, 1, -5);
-            Probe probe = new Probe(left);
+            Probe probe = new Probe(at);
             probe.setScene(scene);
             probe.setDisplayCondition("direct-light");
             scene.addDynamicObject(probe);
             tick(engine);
+            return probe;
+        }
+
+        private static INScene<object> otherScene(INEngine engine)
+        {
+            return new INScene<object>(new BCPropertyScript("Content/scenes/scene"), new GameCameraFactory(),
+                engine.content.Load<BCIrregularOctreeDescriptor>("Content/scenes/octree"));
+        }
+
+        [Fact]
+        public void DynamicObjectIsAddedDrawnUpdatedMovedRemovedAndResetIntoAnotherScene()
+        {
+            var (engine, state) = startOsd();
+            INScene<object> scene = state.scene;
+            Vector3 left = new Vector3(-5, 1, -5), right = new Vector3(5, 1, -5);
+            Probe probe = addProbe(engine, scene, left);
             INSceneNode<object> leftNode = leafAt(scene, left), rightNode = leafAt(scene, right);
             Assert.Same(probe, scene.dynamicSceneObjects.First().Value);
             Assert.True(holds(leftNode.getDynamicVisualParts(), probe.visual));
@@ -148,12 +160,6 @@ namespace InsulinSceneTests
             Assert.False(holds(leftNode.getDynamicVisualParts(), probe.visual));
             Assert.Equal(1, scene.dynamicSceneObjects.Count());
 
-            // A second scene is refused while the object is still in this one, and it stays owned here.
-            INScene<object> other = new INScene<object>(new BCPropertyScript("Content/scenes/scene"), new GameCameraFactory(),
-                engine.content.Load<BCIrregularOctreeDescriptor>("Content/scenes/octree"));
-            Assert.ThrowsAny<Exception>(() => probe.setScene(other));
-            Assert.Same(scene, probe.owner);
-
             // Removed, then added again.
             probe.removeFromScene(false);
             tick(engine);
@@ -163,22 +169,46 @@ namespace InsulinSceneTests
             tick(engine);
             Assert.True(holds(rightNode.getDynamicCollisionParts(), probe.collision));
 
-            // Reset into the scene under another condition.
-            probe.resetScene(scene, "neutral", false);
-            tick(engine);
+            // Reset into another scene under another condition, at that scene's next frame.
+            INScene<object> other = otherScene(engine);
+            other.syncInitConditions();
+            probe.resetScene(other, "neutral", false);
+            other.processScene(scene.dataSet1.gameTime);
+            other.endSceneProcess();
+            Assert.Same(other, probe.owner);
             Assert.Equal("neutral", probe.getDisplayCondition().getName());
-            Assert.Same(probe, scene.dynamicSceneObjects.First().Value);
-            Assert.Equal(1, scene.dynamicSceneObjects.Count());
-
-            // An object with no scene is reset into one: it is added there.
-            Probe fresh = new Probe(left);
-            fresh.resetScene(scene, "direct-light", false);
-            tick(engine);
-            Assert.Same(scene, fresh.owner);
-            Assert.Equal(2, scene.dynamicSceneObjects.Count());
-            Assert.True(holds(leftNode.getDynamicCollisionParts(), fresh.collision));
+            Assert.Equal(0, scene.dynamicSceneObjects.Count());
+            Assert.Same(probe, other.dynamicSceneObjects.First().Value);
+            Assert.False(holds(rightNode.getDynamicCollisionParts(), probe.collision));
+            Assert.True(holds(leafAt(other, right).getDynamicCollisionParts(), probe.collision));
         }
-            /// <summary>A scene object base whose visual parts count the models they register for drawing.</summary>
+
+        [Fact]
+        public void RefusedSecondSceneLeavesTheObjectOwnedByItsSceneAndRemovable()
+        {
+            var (engine, state) = startOsd();
+            Probe probe = addProbe(engine, state.scene, new Vector3(-5, 1, -5));
+            Assert.ThrowsAny<Exception>(() => probe.setScene(otherScene(engine)));
+            Assert.Same(state.scene, probe.owner);
+            probe.removeFromScene(false);
+            tick(engine);
+            Assert.Equal(0, state.scene.dynamicSceneObjects.Count());
+        }
+
+        [Fact]
+        public void ResetSceneAddsAnObjectThatHasNoScene()
+        {
+            var (engine, state) = startOsd();
+            Vector3 at = new Vector3(-5, 1, -5);
+            Probe probe = new Probe(at);
+            probe.resetScene(state.scene, "direct-light", false);
+            tick(engine);
+            Assert.Same(state.scene, probe.owner);
+            Assert.Same(probe, state.scene.dynamicSceneObjects.First().Value);
+            Assert.True(holds(leafAt(state.scene, at).getDynamicCollisionParts(), probe.collision));
+        }
+
+        /// <summary>A scene object base whose visual parts count the models they register for drawing.</summary>
         private class Box : INSceneObjectBase<object>
         {
             public List<INLODModelPart<object>> registered = new List<INLODModelPart<object>>();
@@ -198,14 +228,20 @@ namespace InsulinSceneTests
             public override void atDrawRegistration(INLODModelPart<object> registered) { box.registered.Add(registered); }
         }
 
+        private static Box addBox(INScene<object> scene)
+        {
+            Box box = new Box();
+            box.setScene(scene);
+            box.setDisplayCondition(box.getStartingCondition());
+            scene.addStaticObject(box);
+            return box;
+        }
+
         [Fact]
         public void SceneObjectBaseFromContentIsDrawnInAFrameThatReturns()
         {
             var (engine, state) = startOsd();
-            Box box = new Box();
-            box.setScene(state.scene);
-            box.setDisplayCondition(box.getStartingCondition());
-            state.scene.addStaticObject(box);
+            Box box = addBox(state.scene);
             tick(engine);
             tick(engine);
             // The part registers its mesh, through the batched registrator, once a drawn frame.
@@ -213,14 +249,21 @@ namespace InsulinSceneTests
             Assert.Equal("box", box.registered[0].getMeshPart().getProperty("name"));
             Assert.Equal("wood", box.getCollisionPart(0).materialProperties.name);
             Assert.Equal(new Vector3(10, 0, 10), ((BCCubeBounding)box.getCollisionPart(0).getBounding()).getTransformedBounding().Max);
-
-            // No condition: the object is no longer drawn.
-            box.setDisplayCondition(null);
-            int drawn = box.registered.Count;
-            tick(engine);
-            Assert.Equal(drawn, box.registered.Count);
         }
-            /// <summary>A ball: an ellipse part moved by a physics object under a steady downward force, and one visual part.</summary>
+
+        [Fact]
+        public void SceneObjectBaseWithNoConditionIsNotDrawn()
+        {
+            var (engine, state) = startOsd();
+            Box box = addBox(state.scene);
+            box.setDisplayCondition(null);
+            tick(engine);
+            tick(engine);
+            Assert.Null(box.getDisplayCondition());
+            Assert.Empty(box.registered);
+        }
+
+        /// <summary>A ball: an ellipse part moved by a physics object under a steady downward force, and one visual part.</summary>
         private class Ball : INDynamicSceneObject<object>, INGroundChangeListener<object>
         {
             public INPhysicsObject<object> physics;
@@ -285,10 +328,7 @@ namespace InsulinSceneTests
         {
             var (engine, state) = startOsd();
             INSceneEllipsePart<object>.onEncounterLoad();
-            Box floor = new Box();
-            floor.setScene(state.scene);
-            floor.setDisplayCondition("direct-light");
-            state.scene.addStaticObject(floor);
+            Box floor = addBox(state.scene);
             Ball ball = new Ball(new Vector3(5, 3, 5));
             ball.setScene(state.scene);
             ball.setDisplayCondition("direct-light");
@@ -456,10 +496,7 @@ namespace InsulinSceneTests
         public void SceneNodesListTheirPartsAndLights()
         {
             var (engine, state) = startOsd();
-            Box box = new Box();
-            box.setScene(state.scene);
-            box.setDisplayCondition("direct-light");
-            state.scene.addStaticObject(box);
+            Box box = addBox(state.scene);
             INSceneNode<object> above = leafAt(state.scene, new Vector3(5, 5, 5));
             INSceneNode<object> below = leafAt(state.scene, new Vector3(5, -5, 5));
             // The box's visual part and its floor, which lies on the boundary between the two.
@@ -483,11 +520,7 @@ namespace InsulinSceneTests
         public void CollisionIdsAndTestedPartsAreKeptPerFrame()
         {
             var (engine, state) = startOsd();
-            Probe probe = new Probe(new Vector3(-5, 1, -5));
-            probe.setScene(state.scene);
-            probe.setDisplayCondition("direct-light");
-            state.scene.addDynamicObject(probe);
-            tick(engine);
+            Probe probe = addProbe(engine, state.scene, new Vector3(-5, 1, -5));
             INCollisionIdManager<object> ids = state.scene.nodesCollisionManager;
             int first = ids.getCollisionId(), second = ids.getCollisionId();
             Assert.Equal(first + 1, second);
