@@ -44,6 +44,8 @@ namespace InsulinSceneTests
         {
             BCThreadPool.instance = null;
             ProgramFolder.use("OSD");
+            // Models are kept per scene id, and every test's scene is "osd".
+            INModelData<object>.clearLoadedModels();
             INEngine engine = new INEngine(new GameInitializer(), "Content/gameAssets/whiteBackground");
             engine.Tick();
             return (engine, (SceneState)engine.getState(SceneState.ID));
