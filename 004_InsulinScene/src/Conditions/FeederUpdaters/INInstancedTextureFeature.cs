@@ -18,12 +18,12 @@ namespace Insulin.Scene.Conditions.FeederUpdaters
         private float[] textureComponents;
 
         /// <summary>
-        /// Uses the "instanced.texture" feeder of LOD 0 only. The components array is kept by
+        /// Uses the "InstancedTexture" feeder of LOD 0 only. The components array is kept by
         /// reference, so changes to it show on the next update.
         /// </summary>
         public INInstancedTextureFeature(INScenePart<D> part, INModelPart<D> modelPart)
         {
-            instancedFeeder = (BCInstancedTextureFeeder)modelPart.getLOD(0).getFeeder("instanced.texture");
+            instancedFeeder = (BCInstancedTextureFeeder)modelPart.getLOD(0).getFeeder("InstancedTexture");
             textureComponents = (float[])part.getFeature("texture.components");
         }
 

@@ -144,8 +144,8 @@ namespace Insulin.Scene.Conditions.Model
 
             for (int i = 0; i < defaultUpdaterTypes.Count; ++i)
             {
-                // Results of the inner calls are discarded, so this overload always returns false.
-                updateFeeders(gameTime, part, defaultUpdaterTypes[i]);
+                // Any type whose updaters ask for repositioning makes this overload return true.
+                reposition |= updateFeeders(gameTime, part, defaultUpdaterTypes[i]);
             }
 
             return reposition;

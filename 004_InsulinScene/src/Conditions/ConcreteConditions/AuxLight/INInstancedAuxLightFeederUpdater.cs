@@ -16,7 +16,8 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.AuxLight
         private BCInstancingLights instancedLight;
 
         /// <summary>
-        /// One reused array: every feed overwrites the same light before adding it.
+        /// One reused array: every feed puts a new light in it before adding it, because the
+        /// queued lights are read only when the instances are fed.
         /// </summary>
         private BCBasicLight[] auxLight = new BCBasicLight[]{new BCBasicLight()};
 
@@ -28,6 +29,8 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.AuxLight
 
         protected override void feedAuxLight(INAuxLight<D> auxLightData)
         {
+            auxLight[0] = new BCBasicLight();
+            auxLight[0].setPrefix("a");
             auxLight[0].transform = Matrix.CreateTranslation(auxLightData.getPosition());
             auxLightData.getLightData(out auxLight[0].range, out auxLight[0].constAtten, out auxLight[0].linAtten, out auxLight[0].cubAtten, out auxLight[0].diff);
             instancedLight.addLights(auxLight);
