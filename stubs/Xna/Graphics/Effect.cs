@@ -66,6 +66,8 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Vector3[] value) { this.value = value.Clone(); }
         public void SetValue(Vector4[] value) { this.value = value.Clone(); }
         public void SetValue(Matrix[] value) { this.value = value.Clone(); }
+        public Vector3 GetValueVector3() { return (Vector3)value; }
+        public Vector4 GetValueVector4() { return (Vector4)value; }
         public Vector4[] GetValueVector4Array(int count) { Vector4[] result = new Vector4[count]; System.Array.Copy((Vector4[])value, result, count); return result; }
     }
 
