@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using DorteBex.SyveVel.Effects;
+using Game;
+using Game.Game;
+using Insulin;
+using Insulin.Scene;
+using Insulin.Scene.Conditions;
+using Insulin.Scene.Conditions.Model;
+using Insulin.Scene.Util.ConcreteObjects.Base;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using SyveVel.Effects;
+using Insulin.Scene.Object;
+using Insulin.Scene.Conditions.ConcreteConditions.AuxLight;
+using SyveVel.Common.Threading.Pool;
+using SyveVel.Script;
+using SyveVel.Util.GlobalInfo;
+using Tests;
+using Xunit;
+
+namespace InsulinSceneTests
+{
+    public class ConditionsTests
+    {
+        /// <summary>
+        /// The test data, named from OSD's folder, which the running engine reads under.
+        /// </summary>
+        private const string DATA = "../../Data/Conditions/";
+
+        /// <summary>
+        /// Starts OSD as its start test does and runs its first frame; the effects the test data asks
+        /// for are added to the engine's effect store from the data's own store.
+        /// </summary>
+        private static SceneState startOsd()
+        {
+            return start(new GameInitializer());
+        }
+
+        /// <summary>
+        /// OSD's scene state on the test data's scene script, whose direct light has aux lights.
+        /// </summary>
+        private class DataSceneInitializer : INInitializer
+        {
+            public void initialize(INEngine engine)
+            {
+                engine.addState(new SceneState(SceneState.ID, engine, DATA + "scene", "Content/scenes/octree"));
+                engine.changeState(SceneState.ID);
+            }
+        }
+
+        private static SceneState startDataScene()
+        {
+            return start(new DataSceneInitializer());
+        }
+
+        /// <summary>
+        /// Shader functions the test data names beside the ones OSD registers: feeder class, function.
+        /// </summary>
+        private static readonly string[][] functions = {
+            new[] { "SyveVel.Environment.Light.BCBasicLight", "Shader.Light.Classic.PixelPointLight" },
+            new[] { "SyveVel.Environment.Light.BCInstancingLights", "Shader.Light.Instanced.Aux" },
+            new[] { "SyveVel.Environment.Texture.Feeder.BCInstancedTextureFeeder", "Shader.Texture.Instanced" },
+        };
+
+        private static SceneState start(INInitializer initializer)
+        {
+            BCThreadPool.instance = null;
+            // A descriptor missing in an earlier test is not reported again here.
+            BCGlobalInfo.instance.effetContentException = "";
+            BCGlobalInfo.instance.gatheringEffectDescriptors = false;
+            ProgramFolder.use("OSD");
+            INEngine engine = new INEngine(initializer, "Content/gameAssets/whiteBackground");
+            engine.Tick();
+            foreach (string[] function in functions)
+                if (!BCEffectFeeder.effectRegistry.feederInfoByFunctionID.ContainsKey(function[1]))
+                    BCEffectFeeder.effectRegistry.addFunction(function[0], function[1], "", function[1], function[1] + ".fxh");
+            foreach (KeyValuePair<string, byte[]> entry in engine.content.Load<BCEffectStore>(DATA + "effectStore").store)
+                BCGlobalInfo.instance.effectStore.add(entry.Key, entry.Value);
+            INModelData<object>.clearLoadedModels();
+            INInstancedLODModelPart<object>.clearLoadedParts();
+            INMeshManager.instance.releaseMeshes();
+            return (SceneState)engine.getState(SceneState.ID);
+        }
+
+        private static void tick(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                INEngine.instance.Tick();
+                Exception failure = BCGlobalInfo.instance.getGlobalApplicationException();
+                Assert.True(failure == null, failure?.ToString());
+            }
+        }
+
+        private static INSceneObjectBase<object> addObject(INScene<object> scene, string entity)
+        {
+            INSceneObjectBase<object> sceneObject = new INSceneObjectBase<object>(new BCPropertyScript(DATA + entity), 0, 0);
+            sceneObject.setScene(scene);
+            sceneObject.setDisplayCondition(sceneObject.getStartingCondition());
+            scene.addDynamicObject(sceneObject);
+            return sceneObject;
+        }
+
+        [Fact]
+        public void ObjectDrawnInBatchUnderTheDirectLightLetsTheFrameReturn()
+        {
+            SceneState state = startOsd();
+            addObject(state.scene, "boxEntity");
+            tick(3);
+        }
+    
+        /// <summary>
+        /// A long-lived aux light at a position, in every node the part's logic reaches.
+        /// </summary>
+        private static void light(INScenePart<object> part, Vector3 position, Color color)
+        {
+            INAuxLight<object> auxLight = INAuxLight<object>.getAuxLight(position, 5, 1000, 1, 0, 0, color, part.owner.owner);
+            for (LinkedListNode<INSceneNode<object>> node = part.getLogicIntersectingSet().First(); node != null; node = node.Next)
+            {
+                auxLight.notifyAddition();
+                node.Value.addAuxLight(auxLight);
+            }
+        }
+
+        [Fact]
+        public void BatchedPartsWhoseAuxLightChangedAreDrawnAloneEachWithItsLight()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INScenePart<object> near = addObject(scene, "nearLitEntity").getVisualPart(0);
+            INScenePart<object> far = addObject(scene, "farLitEntity").getVisualPart(0);
+            light(near, new Vector3(0, 0, 2), Color.Red);
+            light(far, new Vector3(0, 0, 9), Color.Blue);
+            tick(3);
+            Effect effect = scene.getDisplayCondition("direct-light").getEffect(new BCPropertyScript(DATA + "nearLitLod")).effect.getEffect();
+            Assert.Equal(9f, effect.Parameters["lightVecta"].GetValueVector3().Z);
+        }
+    }
+}
