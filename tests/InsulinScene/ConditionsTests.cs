@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Insulin.Scene.Conditions.FeederUpdaters;
 using DorteBex.SyveVel.Effects;
 using Game;
 using Game.Game;
@@ -134,6 +136,96 @@ namespace InsulinSceneTests
             tick(3);
             Effect effect = scene.getDisplayCondition("direct-light").getEffect(new BCPropertyScript(DATA + "nearLitLod")).effect.getEffect();
             Assert.Equal(9f, effect.Parameters["lightVecta"].GetValueVector3().Z);
+        }
+    
+        /// <summary>
+        /// An object a game places: its part stands at a given center and shows given texture
+        /// coordinates.
+        /// </summary>
+        private class PlacedObject : INSceneObjectBase<object>
+        {
+            public Vector3 center;
+            public float[] textureComponents;
+
+            public PlacedObject(string entity, Vector3 center) : base(new BCPropertyScript(DATA + entity), 0, 0)
+            {
+                this.center = center;
+            }
+
+            protected override INSceneVisualPartBase<object> createVisualPart(int partNumber)
+            {
+                return new PlacedPart(this, partNumber);
+            }
+        }
+
+        private class PlacedPart : INSceneVisualPartBase<object>
+        {
+            private PlacedObject placed;
+
+            public PlacedPart(PlacedObject owner, int partNumber) : base(owner, partNumber, 0)
+            {
+                placed = owner;
+            }
+
+            public override Vector3 getCenter()
+            {
+                return placed.center;
+            }
+
+            public override object getFeature(string featureName)
+            {
+                return featureName == "texture.components" ? placed.textureComponents : base.getFeature(featureName);
+            }
+        }
+
+        private static PlacedObject addPlaced(INScene<object> scene, string entity, Vector3 center, float[] textureComponents)
+        {
+            PlacedObject placed = new PlacedObject(entity, center);
+            placed.textureComponents = textureComponents;
+            placed.setScene(scene);
+            placed.setDisplayCondition(placed.getStartingCondition());
+            scene.addDynamicObject(placed);
+            return placed;
+        }
+
+        [Fact]
+        public void InstancesLitFromTwoAuxLightsEachGetTheirNearestLight()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INScenePart<object> near = addPlaced(scene, "litEntity", new Vector3(0, 0, 1), null).getVisualPart(0);
+            INScenePart<object> far = addPlaced(scene, "litEntity", new Vector3(0, 0, 10), null).getVisualPart(0);
+            light(near, new Vector3(0, 0, 2), Color.Red);
+            light(far, new Vector3(0, 0, 9), Color.Blue);
+            tick(3);
+            Effect effect = scene.getDisplayCondition("direct-light").getEffect(new BCPropertyScript(DATA + "litLod")).effect.getEffect();
+            Vector4[] lights = effect.Parameters["perInstanceVectora"].GetValueVector4Array(2);
+            Assert.Equal(new[] { 2f, 9f }, new[] { lights[0].Z, lights[1].Z }.OrderBy(z => z));
+        }
+
+        [Fact]
+        public void InstancedTexturesAreFedPerInstanceByTheBuilderAndByTheTextureFeature()
+        {
+            INScene<object> scene = startDataScene().scene;
+            PlacedObject first = addPlaced(scene, "texturedEntity", Vector3.Zero, new float[] { 1, 2, 3, 4 });
+            PlacedObject second = addPlaced(scene, "texturedEntity", Vector3.Zero, new float[] { 5, 6, 7, 8 });
+            tick(3);
+            INModelPart<object> drawPart, shadowPart;
+            first.getModelPart(scene, "direct-light", 0, 0, out drawPart, out shadowPart);
+            INLODModelPart<object> lod = drawPart.getLOD(0);
+            Effect effect = lod.getEffect().effect.getEffect();
+            Vector4[] coordinates = effect.Parameters["perInstanceCoordinates"].GetValueVector4Array(2);
+            Assert.Equal(new[] { 1f, 5f }, new[] { coordinates[0].X, coordinates[1].X }.OrderBy(x => x));
+
+            // A game feeding the instances itself, one feature per instance, second instance first.
+            INInstancedTextureFeature<object> secondFeature = new INInstancedTextureFeature<object>(second.getVisualPart(0), drawPart);
+            INInstancedTextureFeature<object> firstFeature = new INInstancedTextureFeature<object>(first.getVisualPart(0), drawPart);
+            secondFeature.reset();
+            secondFeature.update(new GameTime(), second.getVisualPart(0));
+            firstFeature.update(new GameTime(), first.getVisualPart(0));
+            lod.getFeeder("InstancedTexture").feed(lod.getEffect().effect, lod.getMeshPart());
+            coordinates = effect.Parameters["perInstanceCoordinates"].GetValueVector4Array(2);
+            Assert.Equal(new Vector4(5, 6, 7, 8), coordinates[0]);
+            Assert.Equal(new Vector4(1, 2, 3, 4), coordinates[1]);
         }
     }
 }
