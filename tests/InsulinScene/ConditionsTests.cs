@@ -9,6 +9,9 @@ using Insulin;
 using Insulin.Scene;
 using Insulin.Scene.Conditions;
 using Insulin.Scene.Conditions.Model;
+using Insulin.Scene.Conditions.EffectBuilding;
+using Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders;
+using SyveVel.Environment.Light;
 using Insulin.Scene.Util.ConcreteObjects.Base;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -63,6 +66,8 @@ namespace InsulinSceneTests
             new[] { "SyveVel.Environment.Light.BCBasicLight", "Shader.Light.Classic.PixelPointLight" },
             new[] { "SyveVel.Environment.Light.BCInstancingLights", "Shader.Light.Instanced.Aux" },
             new[] { "SyveVel.Environment.Texture.Feeder.BCInstancedTextureFeeder", "Shader.Texture.Instanced" },
+            new[] { "SyveVel.Environment.BCFog", "Environment.Fog" },
+            new[] { "SyveVel.Environment.Texture.Feeder.BCTimedTextureFeeder", "Shader.Texture.Motion.ScrollTexture" },
         };
 
         private static SceneState start(INInitializer initializer)
@@ -226,6 +231,62 @@ namespace InsulinSceneTests
             coordinates = effect.Parameters["perInstanceCoordinates"].GetValueVector4Array(2);
             Assert.Equal(new Vector4(5, 6, 7, 8), coordinates[0]);
             Assert.Equal(new Vector4(1, 2, 3, 4), coordinates[1]);
+        }
+    
+        [Fact]
+        public void ConditionsAreSetUpFromTheSceneScriptAndAnUnknownNameIsRefused()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INDisplayCondition<object> direct = scene.getDisplayCondition("direct-light");
+            Assert.Equal(new[] { direct, scene.getDisplayCondition("neutral") }, scene.getConditionsList());
+
+            // Ambient from amb-base and amb-multiplier: the builder hands the colours to each entity's feeder.
+            List<INConcreteEffect<object>> effects = new List<INConcreteEffect<object>>();
+            direct.getConditionedEffectBuilder("ambient-light", null).addConcreteEffects(null, INEffectGroups.PREPATARION_SINGLE_1, effects, direct);
+            BCEffectFeeder feeder; bool changesInBatch; string type; List<INFeederUpdater<object>> updaters;
+            effects[0].feederLocator.locateFeederData("box", null, out changesInBatch, out feeder, out type, out updaters);
+            Assert.Equal(new Color(10, 20, 30, 255), ((BCAmbientLight)feeder).ambientBase);
+            Assert.Equal(new Color(1, 2, 3, 255), ((BCAmbientLight)feeder).ambientMultiplier);
+            Assert.Null(scene.getDisplayCondition("neutral").getConditionedEffectBuilder("ambient-light", null));
+
+            // A shadow manager from shadow-map-sampler and its settings; none without.
+            Assert.Equal(0.2f, direct.getShadowManager().lbrAmmount);
+            Assert.Equal(0.001f, direct.getShadowManager().epsilon);
+            Assert.Null(scene.getDisplayCondition("neutral").getShadowManager());
+
+            Exception refused = Assert.ThrowsAny<Exception>(() => INDisplayConditionFactory<object>.getCondition(scene, "sun-light", new BCPropertyScript(DATA + "directLight")));
+            Assert.Contains("Unknown condition sun-light", refused.Message);
+        }
+
+        [Fact]
+        public void EffectBuilderFactoryMapsNamesAndAsksTheConditionForTheRest()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INDisplayCondition<object> direct = scene.getDisplayCondition("direct-light");
+            BCPropertyScript script = new BCPropertyScript(DATA + "mixLod");
+            Assert.IsType<INColorBuilder<object>>(INEffectBuilderFactory<object>.getBuilder("color", script, direct));
+            Assert.IsType<INEmptyBuilder<object>>(INEffectBuilderFactory<object>.getBuilder("quality-high", script, direct));
+            Assert.IsType<INFogBuilder<object>>(INEffectBuilderFactory<object>.getBuilder("fog", script, direct));
+            Assert.IsType<INInstancedTextureBuilder<object>>(INEffectBuilderFactory<object>.getBuilder("instanced-texture", script, direct));
+            Assert.Same(direct.getConditionedEffectBuilder("lights", script), INEffectBuilderFactory<object>.getBuilder("lights", script, direct));
+            Assert.IsType<INAmbientBuilder<object>>(INEffectBuilderFactory<object>.getBuilder("ambient-light", script, direct));
+            Exception refused = Assert.ThrowsAny<Exception>(() => INEffectBuilderFactory<object>.getBuilder("sparkles", script, direct));
+            Assert.Equal("Unknown effect type: sparkles", refused.Message);
+        }
+
+        [Fact]
+        public void MixerOrdersEffectsByGroupTakingOneBuilderPerSingleGroup()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INDisplayCondition<object> direct = scene.getDisplayCondition("direct-light");
+            BCPropertyScript script = new BCPropertyScript(DATA + "mixLod");
+            INEffectBuilder<object>[] builders = script.getString("effects").Split('|')
+                .Select(name => INEffectBuilderFactory<object>.getBuilder(name, script, direct)).ToArray();
+            INConcreteEffect<object>[] mixed = INConcreteEffectMixer<object>.mixConcreteEffects(script, builders, direct);
+            // Fog (801) listed first comes last; the two colours (single group 101) give one; the two
+            // scrolls (normal group 600) both stay.
+            Assert.Equal(new[] { "Shader.ColorSet", "Shader.Light.Ambient", "Shader.Texture.Motion.ScrollTexture", "Shader.Texture.Motion.ScrollTexture", "Environment.Fog" },
+                mixed.Select(effect => effect.function.alias));
         }
     }
 }
