@@ -11,7 +11,11 @@ using Insulin.Scene.Conditions;
 using Insulin.Scene.Conditions.Model;
 using Insulin.Scene.Conditions.EffectBuilding;
 using Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders;
+using SyveVel.Environment;
 using SyveVel.Environment.Light;
+using SyveVel.Environment.Light.Shadows.Coords.Projection;
+using SyveVel.Environment.Texture.Feeder;
+using Insulin.Scene.Conditions.ConcreteConditions.DirectLight;
 using Insulin.Scene.Util.ConcreteObjects.Base;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -67,6 +71,9 @@ namespace InsulinSceneTests
             new[] { "SyveVel.Environment.Light.BCInstancingLights", "Shader.Light.Instanced.Aux" },
             new[] { "SyveVel.Environment.Texture.Feeder.BCInstancedTextureFeeder", "Shader.Texture.Instanced" },
             new[] { "SyveVel.Environment.BCFog", "Environment.Fog" },
+            new[] { "SyveVel.Environment.Light.Shadows.Coords.Projection.BCProjectionCoordsGenerator_Direct", "Shadow.Coords.Direct" },
+            new[] { "SyveVel.Environment.Light.Shadows.BCShadowManager", "Shadow.Map" },
+            new[] { "SyveVel.Environment.Light.Shadows.Coords.Projection.BCDepthStoreFeeder", "Shadow.DepthStore" },
             new[] { "SyveVel.Environment.Texture.Feeder.BCTimedTextureFeeder", "Shader.Texture.Motion.ScrollTexture" },
         };
 
@@ -287,6 +294,83 @@ namespace InsulinSceneTests
             // scrolls (normal group 600) both stay.
             Assert.Equal(new[] { "Shader.ColorSet", "Shader.Light.Ambient", "Shader.Texture.Motion.ScrollTexture", "Shader.Texture.Motion.ScrollTexture", "Environment.Fog" },
                 mixed.Select(effect => effect.function.alias));
+        }
+    
+        [Fact]
+        public void ConditionEffectsAreCachedPerEffectsStringAndEachEntityGetsItsOwnFeeders()
+        {
+            INDisplayCondition<object> direct = startDataScene().scene.getDisplayCondition("direct-light");
+            BCPropertyScript red = new BCPropertyScript(DATA + "boxLod");
+            BCPropertyScript blue = new BCPropertyScript(DATA + "blueLod");
+            INEffect<object> effect = direct.getEffect(red);
+            // The same "effects" string gives the same effect, built from the first script.
+            Assert.Same(effect, direct.getEffect(blue));
+            Assert.NotSame(effect, direct.getEffect(new BCPropertyScript(DATA + "scrollFogLod")));
+            INFeederGroup<object> box = effect.createFeederGroup("box", red);
+            INFeederGroup<object> other = effect.createFeederGroup("other", blue);
+            Assert.NotSame(box.getFeeder("color"), other.getFeeder("color"));
+            Assert.Equal(new Color(255, 0, 0, 255).ToVector4(), ((BCColorSet)other.getFeeder("color")).baseColor);
+        }
+
+        [Fact]
+        public void ScrollAndFogBuildersGiveEachEntityFeedersThatTheirUpdatersKeepCurrent()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INScenePart<object> part = addObject(scene, "boxEntity").getVisualPart(0);
+            BCPropertyScript script = new BCPropertyScript(DATA + "scrollFogLod");
+            INFeederGroup<object> feeders = scene.getDisplayCondition("direct-light").getEffect(script).createFeederGroup("box", script);
+            BCFog fog = (BCFog)feeders.getFeeder("fog");
+            Assert.Equal(new Color(128, 128, 128, 255), fog.fogColor);
+            Assert.Equal(5f, fog.fogStart);
+            Assert.Equal(50f, fog.fogRange);
+
+            GameTime halfSecond = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.5), TimeSpan.Zero, TimeSpan.FromSeconds(0.5));
+            Assert.True(feeders.updateFeeders(halfSecond, part, "updateable"));
+            Assert.Same(scene.camera, fog.camera);
+            Assert.Equal(0.5f, ((BCTimedTextureFeeder)feeders.getFeeder("TextureScroll")).gTime);
+        }
+
+        [Fact]
+        public void DirectLightShadowBuildersFeedItsCoordsShadowMapAndDepthStore()
+        {
+            INDirectLightCondition<object> direct = (INDirectLightCondition<object>)startDataScene().scene.getDisplayCondition("direct-light");
+            BCPropertyScript script = new BCPropertyScript(DATA + "shadowLod");
+            INEffectBuilder<object>[] builders = script.getString("effects").Split('|')
+                .Select(name => INEffectBuilderFactory<object>.getBuilder(name, script, direct)).ToArray();
+            INConcreteEffect<object>[] mixed = INConcreteEffectMixer<object>.mixConcreteEffects(script, builders, direct);
+            Assert.Equal(new[] { "Shadow.Coords.Direct", "Shadow.Map", "Shadow.DepthStore" }, mixed.Select(effect => effect.function.alias));
+            BCEffectFeeder[] feeders = new BCEffectFeeder[mixed.Length];
+            for (int i = 0; i < mixed.Length; i++)
+            {
+                bool changesInBatch; string type; List<INFeederUpdater<object>> updaters;
+                mixed[i].feederLocator.locateFeederData("box", script, out changesInBatch, out feeders[i], out type, out updaters);
+                Assert.Same(mixed[i].function.asociatedFeeder.GetType(), feeders[i].GetType());
+            }
+            // A coordinate generator of the direct light's drawer; the condition's own shadow map
+            // and the drawer's depth store.
+            Assert.IsType<BCProjectionCoordsGenerator_Direct>(feeders[0]);
+            Assert.Same(direct.getShadowManager(), feeders[1]);
+            Assert.Same(direct.getLightDrawer().getDepthStoreFeeder(), feeders[2]);
+        }
+
+        [Fact]
+        public void AuxLightFadesOverItsSpanOncePerUpdateAndIsSpentAfterIt()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INAuxLight<object> auxLight = INAuxLight<object>.getAuxLight(new Vector3(1, 2, 3), 5, 2, 1, 0.5f, 0.25f, new Color(200, 100, 40, 255), scene);
+            auxLight.notifyAddition();
+            GameTime second = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.5), TimeSpan.Zero, TimeSpan.FromSeconds(1.5));
+            tick(1);
+            // Two holders update it in one engine update: the time is taken once.
+            Assert.True(auxLight.update(second));
+            Assert.True(auxLight.update(second));
+            float range, constant, linear, cubic; Color color;
+            auxLight.getLightData(out range, out constant, out linear, out cubic, out color);
+            Assert.Equal(5f, range);
+            Assert.Equal(new[] { 4f, 2f, 1f }, new[] { constant, linear, cubic });
+            Assert.Equal(new Color(50, 25, 10, 255), color);
+            tick(1);
+            Assert.False(auxLight.update(second));
         }
     }
 }
