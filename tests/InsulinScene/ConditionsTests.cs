@@ -9,6 +9,9 @@ using Insulin;
 using Insulin.Scene;
 using Insulin.Scene.Conditions;
 using Insulin.Scene.Conditions.Model;
+using Insulin.Scene.Conditions.ModelRegistrator;
+using SyveVel.Environment.Mesh;
+using SyveVel.Environment.Mesh.Visitors;
 using Insulin.Scene.Conditions.EffectBuilding;
 using Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders;
 using SyveVel.Environment;
@@ -371,6 +374,69 @@ namespace InsulinSceneTests
             Assert.Equal(new Color(50, 25, 10, 255), color);
             tick(1);
             Assert.False(auxLight.update(second));
+        }
+    
+        [Fact]
+        public void ModelPartsPickTheirLevelOfDetailByDistanceFromTheCamera()
+        {
+            INScene<object> scene = startDataScene().scene;
+            BCPropertyScript draw = new BCPropertyScript(DATA + "lodDraw");
+            BCPropertyScript[] lods = { new BCPropertyScript(DATA + "boxLod"), new BCPropertyScript(DATA + "nearLod") };
+            INModelData<object> data = INModelData<object>.getModelData("lod", 0, draw, lods, null, null, scene, "direct-light").a;
+            Assert.Same(data, INModelData<object>.getModelData("lod", 0, draw, lods, null, null, scene, "direct-light").a);
+            Assert.Equal(1, data.getPartCount());
+            INModelPart<object> part = data.getModelPart("lod", lods, 0);
+            Assert.Equal(2, part.getLODCount());
+            // The camera stands at (0, 2, 10); the levels reach 10 and 20.
+            Assert.Equal(0, part.getLODIndex(new Vector3(0, 2, 5)));
+            Assert.Equal(1, part.getLODIndex(new Vector3(0, 2, -5)));
+            Assert.Equal(1, part.getLODIndex(new Vector3(0, 2, -50)));
+            Assert.Same(INMeshManager.instance.getMesh(DATA + "mesh").getPart(0), part.getLOD(new Vector3(0, 2, 5)).getMeshPart());
+            Assert.Same(INMeshManager.instance.getMesh(DATA + "nearMesh").getPart(0), part.getLOD(new Vector3(0, 2, -5)).getMeshPart());
+        }
+
+        [Fact]
+        public void RegistratorsQueueTheirPartsAndTheConditionDrawsTheQueue()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INDisplayCondition<object> direct = scene.getDisplayCondition("direct-light");
+            GameTime time = new GameTime();
+            // Objects set in the scene but not added to it, registered by hand.
+            PlacedObject first = new PlacedObject("texturedEntity", Vector3.Zero) { textureComponents = new float[] { 1, 2, 3, 4 } };
+            PlacedObject second = new PlacedObject("texturedEntity", Vector3.Zero) { textureComponents = new float[] { 5, 6, 7, 8 } };
+            first.setScene(scene);
+            second.setScene(scene);
+            INModelPart<object> drawPart, shadowPart;
+            first.getModelPart(scene, "direct-light", 0, 0, out drawPart, out shadowPart);
+            INModelRegistrator<object>[] instanced = new INModelRegistrator<object>[2];
+            for (int i = 0; i < 2; i++)
+            {
+                instanced[i] = INRegistratorFactory<object>.createRegistrator("part-draw", first.getEntityScript(), drawPart);
+                instanced[i].setOwnerPart((i == 0 ? first : second).getVisualPart(0));
+                Assert.Same(drawPart.getLOD(0), instanced[i].registerModel(time));
+            }
+            BCInstanceManagerVisitor visitor = (BCInstanceManagerVisitor)drawPart.getLOD(0).getDrawVisitor("InstanceManager");
+            Assert.Equal(2, visitor.instanceCount);
+            direct.flushEffects(time);
+            // One draw of the queued part, for both instances, each with its own coordinates.
+            Assert.Equal(2, ((BCInstancedMeshPart)drawPart.getLOD(0).getMeshPart()).instanceCount);
+            Assert.Equal(0, visitor.instanceCount);
+            Vector4[] coordinates = drawPart.getLOD(0).getEffect().effect.getEffect().Parameters["perInstanceCoordinates"].GetValueVector4Array(2);
+            Assert.Equal(new[] { 1f, 5f }, new[] { coordinates[0].X, coordinates[1].X }.OrderBy(x => x));
+
+            // A batched part takes its owner's transform; an empty one queues nothing; an unknown kind is refused.
+            INSceneObjectBase<object> box = new INSceneObjectBase<object>(new BCPropertyScript(DATA + "boxEntity"), 0, 0);
+            box.setScene(scene);
+            box.getModelPart(scene, "direct-light", 0, 0, out drawPart, out shadowPart);
+            INModelRegistrator<object> batched = INRegistratorFactory<object>.createRegistrator("part-draw", box.getEntityScript(), drawPart);
+            batched.setOwnerPart(box.getVisualPart(0));
+            Assert.Equal(box.getVisualPart(0).getTransform(), batched.registerModel(time).getDrawTransform());
+            direct.flushEffects(time);
+            Assert.Null(INRegistratorFactory<object>.createRegistrator("object-draw", box.getEntityScript(), drawPart).registerModel(time));
+            BCPropertyScript odd = new BCPropertyScript();
+            odd.setValue("odd-registrator", "sideways");
+            Exception refused = Assert.ThrowsAny<Exception>(() => INRegistratorFactory<object>.createRegistrator("odd", odd, drawPart));
+            Assert.Contains("sideways isn't a known type of registrator", refused.Message);
         }
     }
 }
