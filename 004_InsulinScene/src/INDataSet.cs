@@ -16,7 +16,7 @@ namespace Insulin.Scene
     public class INDataSet<D>
     {
         public Matrix viewMatrix;
-        public Plane[] frustum;
+        public Plane[] frustum = new Plane[6];
 
         public GameTime gameTime = new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, false);
         /// <summary>
