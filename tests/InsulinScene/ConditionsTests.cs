@@ -19,6 +19,7 @@ using SyveVel.Environment.Light;
 using SyveVel.Environment.Light.Shadows.Coords.Projection;
 using SyveVel.Environment.Texture.Feeder;
 using Insulin.Scene.Conditions.ConcreteConditions.DirectLight;
+using Insulin.Scene.Conditions.ConcreteConditions.PointLight;
 using Insulin.Scene.Util.ConcreteObjects.Base;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -54,16 +55,23 @@ namespace InsulinSceneTests
         /// </summary>
         private class DataSceneInitializer : INInitializer
         {
+            private string sceneScript;
+
+            public DataSceneInitializer(string sceneScript)
+            {
+                this.sceneScript = sceneScript;
+            }
+
             public void initialize(INEngine engine)
             {
-                engine.addState(new SceneState(SceneState.ID, engine, DATA + "scene", "Content/scenes/octree"));
+                engine.addState(new SceneState(SceneState.ID, engine, DATA + sceneScript, "Content/scenes/octree"));
                 engine.changeState(SceneState.ID);
             }
         }
 
         private static SceneState startDataScene()
         {
-            return start(new DataSceneInitializer());
+            return start(new DataSceneInitializer("scene"));
         }
 
         /// <summary>
@@ -74,6 +82,7 @@ namespace InsulinSceneTests
             new[] { "SyveVel.Environment.Light.BCInstancingLights", "Shader.Light.Instanced.Aux" },
             new[] { "SyveVel.Environment.Texture.Feeder.BCInstancedTextureFeeder", "Shader.Texture.Instanced" },
             new[] { "SyveVel.Environment.BCFog", "Environment.Fog" },
+            new[] { "SyveVel.Environment.Light.Shadows.Coords.Projection.BCProjectionCoordsGenerator_Point", "Shadow.Coords.Point" },
             new[] { "SyveVel.Environment.Light.Shadows.Coords.Projection.BCProjectionCoordsGenerator_Direct", "Shadow.Coords.Direct" },
             new[] { "SyveVel.Environment.Light.Shadows.BCShadowManager", "Shadow.Map" },
             new[] { "SyveVel.Environment.Light.Shadows.Coords.Projection.BCDepthStoreFeeder", "Shadow.DepthStore" },
@@ -437,6 +446,34 @@ namespace InsulinSceneTests
             odd.setValue("odd-registrator", "sideways");
             Exception refused = Assert.ThrowsAny<Exception>(() => INRegistratorFactory<object>.createRegistrator("odd", odd, drawPart));
             Assert.Contains("sideways isn't a known type of registrator", refused.Message);
+        }
+    
+        [Fact]
+        public void PointLightsArePlacedAndPaddedAndTheNearestTakesTheFirstShadowSlot()
+        {
+            INScene<object> scene = start(new DataSceneInitializer("pointScene")).scene;
+            INPointLightCondition<object> points = (INPointLightCondition<object>)scene.getDisplayCondition("point-light");
+            // Each light stands one z axis past its frame's origin, its range the frame's diagonal.
+            Assert.Equal(new Vector3(0, 0, -2), points.getLight("l1").getLightData().getLightVector());
+            Assert.Equal((float)Math.Sqrt(18), points.getLight("l1").getLightData().range);
+            Assert.Equal(new Vector3(0, 0, -12), points.getLight("l2").getLightData().getLightVector());
+            Assert.Equal(500f, points.getDefaultLight().getLightData().range);
+
+            addObject(scene, "pointEntity");
+            tick(3);
+            Effect effect = points.getEffect(new BCPropertyScript(DATA + "pointLod")).effect.getEffect();
+            // The mesh names l2 then l1; the third slot is padded with the default light.
+            Vector4[] vectors = effect.Parameters["pointLightVectors"].GetValueVector4Array(3);
+            Assert.Equal(new[] { new Vector4(0, 0, -12, (float)Math.Sqrt(18)), new Vector4(0, 0, -2, (float)Math.Sqrt(18)), new Vector4(0, 0, 0, 500) }, vectors);
+            // l1, nearer the camera at (0, 2, 10), was drawn first on the shadow map, l2 second, the
+            // default light not at all.
+            Vector4 firstSlot, secondSlot; bool drawn;
+            points.lightDrawerPoint.reset();
+            points.lightDrawerPoint.setShadowProjection(INEngine.instance.device, Matrix.Identity, out drawn, out firstSlot);
+            points.lightDrawerPoint.setShadowProjection(INEngine.instance.device, Matrix.Identity, out drawn, out secondSlot);
+            Assert.NotEqual(firstSlot, secondSlot);
+            Vector4[] slots = effect.Parameters["pointProjectionTexCoords"].GetValueVector4Array(3);
+            Assert.Equal(new[] { secondSlot, firstSlot, points.lightDrawerPoint.getEmptyLightTexCoords() }, slots);
         }
     }
 }
