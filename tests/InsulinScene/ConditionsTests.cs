@@ -1,32 +1,32 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using Insulin.Scene.Conditions.FeederUpdaters;
+using System;
 using DorteBex.SyveVel.Effects;
-using Game;
 using Game.Game;
-using Insulin;
-using Insulin.Scene;
-using Insulin.Scene.Conditions;
-using Insulin.Scene.Conditions.Model;
-using Insulin.Scene.Conditions.ModelRegistrator;
-using SyveVel.Environment.Mesh;
-using SyveVel.Environment.Mesh.Visitors;
-using Insulin.Scene.Conditions.EffectBuilding;
-using Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders;
-using SyveVel.Environment;
-using SyveVel.Environment.Light;
-using SyveVel.Environment.Light.Shadows.Coords.Projection;
-using SyveVel.Environment.Texture.Feeder;
+using Game;
+using Insulin.Scene.Conditions.ConcreteConditions.AuxLight;
 using Insulin.Scene.Conditions.ConcreteConditions.DirectLight;
 using Insulin.Scene.Conditions.ConcreteConditions.PointLight;
-using Insulin.Scene.Util.ConcreteObjects.Base;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using SyveVel.Effects;
+using Insulin.Scene.Conditions.EffectBuilding.ConcreteBuilders;
+using Insulin.Scene.Conditions.EffectBuilding;
+using Insulin.Scene.Conditions.FeederUpdaters;
+using Insulin.Scene.Conditions.Model;
+using Insulin.Scene.Conditions.ModelRegistrator;
+using Insulin.Scene.Conditions;
 using Insulin.Scene.Object;
-using Insulin.Scene.Conditions.ConcreteConditions.AuxLight;
+using Insulin.Scene.Util.ConcreteObjects.Base;
+using Insulin.Scene;
+using Insulin;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
 using SyveVel.Common.Threading.Pool;
+using SyveVel.Effects;
+using SyveVel.Environment.Light.Shadows.Coords.Projection;
+using SyveVel.Environment.Light;
+using SyveVel.Environment.Mesh.Visitors;
+using SyveVel.Environment.Mesh;
+using SyveVel.Environment.Texture.Feeder;
+using SyveVel.Environment;
 using SyveVel.Script;
 using SyveVel.Util.GlobalInfo;
 using Tests;
@@ -128,14 +128,6 @@ namespace InsulinSceneTests
             return sceneObject;
         }
 
-        [Fact]
-        public void ObjectDrawnInBatchUnderTheDirectLightLetsTheFrameReturn()
-        {
-            SceneState state = startOsd();
-            addObject(state.scene, "boxEntity");
-            tick(3);
-        }
-    
         /// <summary>
         /// A long-lived aux light at a position, in every node the part's logic reaches.
         /// </summary>
@@ -149,19 +141,6 @@ namespace InsulinSceneTests
             }
         }
 
-        [Fact]
-        public void BatchedPartsWhoseAuxLightChangedAreDrawnAloneEachWithItsLight()
-        {
-            INScene<object> scene = startDataScene().scene;
-            INScenePart<object> near = addObject(scene, "nearLitEntity").getVisualPart(0);
-            INScenePart<object> far = addObject(scene, "farLitEntity").getVisualPart(0);
-            light(near, new Vector3(0, 0, 2), Color.Red);
-            light(far, new Vector3(0, 0, 9), Color.Blue);
-            tick(3);
-            Effect effect = scene.getDisplayCondition("direct-light").getEffect(new BCPropertyScript(DATA + "nearLitLod")).effect.getEffect();
-            Assert.Equal(9f, effect.Parameters["lightVecta"].GetValueVector3().Z);
-        }
-    
         /// <summary>
         /// An object a game places: its part stands at a given center and shows given texture
         /// coordinates.
@@ -213,6 +192,29 @@ namespace InsulinSceneTests
         }
 
         [Fact]
+        public void ObjectsDrawnInBatchAndInstancedInOsdsSceneLetTheFramesReturn()
+        {
+            SceneState state = startOsd();
+            addObject(state.scene, "boxEntity");
+            addPlaced(state.scene, "texturedEntity", Vector3.Zero, new float[] { 1, 2, 3, 4 });
+            tick(3);
+            Assert.Equal(TimeSpan.TicksPerSecond / 60 * 4, Math.Max(state.scene.dataSet1.gameTime.TotalGameTime.Ticks, state.scene.dataSet2.gameTime.TotalGameTime.Ticks));
+        }
+
+        [Fact]
+        public void BatchedPartsWhoseAuxLightChangedAreDrawnAloneEachWithItsLight()
+        {
+            INScene<object> scene = startDataScene().scene;
+            INScenePart<object> near = addObject(scene, "nearLitEntity").getVisualPart(0);
+            INScenePart<object> far = addObject(scene, "farLitEntity").getVisualPart(0);
+            light(near, new Vector3(0, 0, 2), Color.Red);
+            light(far, new Vector3(0, 0, 9), Color.Blue);
+            tick(3);
+            Effect effect = scene.getDisplayCondition("direct-light").getEffect(new BCPropertyScript(DATA + "nearLitLod")).effect.getEffect();
+            Assert.Equal(9f, effect.Parameters["lightVecta"].GetValueVector3().Z);
+        }
+
+        [Fact]
         public void InstancesLitFromTwoAuxLightsEachGetTheirNearestLight()
         {
             INScene<object> scene = startDataScene().scene;
@@ -251,7 +253,7 @@ namespace InsulinSceneTests
             Assert.Equal(new Vector4(5, 6, 7, 8), coordinates[0]);
             Assert.Equal(new Vector4(1, 2, 3, 4), coordinates[1]);
         }
-    
+
         [Fact]
         public void ConditionsAreSetUpFromTheSceneScriptAndAnUnknownNameIsRefused()
         {
@@ -307,7 +309,7 @@ namespace InsulinSceneTests
             Assert.Equal(new[] { "Shader.ColorSet", "Shader.Light.Ambient", "Shader.Texture.Motion.ScrollTexture", "Shader.Texture.Motion.ScrollTexture", "Environment.Fog" },
                 mixed.Select(effect => effect.function.alias));
         }
-    
+
         [Fact]
         public void ConditionEffectsAreCachedPerEffectsStringAndEachEntityGetsItsOwnFeeders()
         {
@@ -384,7 +386,7 @@ namespace InsulinSceneTests
             tick(1);
             Assert.False(auxLight.update(second));
         }
-    
+
         [Fact]
         public void ModelPartsPickTheirLevelOfDetailByDistanceFromTheCamera()
         {
@@ -447,7 +449,7 @@ namespace InsulinSceneTests
             Exception refused = Assert.ThrowsAny<Exception>(() => INRegistratorFactory<object>.createRegistrator("odd", odd, drawPart));
             Assert.Contains("sideways isn't a known type of registrator", refused.Message);
         }
-    
+
         [Fact]
         public void PointLightsArePlacedAndPaddedAndTheNearestTakesTheFirstShadowSlot()
         {
