@@ -42,7 +42,7 @@ namespace SyveVel.Environment.Animation
                 //so if we find this time, we can assume the correct index of this frame is 0
                 return poses[0];
             }
-            else if (start == end)
+            else if (start >= end - 1)
             {
                 return poses[start];
             }

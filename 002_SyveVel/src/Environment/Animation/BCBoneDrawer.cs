@@ -32,10 +32,10 @@ namespace SyveVel.Environment.Animation
                 Matrix childOffset = Matrix.Invert(bone.children[i].offset);
                 child += Vector3.Transform(new Vector3(0, 0, 0), childOffset);
             }
-            // With no children count is 0, so the average is a division by zero and the end point
-            // becomes NaN.
+            // A leaf bone has no children to average, so it draws no line.
             child = Vector3.Multiply(child, 1f / count);
-            graphicBone.drawBone(pos, child, time);
+            if (count > 0)
+                graphicBone.drawBone(pos, child, time);
 
             for (int i = 0; i < bone.children.Count; i++)
             {

@@ -46,10 +46,8 @@ namespace SyveVel.Environment.Animation
                 Vector3 end = new Vector3(0f, 0f, 0f);
                 for (int i = 0; i < bone.children.Count; i++)
                 {
-                    // Reads the pose matrix at this bone's own index on every pass, so the sum is
-                    // that one position times the child count, and the division below gives back
-                    // the same position.
-                    end += BCMathUtil.extractPosition(pose.getPoseMatices()[bone.index]);
+                    // Sums the pose positions of the children.
+                    end += BCMathUtil.extractPosition(pose.getPoseMatices()[bone.children[i].index]);
                 }
                 // Averages the summed positions; with two children whose positions are (2,0,0) and
                 // (4,0,0) the end point would be (3,0,0).
@@ -57,9 +55,8 @@ namespace SyveVel.Environment.Animation
                 graphicBone.drawBone(start, end, time);
                 for (int i = 0; i < bone.children.Count; i++)
                 {
-                    // Recursion passes the same toRoot unchanged, so every bone's line starts at
-                    // the same root position.
-                    Draw(bone.children[i], pose, time, toRoot);
+                    // Each child's line starts at its own pose position.
+                    Draw(bone.children[i], pose, time, pose.getPoseMatices()[bone.children[i].index]);
                 }
             }
         }

@@ -196,15 +196,11 @@ using SyveVel.Environment.Mesh;
 			
 			/// <summary>
 			/// Format is prefixes joined by '_', then '!', then toRemove joined by '_', then '!',
-			/// then bufferSize, e.g. "a_b!diff!16"; throws on empty prefixes or toRemove.
+			/// then bufferSize, e.g. "a_b!diff!16"; throws on empty prefixes.
 			/// </summary>
 			public override string generateAdaptParametersDescriptor()
 			{
-				string toRemoveStr = "";
-				for(int i=0;i<toRemove.Length-1;i++) {
-					toRemoveStr = toRemoveStr + toRemove[i] + "_";
-				}
-				toRemoveStr = toRemoveStr + toRemove[toRemove.Length-1];
+				string toRemoveStr = String.Join("_", toRemove);
 				
 				string prefixesStr = "";
 				for(int i=0;i<prefixes.Length-1;i++) {
@@ -226,7 +222,7 @@ using SyveVel.Environment.Mesh;
 				string[] parameters = descriptor.Split('!');
 				
 				this.prefixes = parameters[0].Split('_');
-				this.toRemove = parameters[1].Split('_');
+				this.toRemove = parameters[1].Split(new char[]{'_'}, StringSplitOptions.RemoveEmptyEntries);
 				this.bufferSize = Int32.Parse(parameters[2]);
 			}
 		}

@@ -23,9 +23,9 @@ namespace SyveVel.Util.Procedural{
 		                                  Vector3 v3, Color color3, Vector2 texCoord3,
 		                                  Vector3 v4, Color color4, Vector2 texCoord4){
 			
-			// The normal is the cross product of the first two corner positions. All four vertices
+			// The normal is the cross product of the first two edges of the face. All four vertices
 			// share it.
-			Vector3 normal = Vector3.Cross(v1, v2);
+			Vector3 normal = Vector3.Cross(v2 - v1, v3 - v2);
 			normal.Normalize();
 			
 			//position

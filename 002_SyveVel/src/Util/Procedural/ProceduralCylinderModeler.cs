@@ -145,7 +145,7 @@ namespace SyveVel.Util.Procedural {
 					(float) (radix * Math.Cos(angle)),
 					(float) (radix * Math.Sin(angle))
 				);
-				var pn = p;
+				var pn = new Vector2((float) Math.Cos(angle), (float) Math.Sin(angle));
 				pn.Normalize();
 				position = BCVertexComponent.init (BCVertexUsage.POSITION, 
 					new float[]{

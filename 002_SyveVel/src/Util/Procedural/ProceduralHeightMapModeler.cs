@@ -112,6 +112,7 @@ namespace SyveVel.Util.Procedural
         {
             // A negative pos is the -1 sentinel from a missing neighbour, so recursion stops at
             // grid edges as well as at depth 0.
+            addToResult(pos, ref result);
             if (depth <= 0 || pos < 0)
             {
                 return;
@@ -133,7 +134,6 @@ namespace SyveVel.Util.Procedural
             addToResult(u02, ref result);
 
             addToResult(m00, ref result);
-            addToResult(pos, ref result);
             addToResult(m02, ref result);
 
             addToResult(l00, ref result);
@@ -154,9 +154,8 @@ namespace SyveVel.Util.Procedural
         }
         private int validatePos(int pos, int colSize, int rowCount)
         {
-            // Index 0 fails the pos > 0 test, so the first vertex is never added as a neighbour or
-            // as the centre.
-            if (pos > 0 && pos < colSize * rowCount)
+            // Index 0 is the first vertex and counts like any other; -1 means off the grid.
+            if (pos >= 0 && pos < colSize * rowCount)
             {
                 return pos;
             }
@@ -164,9 +163,9 @@ namespace SyveVel.Util.Procedural
         }
         private int getUpperLeftPart(int pos, int colSize, int rowCount)
         {
-            // pos % colSize == 0 means the left column, which has no left neighbour. The pos >
-            // colSize test also excludes the first row and the first vertex of the second row.
-            if (pos % colSize != 0 && pos > colSize)
+            // pos % colSize == 0 means the left column, which has no left neighbour. The pos >=
+            // colSize test excludes the first row.
+            if (pos % colSize != 0 && pos >= colSize)
             {
                 return validatePos(pos - colSize - 1, colSize, rowCount);
             }
@@ -174,7 +173,7 @@ namespace SyveVel.Util.Procedural
         }
         private int getUpperCenterPart(int pos, int colSize, int rowCount)
         {
-            if (pos > colSize)
+            if (pos >= colSize)
             {
                 return validatePos(pos - colSize, colSize, rowCount);
             }
@@ -182,7 +181,7 @@ namespace SyveVel.Util.Procedural
         }
         private int getUpperRightPart(int pos, int colSize, int rowCount)
         {
-            if (pos % colSize != colSize - 1 && pos > colSize)
+            if (pos % colSize != colSize - 1 && pos >= colSize)
             {
                 return validatePos(pos - colSize + 1, colSize, rowCount);
             }
@@ -206,9 +205,8 @@ namespace SyveVel.Util.Procedural
         }
         private int getLowerLeftPart(int pos, int colSize, int rowCount)
         {
-            // The bound (colSize - 1) * rowCount equals the last-row start only when colSize
-            // equals rowCount; validatePos still drops any index past the grid.
-            if (pos % colSize != 0 && pos < (colSize - 1) * rowCount)
+            // colSize * (rowCount - 1) is the last row's start, which has no row below.
+            if (pos % colSize != 0 && pos < colSize * (rowCount - 1))
             {
                 return validatePos(pos + colSize - 1, colSize, rowCount);
             }
@@ -216,7 +214,7 @@ namespace SyveVel.Util.Procedural
         }
         private int getLowerCenterPart(int pos, int colSize, int rowCount)
         {
-            if (pos < (colSize - 1) * rowCount)
+            if (pos < colSize * (rowCount - 1))
             {
                 return validatePos(pos + colSize, colSize, rowCount);
             }
@@ -224,7 +222,7 @@ namespace SyveVel.Util.Procedural
         }
         private int getLowerRightPart(int pos, int colSize, int rowCount)
         {
-            if (pos % colSize != colSize - 1 && pos < (colSize - 1) * rowCount)
+            if (pos % colSize != colSize - 1 && pos < colSize * (rowCount - 1))
             {
                 return validatePos(pos + colSize + 1, colSize, rowCount);
             }

@@ -46,7 +46,7 @@ namespace SyveVel.Util.Procedural
                     normal   = BCVertexComponent.init(BCVertexUsage.NORMAL, 0.0f, 1.0f, 0.0f);
                     // u follows the row and v the column; each spans 0..texScale across the plane,
                     // so texScale above 1 tiles the texture.
-                    texCoord = BCVertexComponent.init(BCVertexUsage.TEXTURE, texScale * i * dx / width, texScale * j * dz / height);
+                    texCoord = BCVertexComponent.init(BCVertexUsage.TEXTURE, texScale * i * dz / height, texScale * j * dx / width);
 
                     container.addVertex(position, normal, texCoord);
                 }

@@ -303,14 +303,7 @@ namespace SyveVel.Environment.Light.Shadows.Coords.Projection
         /// </summary>
         public override String generateAdaptParametersDescriptor()
         {
-            String toRemove = "";
-            for (int i = 0; i < this.toRemove.Length-1; i++)
-            {
-                toRemove += this.toRemove[i] + "_";
-            }
-            // The last element is appended without a trailing "_"; this assumes the array holds at
-            // least one element.
-            toRemove += this.toRemove[this.toRemove.Length-1];
+            String toRemove = String.Join("_", this.toRemove);
 
             String prefixes = "";
             for (int i = 0; i < this.prefixes.Length - 1; i++)
@@ -331,7 +324,7 @@ namespace SyveVel.Environment.Light.Shadows.Coords.Projection
             String[] all = descriptor.Split('!');
             String[] sizes = all[0].Split(':');
             this.adaptParams = new int[]{int.Parse(sizes[0]),int.Parse(sizes[1])};
-            this.toRemove = all[1].Split('_');
+            this.toRemove = all[1].Split(new char[]{'_'}, StringSplitOptions.RemoveEmptyEntries);
             this.prefixes = all[2].Split('_');
         }
     }
