@@ -73,6 +73,8 @@ namespace Microsoft.Xna.Framework.Graphics
         public Matrix GetValueMatrix() { return (Matrix)value; }
         public Matrix[] GetValueMatrixArray(int count) { Matrix[] result = new Matrix[count]; System.Array.Copy((Matrix[])value, result, count); return result; }
         public Texture2D GetValueTexture2D() { return (Texture2D)value; }
+        public Vector2 GetValueVector2() { return (Vector2)value; }
+        public float[] GetValueSingleArray(int count) { float[] result = new float[count]; System.Array.Copy((float[])value, result, count); return result; }
     }
 
     public sealed class EffectTechniqueCollection
