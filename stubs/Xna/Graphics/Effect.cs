@@ -70,6 +70,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public Vector4 GetValueVector4() { return (Vector4)value; }
         public Vector4[] GetValueVector4Array(int count) { Vector4[] result = new Vector4[count]; System.Array.Copy((Vector4[])value, result, count); return result; }
         public float GetValueSingle() { return (float)value; }
+        public int GetValueInt32() { return (int)value; }
         public Matrix GetValueMatrix() { return (Matrix)value; }
         public Matrix[] GetValueMatrixArray(int count) { Matrix[] result = new Matrix[count]; System.Array.Copy((Matrix[])value, result, count); return result; }
         public Texture2D GetValueTexture2D() { return (Texture2D)value; }
