@@ -70,6 +70,13 @@ namespace Microsoft.Xna.Framework.Graphics
         public Vector3 GetValueVector3() { return (Vector3)value; }
         public Vector4 GetValueVector4() { return (Vector4)value; }
         public Vector4[] GetValueVector4Array(int count) { Vector4[] result = new Vector4[count]; System.Array.Copy((Vector4[])value, result, count); return result; }
+        public float GetValueSingle() { return (float)value; }
+        public int GetValueInt32() { return (int)value; }
+        public Matrix GetValueMatrix() { return (Matrix)value; }
+        public Matrix[] GetValueMatrixArray(int count) { Matrix[] result = new Matrix[count]; System.Array.Copy((Matrix[])value, result, count); return result; }
+        public Texture2D GetValueTexture2D() { return (Texture2D)value; }
+        public Vector2 GetValueVector2() { return (Vector2)value; }
+        public float[] GetValueSingleArray(int count) { float[] result = new float[count]; System.Array.Copy((float[])value, result, count); return result; }
     }
 
     public sealed class EffectTechniqueCollection
