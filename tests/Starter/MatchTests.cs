@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -7,6 +8,7 @@ using Starter;
 using Starter.Load;
 using Starter.Match;
 using Starter.Match.Blob;
+using Starter.Match.Players;
 using Starter.Menu;
 using Xunit;
 
@@ -89,9 +91,9 @@ namespace Tests.Starter
                 Assert.Equal(menu.customGame.sizeX.getValue(), match.getPlayer(LogicMatch.RED_PLAYER).getMaze().nodeMaze.Length);
 
                 // The human stays on its corner; the computer player finds its way out and wins.
-                LogicBlob blue = match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob();
-                Assert.True(tickWhile(game, () => game.stateMachine.getCurrentState() == match, 60 * 120));
-                Assert.True(Vector3.DistanceSquared(blue.getPosition(), blue.getDestination()) < 25);
+                List<Player> gotOut = new List<Player>();
+                Assert.True(tickWhile(game, () => noteWhoIsOut(match, gotOut) && game.stateMachine.getCurrentState() == match, 60 * 120));
+                Assert.Equal(new[] { match.getPlayer(LogicMatch.BLUE_PLAYER) }, gotOut);
                 Assert.Same(menu, StarterGame.tickUntil<MenuState>(game, 10));
                 Assert.Same(menu.choosePlayers.mainComponent, menu.fadeLayout.getPresentedComponent());
                 Assert.Same(menu.choosePlayers.pressA_1, menu.menuManager_1.getFocused());
@@ -135,6 +137,23 @@ namespace Tests.Starter
         {
             match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob().setBombed(100);
             match.getPlayer(LogicMatch.RED_PLAYER).getBlob().solve(100);
+        }
+
+        /// <summary>
+        /// Adds each player whose blob is out of the maze (where its win is called) to the list; always true, so
+        /// that a tickWhile condition can note it every frame.
+        /// </summary>
+        internal static bool noteWhoIsOut(LogicMatch match, List<Player> players)
+        {
+            for (int i = 0; match.getPlayer(i) != null; i++)
+            {
+                Player player = match.getPlayer(i);
+                if (!players.Contains(player) && Vector3.DistanceSquared(player.getBlob().getPosition(), player.getBlob().getDestination()) < 25)
+                {
+                    players.Add(player);
+                }
+            }
+            return true;
         }
 
         /// <summary>

@@ -100,8 +100,10 @@ namespace Tests.Starter
                     new PlayerData(new int[] { 2, 0, 0 }, new int[] { 0, 2, 2 }, Color.Green, "GreenWins") },
                     false, listener, false);
                 game.stateMachine.setState(Game1.GAME);
-                Assert.True(MatchTests.tickWhile(game, () => listener.winner == null, 60 * 180));
-                Assert.True(Vector3.DistanceSquared(listener.winner.getBlob().getPosition(), listener.winner.getBlob().getDestination()) < 25);
+                // The blobs roam on while the win message fades in, so each one's way out is seen as it happens.
+                List<Player> gotOut = new List<Player>();
+                Assert.True(MatchTests.tickWhile(game, () => MatchTests.noteWhoIsOut(match, gotOut) && listener.winner == null, 60 * 180));
+                Assert.Contains(listener.winner, gotOut);
                 // Back to the menu before the next match is built, as the game leaves GAME to load one.
                 game.stateMachine.setState(Game1.MENU);
                 Assert.NotNull(StarterGame.tickUntil<MenuState>(game, 5));
