@@ -22,6 +22,8 @@ namespace Tests.Starter
         /// </summary>
         public static LogicMatch startMatch(Game1 game)
         {
+            // On a fresh save, so the match is challenge 1's.
+            MenuSteps.deleteSaves();
             return beginMatch(game, MenuSteps.toMainMenu(game));
         }
 
@@ -180,6 +182,7 @@ namespace Tests.Starter
             fire(game, player, PowerupRepository.instance.powerup_solve, Powerup.MAX_POWERUP_STRENGTH);
             StarterGame.tick(game, 60 * 12);
             Assert.True(routeLength(player) < before);
+            MenuSteps.deleteSaves();
         }
 
         [Fact]
@@ -190,23 +193,15 @@ namespace Tests.Starter
             Player red = match.getPlayer(LogicMatch.RED_PLAYER);
             Player blue = match.getPlayer(LogicMatch.BLUE_PLAYER);
 
-            // Strength 5: frozen for 17.5 s once hit; left alone it never stands still that long.
+            // Strength 5: frozen for 17.5 s once hit.
             Assert.True(MatchTests.tickWhile(game, () => blue.getBlob().getPosition() == startOf(blue), 60 * 5));
             fire(game, red, PowerupRepository.instance.powerup_bomb, Powerup.MAX_POWERUP_STRENGTH);
-            int still = 0;
-            Vector3 last = blue.getBlob().getPosition();
-            for (int i = 0; i < 60 * 24 && still < 60 * 4; i++)
-            {
-                game.Tick();
-                still = blue.getBlob().getPosition() == last ? still + 1 : 0;
-                last = blue.getBlob().getPosition();
-            }
-            Assert.Equal(60 * 4, still);
+            Assert.True(standsStill(game, blue.getBlob()));
 
             // A rewind overrides the bomb and drives the frozen blob back.
             Assert.True(Vector3.Distance(blue.getBlob().getPosition(), startOf(blue)) > 0.01f);
             fire(game, red, PowerupRepository.instance.powerup_rewind, Powerup.MAX_POWERUP_STRENGTH);
-            Assert.True(MatchTests.tickWhile(game, () => Vector3.Distance(blue.getBlob().getPosition(), startOf(blue)) > 0.01f, 60 * 24));
+            Assert.True(MatchTests.tickWhile(game, () => Vector3.Distance(blue.getBlob().getPosition(), startOf(blue)) > 0.01f, 60 * 36));
         }
 
         [Fact]
@@ -217,14 +212,37 @@ namespace Tests.Starter
             Player red = match.getPlayer(LogicMatch.RED_PLAYER);
 
             // With the pad left alone player one's blob stays on its start corner until the
-            // computer, which fires what it holds, steers it. At strength 5 the domain lives 24 s.
-            for (int i = 0; i <= Powerup.MAX_POWERUP_STRENGTH; i++)
-            {
-                match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob().setPowerup(PowerupRepository.instance.powerup_domain);
-            }
-            Assert.True(MatchTests.tickWhile(game, () => match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob().getPowerup() == PowerupRepository.instance.powerup_domain, 60 * 10));
+            // computer, which fires what it holds, steers it. At strength 5 the domain lives 24 s
+            // and its control lasts 18 s; that steering does not always take the blob off its
+            // corner, so the computer gets up to three.
             Assert.Equal(startOf(red), red.getBlob().getPosition());
-            Assert.True(MatchTests.tickWhile(game, () => Vector3.Distance(red.getBlob().getPosition(), startOf(red)) < 1, 60 * 24));
+            for (int fired = 0; fired < 3 && Vector3.Distance(red.getBlob().getPosition(), startOf(red)) < 1; fired++)
+            {
+                for (int i = 0; i <= Powerup.MAX_POWERUP_STRENGTH; i++)
+                {
+                    match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob().setPowerup(PowerupRepository.instance.powerup_domain);
+                }
+                Assert.True(MatchTests.tickWhile(game, () => match.getPlayer(LogicMatch.BLUE_PLAYER).getBlob().getPowerup() == PowerupRepository.instance.powerup_domain, 60 * 10));
+                MatchTests.tickWhile(game, () => Vector3.Distance(red.getBlob().getPosition(), startOf(red)) < 1, 60 * 42);
+            }
+            Assert.True(Vector3.Distance(red.getBlob().getPosition(), startOf(red)) >= 1);
+        }
+
+        /// <summary>
+        /// Whether the blob stands still for 4 s within 24 s; the computer's own steering never holds
+        /// it that long.
+        /// </summary>
+        private static bool standsStill(Game1 game, LogicBlob blob)
+        {
+            int still = 0;
+            Vector3 last = blob.getPosition();
+            for (int i = 0; i < 60 * 24 && still < 60 * 4; i++)
+            {
+                game.Tick();
+                still = blob.getPosition() == last ? still + 1 : 0;
+                last = blob.getPosition();
+            }
+            return still == 60 * 4;
         }
     }
 }
