@@ -85,6 +85,53 @@ namespace Tests.Starter
             }
         }
 
+        private class Walker : MovingObject
+        {
+            public Vector3 at { get { return position; } }
+            public void standOn(LogicMaze maze, int from, int node) { reset(maze, from, node, maze.mazeGraph.getNode(node).getData().position, null); }
+            public bool move(Vector3 movement) { return moveInGraph(movement); }
+        }
+
+        [Fact]
+        public void SomethingStandingOnACornerTurnsIntoThePassageItsMoveFollows()
+        {
+            Game1 game = StarterGame.start();
+            Assert.NotNull(StarterGame.tickUntil<global::Starter.Presentation.PresentationState>(game, 30));
+            LogicMaze maze = new LogicMaze(3, 3, 3, BackgroundManager.instane.getBackground(), false, game.GraphicsDevice);
+            // A corner of the passages: a node whose edge from one neighbour turns at a right angle
+            // to another; a blob resting there and then solving needs that turn.
+            for (int node = 0; node < 27; node++)
+            {
+                List<Vector3> neighbours = new List<Vector3>();
+                List<int> ids = new List<int>();
+                BCGraphNode<MazeNode, float> graphNode = maze.mazeGraph.getNode(node);
+                BCPooledListIterator<BCGraphEdge<float>> iter = graphNode.popEdgeIterator();
+                for (; !iter.hasEnded(); iter.next())
+                {
+                    ids.Add(iter.getValue().getDestination());
+                    neighbours.Add(maze.mazeGraph.getNode(iter.getValue().getDestination()).getData().position);
+                }
+                graphNode.pushEdgeIterator(iter);
+                Vector3 corner = graphNode.getData().position;
+                for (int a = 0; a < ids.Count; a++)
+                {
+                    for (int b = 0; b < ids.Count; b++)
+                    {
+                        if (Vector3.Dot(corner - neighbours[a], neighbours[b] - corner) == 0)
+                        {
+                            Walker walker = new Walker();
+                            walker.standOn(maze, ids[a], node);
+                            Vector3 turn = (neighbours[b] - corner) * 0.2f;
+                            Assert.True(walker.move(turn));
+                            Assert.Equal(0f, Vector3.Distance(corner + turn, walker.at), 3);
+                            return;
+                        }
+                    }
+                }
+            }
+            Assert.Fail("a 3x3x3 maze with no corner");
+        }
+
         [Fact]
         public void ComputerPlayersFindTheWayOutAtEveryDifficulty()
         {

@@ -122,7 +122,10 @@ namespace Starter.Match.Maze
                 Vector3 edgeDirection = (end - start) / length;
                 float travelled = Math.Max(0, Math.Min(length, Vector3.Dot(position - start, edgeDirection)));
                 float step = Vector3.Dot(movement, edgeDirection);
-                if (step < 0)
+                // Standing on the node ahead, the whole move goes on from it, along whichever edge
+                // follows it best (a turn needs no part of it along this edge).
+                bool onEnd = travelled > length - MIN_MOVEMENT;
+                if (step < 0 && !onEnd)
                 {
                     int node = currentStartNode;
                     currentStartNode = currentEndNode;
@@ -135,7 +138,7 @@ namespace Starter.Match.Maze
                     step = -step;
                 }
 
-                if (travelled + step <= length)
+                if (!onEnd && travelled + step <= length)
                 {
                     position = start + edgeDirection * (travelled + step);
                     break;
@@ -143,7 +146,10 @@ namespace Starter.Match.Maze
 
                 // The node ahead is reached; what is left of the move carries on from there.
                 position = end;
-                movement *= 1 - (length - travelled) / step;
+                if (!onEnd)
+                {
+                    movement *= 1 - (length - travelled) / step;
+                }
                 int next = getBestNeighbour(currentEndNode, movement, 0);
                 if (next == -1)
                 {
