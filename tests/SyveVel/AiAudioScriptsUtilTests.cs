@@ -102,6 +102,18 @@ namespace SyveVelTests
                 dispatcher.dispatchDelayedMessages(at(times[i]));
                 Assert.Equal(expected[i], string.Join(",", log));
             }
+
+            // two receivers, one delay, one frame: both arrive once due, in the order sent, after one due earlier
+            log.Clear();
+            BCStateMachine<List<string>> other = new BCStateMachine<List<string>>(log);
+            other.setCurrentState(new Logged("C", 1));
+            dispatcher = new BCMessageDispatcher<List<string>>(id => id == 1 ? machine : id == 2 ? other : null);
+            dispatcher.dispatchMessage(0.5, 0, 2, 1, null, at(1));
+            dispatcher.dispatchMessage(0.5, 0, 1, 1, null, at(1));
+            dispatcher.dispatchMessage(0.2, 0, 1, 2, null, at(1));
+            dispatcher.dispatchDelayedMessages(at(2));
+            dispatcher.dispatchDelayedMessages(at(3));
+            Assert.Equal(new[] { "G.msg2", "C.msg1", "A.msg1" }, log);
         }
 
         // ---- goals ----

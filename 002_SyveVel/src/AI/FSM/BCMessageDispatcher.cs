@@ -6,7 +6,7 @@ namespace SyveVel.AI.FSM
 	public class BCMessageDispatcher<T>
 	{
 		#region Members
-		private SortedList<double, BCTelegram> telegramQueue = new SortedList<double,BCTelegram>();
+		private SortedList<double, List<BCTelegram>> telegramQueue = new SortedList<double,List<BCTelegram>>();
 		private StateMachineGetter stateMachineGetter;
 
 		#endregion
@@ -43,9 +43,15 @@ namespace SyveVel.AI.FSM
 			else
 			{
 				telegram.dispatchTime = time.TotalGameTime.TotalSeconds + delay;
-				// The queue is keyed by dispatch time, so two messages due at exactly the same
-				// time make Add throw.
-				telegramQueue.Add(telegram.dispatchTime, telegram);
+				// The queue is keyed by dispatch time; messages due at the same time wait in the
+				// order they were sent.
+				List<BCTelegram> due;
+				if (!telegramQueue.TryGetValue(telegram.dispatchTime, out due))
+				{
+					due = new List<BCTelegram>();
+					telegramQueue.Add(telegram.dispatchTime, due);
+				}
+				due.Add(telegram);
 			}
 		}
 
@@ -54,10 +60,12 @@ namespace SyveVel.AI.FSM
 			double currentTime = time.TotalGameTime.TotalSeconds;
 			// Only messages strictly earlier than the current time are delivered; the queue is
 			// sorted, so the loop stops at the first one not yet due.
-			while (telegramQueue.Count > 0 && telegramQueue.Values[0].dispatchTime < currentTime)
+			while (telegramQueue.Count > 0 && telegramQueue.Keys[0] < currentTime)
 			{
-				BCTelegram telegram = telegramQueue.Values[0];
-				discharge(time, telegram);
+				foreach (BCTelegram telegram in telegramQueue.Values[0])
+				{
+					discharge(time, telegram);
+				}
 				telegramQueue.RemoveAt(0);
 			}
 		}
