@@ -40,13 +40,7 @@ namespace Tests.Starter
             Assert.NotEqual(position, blue.getBlob().getPosition());
 
             StarterGame.tick(game, 30);
-            StarterGame.press(game, Buttons.Start);
-            Assert.NotNull(StarterGame.tickUntil<PauseState>(game, 5));
-            StarterGame.press(game, Buttons.DPadDown);
-            StarterGame.press(game, Buttons.DPadDown);
-            StarterGame.press(game, Buttons.DPadDown);
-            StarterGame.press(game, Buttons.A);
-            MenuState menu = StarterGame.tickUntil<MenuState>(game, 5);
+            MenuState menu = MenuSteps.quitMatch(game);
             Assert.NotNull(menu);
             Assert.Same(menu.mainMenu.startGame, menu.menuManager_1.getFocused());
             Assert.Same(menu.mainMenu.mainComponent, menu.fadeLayout.getPresentedComponent());

@@ -7,7 +7,6 @@ using Starter.Match.Items.Homing;
 using Starter.Match.Items.Powerups;
 using Starter.Match.Players;
 using Starter.Menu;
-using Starter.Pause;
 using SyveVel.Util;
 using SyveVel.Util.Sort.Graph;
 using Xunit;
@@ -115,13 +114,7 @@ namespace Tests.Starter
                 StarterGame.tick(game, 90);
                 StarterGame.press(game, Buttons.X);
                 // Quit from the pause menu, then Begin again: the new match recycles the bombs.
-                StarterGame.press(game, Buttons.Start);
-                Assert.NotNull(StarterGame.tickUntil<PauseState>(game, 5));
-                StarterGame.press(game, Buttons.DPadDown);
-                StarterGame.press(game, Buttons.DPadDown);
-                StarterGame.press(game, Buttons.DPadDown);
-                StarterGame.press(game, Buttons.A);
-                MenuState menu = StarterGame.tickUntil<MenuState>(game, 5);
+                MenuState menu = MenuSteps.quitMatch(game);
                 StarterGame.tick(game, 60);
                 match = beginMatch(game, menu);
             }

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Starter;
 using Starter.Menu;
+using Starter.Pause;
 using Starter.Presentation;
 using SyveVel.Util.Menu;
 using Xunit;
@@ -100,6 +101,20 @@ namespace Tests.Starter
                 StarterGame.press(game, button);
             }
             StarterGame.tick(game, 60);
+        }
+
+        /// <summary>
+        /// Pauses the match and picks Quit, the pause menu's fourth entry: back to the menu.
+        /// </summary>
+        public static MenuState quitMatch(Game1 game)
+        {
+            StarterGame.press(game, Buttons.Start);
+            Assert.NotNull(StarterGame.tickUntil<PauseState>(game, 5));
+            StarterGame.press(game, Buttons.DPadDown);
+            StarterGame.press(game, Buttons.DPadDown);
+            StarterGame.press(game, Buttons.DPadDown);
+            StarterGame.press(game, Buttons.A);
+            return StarterGame.tickUntil<MenuState>(game, 5);
         }
 
         public const string SAVES = "Storage/Starter";
