@@ -97,15 +97,15 @@ namespace SyveVel.AI.SteeringBehaviors {
                         // by the forward ray.
                         if(Math.Abs(localPos.Y) < obstacle.radius + radius) {
                             if(BCColissionUtil.circleRayIntersection(localPos, obstacle.radius + radius, Vector2.Zero, Vector2.UnitX, out localPoint1, out localPoint2)) {
-                                // Both ray hits are checked; the one with the smallest absolute X,
-                                // ahead or behind, is kept.
-                                if(Math.Abs(localPoint1.X) < distanceToClosestIntersection) {
+                                // Both ray hits are checked; the nearest one ahead of the agent
+                                // is kept.
+                                if(localPoint1.X >= 0 && localPoint1.X < distanceToClosestIntersection) {
                                     closestObstacle = obstacle;
                                     closestLocalPos = localPos;
                                     closestIntersection = localPoint1;
                                     distanceToClosestIntersection = Math.Abs(localPoint1.X);
                                 }
-                                if(Math.Abs(localPoint2.X) < distanceToClosestIntersection) {
+                                if(localPoint2.X >= 0 && localPoint2.X < distanceToClosestIntersection) {
                                     closestObstacle = obstacle;
                                     closestLocalPos = localPos;
                                     closestIntersection = localPoint2;
@@ -191,8 +191,8 @@ namespace SyveVel.AI.SteeringBehaviors {
                 float multiplier = ((detectionBoxWidth) / Math.Max(0.1f, closestIntersection.X)) - 1f;
                 multiplier = Math.Max(multiplier, 0);
                 // Pushes sideways away from the obstacle centre; a centre exactly on the heading
-                // line gives NaN here.
-                float sign = -(closestLocalPos.Y / Math.Abs(closestLocalPos.Y));
+                // line pushes to positive Y.
+                float sign = closestLocalPos.Y > 0 ? -1f : 1f;
                 var ret = Vector2.Zero;
                 float maxRange = radius + closestObstacle.radius;
                 // Side push fades from full at the centre line to zero at the edge of the combined
