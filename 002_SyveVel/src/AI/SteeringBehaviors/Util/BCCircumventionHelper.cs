@@ -109,7 +109,7 @@ namespace SyveVel.AI.SteeringBehaviors.Util
 
 			//use clock-wise or counter-clock-wise traversal between the starting and ending perimter position to get the best target to move towards
 			//get the sum of the clock traversal length from start to end positions
-			float clockWiseSum = Vector3.DistanceSquared(startingPosition, obstacle.perimeter[startingSegment].b) + Vector3.DistanceSquared(obstacle.perimeter[endingSegment].a, endingPosition);
+			float clockWiseSum = Vector3.Distance(startingPosition, obstacle.perimeter[startingSegment].b) + Vector3.Distance(obstacle.perimeter[endingSegment].a, endingPosition);
 			// Walks forward from the starting segment, wrapping around, until it reaches the
 			// ending segment; the perimeter length bounds the loop.
 			for (int x = obstacle.perimeter.Length, y = startingSegment; x > 0; x--)
@@ -117,7 +117,7 @@ namespace SyveVel.AI.SteeringBehaviors.Util
 				if (y == endingSegment)
 					break;
 
-				clockWiseSum += Vector3.DistanceSquared(obstacle.perimeter[y].a, obstacle.perimeter[y].b);
+				clockWiseSum += Vector3.Distance(obstacle.perimeter[y].a, obstacle.perimeter[y].b);
 
 				y++;
 				if (y == obstacle.perimeter.Length)
@@ -125,14 +125,14 @@ namespace SyveVel.AI.SteeringBehaviors.Util
 			}
 
 			//get the sum of the ccw traversal length from start to end positions
-			float ccwSum = Vector3.DistanceSquared(startingPosition, obstacle.perimeter[startingSegment].a) + Vector3.DistanceSquared(obstacle.perimeter[endingSegment].b, endingPosition);
+			float ccwSum = Vector3.Distance(startingPosition, obstacle.perimeter[startingSegment].a) + Vector3.Distance(obstacle.perimeter[endingSegment].b, endingPosition);
 			// The same walk run backward for the counter-clockwise direction.
 			for (int x = obstacle.perimeter.Length, y = startingSegment; x > 0; x--)
 			{
 				if (y == endingSegment)
 					break;
 
-				ccwSum += Vector3.DistanceSquared(obstacle.perimeter[y].a, obstacle.perimeter[y].b);
+				ccwSum += Vector3.Distance(obstacle.perimeter[y].a, obstacle.perimeter[y].b);
 
 				y--;
 				if (y == -1)
