@@ -41,6 +41,9 @@ namespace SyveVel.Audio.SoundEffectImpl {
                 node.Value.Stop();
                 node.Value.Dispose();
             }
+            lock(instantiationFlag) {
+                loopInstances = 0;
+            }
         }
 
         public bool isSoundDisposed() {
