@@ -520,7 +520,6 @@ namespace SyveVel.Common.Bounding.Ellipse
                 }
                 else
                 {
-                    embeddedInPlane = true;
                     t0 = 0;
                     t1 = 1;
                 }
@@ -569,7 +568,7 @@ namespace SyveVel.Common.Bounding.Ellipse
                 }
             }
 
-            if (!embeddedInPlane)
+            if (!embeddedInPlane && planeAndVelocityDotProduct != 0f)
             {
                 // The point where the sphere first touches the plane. A face hit here is always
                 // the earliest contact, so the function returns at once.
