@@ -135,11 +135,11 @@ namespace SyveVel.Common.Vertex
 			{
 				if (data.data.Length > 3)
 				{
-					vertices[pos].color = new Color((byte)data.data[0], (byte)data.data[1], (byte)data.data[2], (byte)data.data[3]);
+					vertices[pos].color = new Color((byte)(255 * data.data[0]), (byte)(255 * data.data[1]), (byte)(255 * data.data[2]), (byte)(255 * data.data[3]));
 				}
 				else
 				{
-					vertices[pos].color = new Color((byte)data.data[0], (byte)data.data[1], (byte)data.data[2]);
+					vertices[pos].color = new Color((byte)(255 * data.data[0]), (byte)(255 * data.data[1]), (byte)(255 * data.data[2]));
 				}
 			}
 		}
