@@ -38,7 +38,7 @@ namespace SyveVel.Common.Vertex
         {
             for (int i = 0; i < this.usages.Length; i++)
             {
-                if (usage == this.usages[i])
+                if (usage == this.usages[i] || (usage != null && usage.Equals(this.usages[i])))
                 {
                     return this.offsets[i];
                 }
