@@ -47,8 +47,11 @@ namespace DalnoRio.SyveVel.Environment.Texture
             try
             {
                 Dictionary<String, BCSampler> samplers = new Dictionary<String, BCSampler>();
-                // An empty description splits into one empty element and then throws, which is
-                // wrapped below.
+                // An empty description holds no samplers and gives an empty dictionary.
+                if (description.Length == 0)
+                {
+                    return samplers;
+                }
                 String[] elements = description.Split('|');
                 foreach (String current in elements)
                 {
