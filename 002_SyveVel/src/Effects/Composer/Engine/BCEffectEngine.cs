@@ -54,7 +54,7 @@ namespace SyveVel.Effects.Composer.Engine
                 // A missing descriptor is recorded once, with its newline, so the untrimmed list
                 // can be gathered and compiled later.
                 BCGlobalInfo.instance.gatheringEffectDescriptors = true;
-                if (!BCGlobalInfo.instance.effetContentException.Contains(descriptor))
+                if (!("\n" + BCGlobalInfo.instance.effetContentException).Contains("\n" + descriptor + "\n"))
                 {
                     BCGlobalInfo.instance.effetContentException = BCGlobalInfo.instance.effetContentException + descriptor + "\n";
                 }
