@@ -54,7 +54,7 @@ namespace SyveVel.Effects.Composer.Engine.FunctionStrategies.Repeat
             // comment slashes are stripped, so "// diffuse" gives "diffuse".
             while (cur != null && !cur.StartsWith("//BC_rep_def_end"))
             {
-                parametersToChange.Add(cur.Trim().Replace("//",""));
+                parametersToChange.Add(cur.Replace("//","").Trim());
                 cur = reader.ReadLine();
             }
 
