@@ -21,6 +21,7 @@ namespace Microsoft.Xna.Framework
         public static Vector3 One { get { return new Vector3(1f); } }
         public static Vector3 UnitX { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 UnitY { get { return new Vector3(0f, 1f, 0f); } }
+        public static Vector3 UnitZ { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 Up { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 Down { get { return new Vector3(0f, -1f, 0f); } }
         public static Vector3 Right { get { return new Vector3(1f, 0f, 0f); } }
@@ -29,6 +30,7 @@ namespace Microsoft.Xna.Framework
         public float LengthSquared() { return X * X + Y * Y + Z * Z; }
         public float Length() { return MathF.Sqrt(LengthSquared()); }
         public void Normalize() { this /= Length(); }
+        public static Vector3 Normalize(Vector3 v) { return v / v.Length(); }
         public static float Dot(Vector3 a, Vector3 b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z; }
         public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X); }
         public static float DistanceSquared(Vector3 a, Vector3 b) { return (a - b).LengthSquared(); }

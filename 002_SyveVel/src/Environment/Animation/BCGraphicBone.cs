@@ -65,14 +65,14 @@ namespace SyveVel.Environment.Animation
             // The scale is uniform, so the sphere radius and cylinder thickness grow with the bone
             // length as well.
             Matrix scale = Matrix.CreateScale(scaleFactor, scaleFactor, scaleFactor);
-            // If Po equals Pf the length is zero and N cannot be normalized into a usable
-            // direction.
-            N.Normalize();
+            // If Po equals Pf the length is zero, so any unit direction serves since the scale is
+            // zero.
+            N = scaleFactor > 0 ? Vector3.Normalize(N) : Vector3.UnitZ;
 
-            Vector3 tmp = new Vector3(0, 1, 0);
-            // R is built against world up, so a bone pointing straight up or down gives a zero
-            // cross product and a degenerate basis.
-            Vector3 R = Vector3.Cross(N, tmp);
+            Vector3 tmp = Math.Abs(N.Y) > 0.999f ? new Vector3(1, 0, 0) : new Vector3(0, 1, 0);
+            // R is built against world up, or against X when the bone points nearly straight up
+            // or down, so the cross product never vanishes.
+            Vector3 R = Vector3.Normalize(Vector3.Cross(N, tmp));
             tmp = Vector3.Cross(N, R);
 
             //Rotation
