@@ -63,7 +63,9 @@ namespace SyveVel.Environment.Camera
                 // surface.
                 walkable.getHeight(ref newPos);
 
-                diff = newPos - position;
+                Vector3 groundPos = position;
+                groundPos.Y -= height;
+                diff = newPos - groundPos;
                 // If the ground-projected step is near zero, position is left unchanged. This also
                 // covers the case where no input was given.
                 if (diff.Length() > BCMathUtil.EPSILON)
@@ -71,7 +73,7 @@ namespace SyveVel.Environment.Camera
                     // The step is re-normalised along the slope so the speed stays the same on
                     // inclines, then snapped to the ground again.
                     diff.Normalize();
-                    newPos = position + diff * speed * time;
+                    newPos = groundPos + diff * speed * time;
                     walkable.getHeight(ref newPos);
 
                     position = newPos;
