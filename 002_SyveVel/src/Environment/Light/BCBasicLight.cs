@@ -26,9 +26,11 @@ namespace SyveVel.Environment.Light
         public EffectParameter rangeParameter;
         public EffectParameter specEnableParameter;
         public EffectParameter shadowFactorParameter;
+        public BCBasicLightParamNames boundParamNames;
 
         public BCBasicLightParameters(BCEffect effect, BCBasicLightParamNames parameterNames)
         {
+            boundParamNames = parameterNames;
             lightVectorParameter = effect.getEffect().Parameters[parameterNames.lightVectorParam];
             diffuseParameter = effect.getEffect().Parameters[parameterNames.diffuseParam];
             ambientParameter = effect.getEffect().Parameters[parameterNames.ambientParam];
@@ -157,7 +159,7 @@ namespace SyveVel.Environment.Light
             // after a prefix change so they bind to the new names.
             BCBasicLightParameters lightParams = (BCBasicLightParameters)effect.getParametersList()[getGlobalPosition()];
 
-            if (lightParams == null || prefixChanged == true)
+            if (lightParams == null || prefixChanged == true || lightParams.boundParamNames != this.currentParamNames)
             {
                 prefixChanged = false;
                 lightParams = new BCBasicLightParameters(effect, this.currentParamNames);
@@ -280,12 +282,11 @@ namespace SyveVel.Environment.Light
         }
 
         /// <summary>
-        /// Sets the prefix directly, without rebuilding names or raising prefixChanged, so cached
-        /// parameter names stay on the old prefix.
+        /// Sets the prefix through setPrefix, so parameter names follow the new prefix.
         /// </summary>
         public override void processAdaptParametersDescriptor(string descriptor)
         {
-            this.prefix = descriptor;
+            setPrefix(descriptor);
         }
     }
 }
