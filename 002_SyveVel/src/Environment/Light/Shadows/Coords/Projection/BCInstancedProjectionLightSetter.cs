@@ -48,6 +48,11 @@ namespace SyveVel.Environment.Light.Shadows.Coords.Projection
         private EffectParameter[] lightSpotDirsPI_PL;
 
         /// <summary>
+        /// Effect whose parameters are currently held in the "..._PL" arrays.
+        /// </summary>
+        private SyveVel.Effects.BCEffect lastFedEffect;
+
+        /// <summary>
         /// Holds { bufferSize, potentialLights } and is returned for the "BufferSizes" strategy id.
         /// </summary>
         private int[] adaptParams = new int[2];
@@ -222,13 +227,14 @@ namespace SyveVel.Environment.Light.Shadows.Coords.Projection
         }
 
         /// <summary>
-        /// Effect parameters are looked up once, on the first feed, and then reused for every later
-        /// effect this feeder is given.
+        /// Effect parameters are looked up on the first feed and again whenever a different effect
+        /// is given; otherwise they are reused.
         /// </summary>
         public override void feed(SyveVel.Effects.BCEffect effect, BCParameterHolder caller)
         {
-            if (this.projectionsPI_PL == null)
+            if (this.projectionsPI_PL == null || !object.ReferenceEquals(this.lastFedEffect, effect))
             {
+                this.lastFedEffect = effect;
                 this.projectionsPI_PL = new EffectParameter[potentialLights];
                 this.projectionTexCoordsPI_PL = new EffectParameter[potentialLights];
                 this.lightVectsPI_PL = new EffectParameter[potentialLights];
