@@ -175,8 +175,10 @@ namespace SyveVel.Environment.Mesh
             // The device must be assigned first, because replaceVertices and replaceIndices create
             // the buffers only when a device is present.
             this.device = device;
-            replaceVertices(vertices);
-            replaceIndices(indices);
+            if (vertices != null)
+                replaceVertices(vertices);
+            if (indices != null)
+                replaceIndices(indices);
         }
 
         /// <summary>
