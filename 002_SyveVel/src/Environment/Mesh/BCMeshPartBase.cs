@@ -34,7 +34,7 @@ public class BCMeshPartBase : BCNode
 	{
 		if (parent != null)
 		{
-			return parent.getTransform() * localTransform;
+			return localTransform * parent.getTransform();
 		}
 		return localTransform;
 	}
