@@ -141,8 +141,8 @@ namespace SyveVel.Environment.Mesh.Collision
         }
 
         /// <summary>
-        /// Makes a part transformed by a matrix. Indices, blend data and the identity-case
-        /// positions array are shared with the source, not copied.
+        /// Makes a part transformed by a matrix. Indices, blend data and, for a non-skinned part,
+        /// the identity-case positions array are shared with the source, not copied.
         /// </summary>
         public BCCollisionModelPart(BCCollisionModelPart existent, Matrix transform)
         {
@@ -154,10 +154,10 @@ namespace SyveVel.Environment.Mesh.Collision
             bool transformedTrivially = transform == Matrix.Identity;
 
 
-            if (transformedTrivially)
+            if (transformedTrivially && !hasBlendWeights)
             {
-                // With an identity transform the positions array is shared with the source and
-                // never written here.
+                // With an identity transform a non-skinned part shares the positions array with
+                // the source and never writes it here.
                 this.positions = oldPositions;
             }
             else
@@ -174,8 +174,7 @@ namespace SyveVel.Environment.Mesh.Collision
             this.indices = existent.indices;
 
             // A skinned part still runs the loop under identity, since buffer 1 has to be filled.
-            // Positions is then the shared source array, and each element is rewritten with its
-            // own value.
+            // Positions is then a fresh array holding a copy of the source's current pose.
             if (!transformedTrivially || hasBlendWeights)
             {
                 for (int vIndex = 0; vIndex < oldPositions.Length; vIndex++)
