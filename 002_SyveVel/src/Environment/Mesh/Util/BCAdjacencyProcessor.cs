@@ -44,28 +44,39 @@ public class BCAdjacencyProcessor
 			count++;
 		}
 
-		// The vertex comparison is O(n²). Each matching pair merges lists in both directions, so
-		// face indices can be repeated, and a vertex that no face uses will throw here.
+		// The vertex comparison is O(n²). Each matching pair merges the lists of both vertices
+		// without repeating face indices; vertices that no face uses are skipped.
 		if (tolerance > 0)
 		{
 			for (int i = 0; i < part.vertices.getSize(); i++)
 			{
-				for (int j = 0; j < part.vertices.getSize(); j++)
+				for (int j = i + 1; j < part.vertices.getSize(); j++)
 				{
 					if (i != j)
 					{
 						Vector3 a = BCVertexUtil.constructVector3(part.vertices.getVertexComponent(i, BCVertexUsage.POSITION));
 						Vector3 b = BCVertexUtil.constructVector3(part.vertices.getVertexComponent(j, BCVertexUsage.POSITION));
-						if (Vector3.Distance(a, b) < tolerance)
+						if (adjacency[i] != null && adjacency[j] != null && Vector3.Distance(a, b) < tolerance)
 						{
-							adjacency[i].AddRange(adjacency[j]);
-							adjacency[j].AddRange(adjacency[i]);
+							addMissing(adjacency[i], adjacency[j]);
+							addMissing(adjacency[j], adjacency[i]);
 						}
 					}
 				}
 			}
 		}
 		return adjacency;
+	}
+
+	private static void addMissing(List<int> target, List<int> source)
+	{
+		foreach (int face in source)
+		{
+			if (!target.Contains(face))
+			{
+				target.Add(face);
+			}
+		}
 	}
 }
 
