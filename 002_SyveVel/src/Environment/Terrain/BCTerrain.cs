@@ -212,7 +212,7 @@ namespace SyveVel.Environment.Terrain
 			out Vector3 A, out Vector3 B, out Vector3 C, out Vector3 D)
 		{
 			int A_ind, B_ind, C_ind, D_ind;
-			if (face <= originalPart.indices.Length - 6 && face >= 0)
+			if (face <= originalPart.indices.Length - 6 && face >= 0 && x >= 0 && x < cols)
 			{
 				A_ind = originalPart.indices[face];
 				B_ind = originalPart.indices[face + 2];
