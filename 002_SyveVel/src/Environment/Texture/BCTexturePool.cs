@@ -6,6 +6,7 @@ namespace SyveVel.Environment.Texture {
   public class BCTexturePool {
     private Dictionary<String, int> containedTextures = new Dictionary<String, int>();
     private List<Texture2D> textures = new List<Texture2D>();
+    private List<ContentManager> contentManagers = new List<ContentManager>();
 
     /// <summary>
     /// Loads a particular texture from the specified ContentManager.
@@ -23,7 +24,9 @@ namespace SyveVel.Environment.Texture {
         return id;
       } else {
         this.containedTextures.Add(filename, this.textures.Count);
-        this.textures.Add(content.Load<Texture2D>(directory + "/" + filename));
+        ContentManager poolContent = new ContentManager(content.ServiceProvider, content.RootDirectory);
+        this.contentManagers.Add(poolContent);
+        this.textures.Add(poolContent.Load<Texture2D>(directory + "/" + filename));
         // IDs are list indices and stay stable until releaseTextures, which disposes every texture
         // and invalidates all IDs.
         return this.textures.Count - 1;
@@ -35,6 +38,10 @@ namespace SyveVel.Environment.Texture {
       foreach (Texture2D t in this.textures) {
         t.Dispose();
       }
+      foreach (ContentManager m in this.contentManagers) {
+        m.Unload();
+      }
+      this.contentManagers = new List<ContentManager>();
       this.textures = new List<Texture2D>();
       this.containedTextures = new Dictionary<string, int>();
     }
