@@ -43,8 +43,8 @@ namespace SyveVel.Util
             //first see if we have a node to recycle
 		    lock (this)
 		    {
-		        // The lock guards the pop path only; pushIterator takes no lock, so pushes running
-		        // alongside pops are not serialized against them.
+		        // The same lock guards pushIterator, so pushes running alongside pops are
+		        // serialized against them.
 		        if (instances.Count > 0)
 		        {
 		            // The iterator is rebound to the new list before it leaves the pool, so a
@@ -80,12 +80,15 @@ namespace SyveVel.Util
 		{
 			// Each returned iterator is wrapped in a node taken from nodePool, so pooling
 			// iterators does not allocate list nodes after warm-up.
-			LinkedListNode<BCPooledListIterator<T>> node = nodePool.pop(toRecycle);
-			// Adds at the head while popIterator takes from the tail, so iterators are reused in
-			// the order they were returned.
-			instances.AddFirst(node);
-			inUse--;
-			total = instances.Count + inUse;
+			lock (this)
+			{
+				LinkedListNode<BCPooledListIterator<T>> node = nodePool.pop(toRecycle);
+				// Adds at the head while popIterator takes from the tail, so iterators are reused in
+				// the order they were returned.
+				instances.AddFirst(node);
+				inUse--;
+				total = instances.Count + inUse;
+			}
 		}
 	}
 }
