@@ -16,7 +16,18 @@ public class BCTurnManager
 
 	public void clear()
 	{
-		turns.clear();
+		lock (this)
+		{
+			LinkedListNode<BCTurn> current = turns.First();
+			while (current != null)
+			{
+				LinkedListNode<BCTurn> next = current.Next;
+				current.Value.owner.forfeitTurn(current.Value);
+				turnsPool.push(current.Value);
+				current = next;
+			}
+			turns.clear();
+		}
 	}
 
 	/// <summary>
@@ -67,30 +78,33 @@ public class BCTurnManager
 
 	/// <summary>
 	/// Drops turns older than maxTurnTime seconds, starting from the head. The scan stops at the
-	/// first turn that is still fresh, because turns are appended in time order. This runs without
+	/// first turn that is still fresh, because turns are appended in time order. This runs under
 	/// the lock used by the other methods.
 	/// </summary>
 	public void update(GameTime gameTime)
 	{
-		LinkedListNode<BCTurn> current = turns.First();
-		LinkedListNode<BCTurn> next;
-		double timeNow = gameTime.TotalGameTime.TotalSeconds;
-		while (current != null)
+		lock (this)
 		{
-			next = current.Next;
-			if (timeNow - current.Value.time > maxTurnTime)
+			LinkedListNode<BCTurn> current = turns.First();
+			LinkedListNode<BCTurn> next;
+			double timeNow = gameTime.TotalGameTime.TotalSeconds;
+			while (current != null)
 			{
-				// The owner is told about the loss before the turn goes back to the pool, while
-				// Value still refers to this owner.
-				current.Value.owner.forfeitTurn(current.Value);
-				turnsPool.push(current.Value);
-				turns.Remove(current);
+				next = current.Next;
+				if (timeNow - current.Value.time > maxTurnTime)
+				{
+					// The owner is told about the loss before the turn goes back to the pool, while
+					// Value still refers to this owner.
+					current.Value.owner.forfeitTurn(current.Value);
+					turnsPool.push(current.Value);
+					turns.Remove(current);
+				}
+				else
+				{
+					break;
+				}
+				current = next;
 			}
-			else
-			{
-				break;
-			}
-			current = next;
 		}
 	}
 }
