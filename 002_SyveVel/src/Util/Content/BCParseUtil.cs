@@ -116,9 +116,8 @@ namespace SyveVel.Util.Content
 
         public static float[] getFloatArray(string unparsed)
         {
-            // No trailing-comma strip here; "1,2," ends with an empty element that makes
-            // float.Parse throw.
-            string[] unparsedParams = unparsed.Split(',');
+            // A trailing comma is dropped as in the other helpers; "1,2," gives two values.
+            string[] unparsedParams = unparseComma(unparsed);
             float[] returnParams = new float[unparsedParams.Length];
             for (int i = 0; i < returnParams.Length; i++)
             {
