@@ -10,8 +10,8 @@ using SyveVel.Environment.Texture.Feeder;
 namespace SyveVel.Util.Drawing.Filters 
 {
     /// <summary>
-    /// Runs a separable blur as two passes, horizontal then vertical, each rendering into the same
-    /// square work target.
+    /// Runs a separable blur as two passes, horizontal then vertical, each rendering into one of
+    /// two square work targets in turn.
     /// </summary>
     public class BCGaussianBlurHelper : BCEffectFeeder
     {
@@ -26,6 +26,7 @@ namespace SyveVel.Util.Drawing.Filters
         private Effect effect;
         protected SpriteBatch spriteBatch;
         private RenderTarget2D workRT;
+        private RenderTarget2D workRT2;
         private DepthStencilBuffer mainDepthBuffer;
         private DepthStencilBuffer workDB;
         private RenderTarget2D originalRenderTarget;
@@ -71,6 +72,7 @@ namespace SyveVel.Util.Drawing.Filters
             // The work target is resultSize by resultSize, so each pass draws the input at its own
             // size into this square target.
             this.workRT = new RenderTarget2D(device, resultSize, resultSize, 1, resultFormat);
+            this.workRT2 = new RenderTarget2D(device, resultSize, resultSize, 1, resultFormat);
             this.workDB = new DepthStencilBuffer(device, resultSize, resultSize, validDepthFormat);
             // The device's depth buffer is captured once here and restored after every pass, so a
             // depth buffer set on the device later is replaced by this one.
@@ -151,8 +153,8 @@ namespace SyveVel.Util.Drawing.Filters
             effect.Parameters["tex"].SetValue(toBlur);
             effect.Parameters["SampleOffsets"].SetValue(sampleOffsetsHoriz);
             effect.Parameters["SampleWeights"].SetValue(sampleWeightsHoriz);
-            // The second pass reads the work target while also writing to it, because makeBlurPass
-            // always renders into workRT.
+            // The second pass reads the first work target while writing to the other, because
+            // makeBlurPass alternates between workRT and workRT2.
             toBlur = makeBlurPass(toBlur);
             
             effect.Parameters["tex"].SetValue(toBlur);
@@ -167,11 +169,14 @@ namespace SyveVel.Util.Drawing.Filters
             // The current target is saved so each pass hands the device back as it found it, apart
             // from the depth buffer.
             originalRenderTarget = (RenderTarget2D)device.GetRenderTarget(0);
-            device.SetRenderTarget(0, workRT);
+            RenderTarget2D target = workRT;
+            workRT = workRT2;
+            workRT2 = target;
+            device.SetRenderTarget(0, target);
             device.DepthStencilBuffer = workDB;
               
             // SaveState restores the render states changed by the sprite batch when End is called.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState);
             effect.Begin();
             effect.CurrentTechnique.Passes[0].Begin();
               
@@ -185,8 +190,8 @@ namespace SyveVel.Util.Drawing.Filters
             device.SetRenderTarget(0, originalRenderTarget);
             device.DepthStencilBuffer = mainDepthBuffer;
 
-            // The returned texture belongs to workRT and is overwritten by the next blur.
-            return workRT.GetTexture();
+            // The returned texture belongs to a work target and is overwritten by the next blur.
+            return target.GetTexture();
         }
 
         public override void feed(BCEffect effect, BCParameterHolder caller)
