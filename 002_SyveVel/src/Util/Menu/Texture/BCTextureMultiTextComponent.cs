@@ -32,6 +32,9 @@ namespace SyveVel.Util.Menu.Texture {
 				texture.Dispose();
 			}
 			messages.Clear();
+			if (currentMessageKey != null) {
+				currentTexture = BCGeneralUtil.getValues (messages, currentMessageKey);
+			}
 			size = Vector2.Zero;
 
 			Vector2 messageSize;
@@ -54,7 +57,7 @@ namespace SyveVel.Util.Menu.Texture {
 			foreach (var messageKey in messageKeys) {
 				message = resourceManager != null ? resourceManager.GetString (messageKey) : messageKey;
 				// Textures arrive through onTextureReady with the key as extra info; a key
-				// repeated in messageKeys would make Add throw there.
+				// repeated in messageKeys replaces the earlier texture there.
 				BCTextureTextUtil.createTextureMessage(size, alignment, message, device, font, this, messageKey);
 			}
 		}
@@ -82,7 +85,15 @@ namespace SyveVel.Util.Menu.Texture {
 
 		public void onTextureReady(object extraInfo, Texture2D texture) {
 			// extraInfo is the message key passed to createTextureMessage.
-			this.messages.Add((string) extraInfo, texture);
+			string key = (string) extraInfo;
+			Texture2D previous;
+			if (this.messages.TryGetValue(key, out previous) && previous != texture) {
+				previous.Dispose();
+			}
+			this.messages[key] = texture;
+			if (key == this.currentMessageKey) {
+				this.currentTexture = texture;
+			}
 		}
 	}
 }
