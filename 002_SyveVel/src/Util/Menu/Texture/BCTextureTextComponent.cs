@@ -30,14 +30,11 @@ namespace SyveVel.Util.Menu.Texture
 
  
         /// <summary>
-        /// Replaces the text; the old texture is disposed first, and until onTextureReady delivers
-        /// the new one getTexture may return the disposed texture.
+        /// Replaces the text; the old texture stays in use until onTextureReady delivers
+        /// the new one, and is disposed then.
         /// </summary>
         public void setMessage(String messageKey)
         {
-            if (messageTexture != null)
-                messageTexture.Dispose();
-
             String message;
 
             // Without a resource manager the key itself is shown as the text.
@@ -66,6 +63,9 @@ namespace SyveVel.Util.Menu.Texture
 
         public void onTextureReady(object extraInfo, Microsoft.Xna.Framework.Graphics.Texture2D texture)
         {
+            if (messageTexture != null && messageTexture != texture)
+                messageTexture.Dispose();
+
             messageTexture = texture;
         }
     }
