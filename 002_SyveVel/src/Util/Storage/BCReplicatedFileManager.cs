@@ -168,7 +168,7 @@ namespace SyveVel.Util.Storage
                 BCPooledLinkedList<FileInfo> fileList = new BCPooledLinkedList<FileInfo>();
                 FileInfo[] files = directoryInfo.GetFiles();
                 foreach (FileInfo file in files){
-                    addOrdered(file, fileName, fileList);
+                    if (file.Extension == "." + fileExtension) addOrdered(file, fileName, fileList);
                 }
                 // Counts down over valid files in newest-first order; once it reaches zero every
                 // remaining file is deleted.
@@ -221,7 +221,7 @@ namespace SyveVel.Util.Storage
             }
             LinkedListNode<FileInfo> current = list.First();
             for (; current != null; current = current.Next){
-                long version2 = long.Parse(current.Value.Name.Replace(file.Extension, "").Replace(fileName, ""));
+                long version2 = long.Parse(current.Value.Name.Replace(current.Value.Extension, "").Replace(fileName, ""));
                 // Keeps the list in descending version order, so the first node is the newest.
                 if (version2 < version) break;
             }
