@@ -116,9 +116,7 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.AuxLight {
 			// the pool when the count reaches zero, so each holder has to call update() exactly
 			// once after expiry.
 			if(!valid) {
-				addedCount--;
-
-				if(addedCount == 0) {
+				if(System.Threading.Interlocked.Decrement(ref addedCount) == 0) {
 					scene = null;
 					INAuxLight<D>.auxLightPool.push(this);
 				}
@@ -134,8 +132,8 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.AuxLight {
 			range = this.range;
 
 			// timeLapsed is the fraction of life remaining and runs from 1 down to 0. For example,
-			// 0.5 s left of 2 s gives 0.25.
-			float timeLapsed = this.timeLeft / this.timeSpan;
+			// 0.5 s left of 2 s gives 0.25. A light with no span does not fade.
+			float timeLapsed = this.timeSpan > 0.0f ? this.timeLeft / this.timeSpan : 1.0f;
 			// Attenuations grow as the light fades; with 0.25 left they are four times larger.
 			// EPSILON keeps the division from being by zero when the light expires.
 			constantAttenuation = this.constantAttenuation / Math.Max(timeLapsed, BCMathUtil.EPSILON);
