@@ -35,8 +35,8 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.PointLight.Builders
 
         public bool update(GameTime time, INScenePart<D> part)
         {
-            // Lights are resolved on the first update; if the default light is null, lights[0]
-            // stays null and they are resolved again.
+            // Lights are resolved on the first update; if any light is null, lights[0]
+            // is left null and they are resolved again.
             if (lights[0] == null)
             {
                 string[] lightNames = ((BCMeshPart)part.getFeature("default-mesh-part")).getProperty("lights").Split(',');
@@ -58,6 +58,7 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.PointLight.Builders
             // lights that move.
             for (int i = 0; i < lights.Length; i++)
             {
+                if (lights[i] == null) { lights[0] = null; return true; }
                 lightProjections[i] = lights[i].getLightProjection();
                 lightTexCoords[i] = lights[i].getShadowMapCoords();
                 lightsData[i] = lights[i].getLightData();
