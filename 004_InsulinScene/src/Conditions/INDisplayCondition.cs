@@ -224,9 +224,9 @@ namespace Insulin.Scene.Conditions
         public INEffect<D> getEffect(BCPropertyScript script)
         {
             string effectType = script.getString("effects");
-            // Locked per effect type, but effectsByType is shared by all types.
+            // effectsByType is shared by all types, so it is locked as a whole.
             object flag = effectFlags.getFlag(effectType);
-            lock (flag)
+            lock (effectsByType)
             {
                 if (!effectsByType.ContainsKey(effectType))
                 {
