@@ -204,6 +204,7 @@ namespace Insulin.Scene.Conditions
             LinkedListNode<INLODModelPart<D>> ll;
             INLODModelPart<D> mp;
             bool force;
+            LinkedListNode<INLODModelPart<D>> next;
 
             //------------------------------------------------------------
             // Draws the batched models.
@@ -248,10 +249,16 @@ namespace Insulin.Scene.Conditions
                     }
                     fx.CommitChanges();
 
-                    while (values.Count() > 0)
+                    ll = values.First();
+                    while (ll != null)
                     {
-                        ll = values.First();
-                        ll.Value.applyDrawVisitors();
+                        next = ll.Next;
+                        // Draw visitors hand out per-frame state (the instance count) and clear it,
+                        // so they run in the first pass only.
+                        if (i == 0)
+                        {
+                            ll.Value.applyDrawVisitors();
+                        }
                         // The non-short-circuit | makes feedEffectInBatch run for every model,
                         // even when force is false and the matrix will be refed anyway.
                         if (ll.Value.feedEffectInBatch(effect, "updateable") | force == false)
@@ -261,9 +268,12 @@ namespace Insulin.Scene.Conditions
                             fx.CommitChanges();
                         }
                         ll.Value.draw(gameTime);
-                        // Removing the entries as they are drawn leaves the list empty. Later
-                        // passes therefore skip the batch, so batches draw only in the first pass.
-                        values.Remove(ll);
+                        // Entries are removed only in the last pass, so every pass draws the batch.
+                        if (i == passes.Count - 1)
+                        {
+                            values.Remove(ll);
+                        }
+                        ll = next;
                     }
 
                     mp.popRenderStrategies();
@@ -272,10 +282,14 @@ namespace Insulin.Scene.Conditions
                 //------------------------------------------------------------
                 // Draws the models.
                 //------------------------------------------------------------
-                while (toDraw.Count() > 0)
+                ll = toDraw.Count() > 0 ? toDraw.First() : null;
+                while (ll != null)
                 {
-                    ll = toDraw.First();
-                    ll.Value.applyDrawVisitors();
+                    next = ll.Next;
+                    if (i == 0)
+                    {
+                        ll.Value.applyDrawVisitors();
+                    }
 
                     ll.Value.pushRenderStrategies();
                     ll.Value.feedEffect(effect, "updateable");
@@ -286,7 +300,11 @@ namespace Insulin.Scene.Conditions
                     ll.Value.draw(gameTime);
                     ll.Value.popRenderStrategies();
 
-                    toDraw.Remove(ll);
+                    if (i == passes.Count - 1)
+                    {
+                        toDraw.Remove(ll);
+                    }
+                    ll = next;
                 }
                 passes[i].End();
             }
