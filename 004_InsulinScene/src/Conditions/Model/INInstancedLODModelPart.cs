@@ -33,11 +33,23 @@ namespace Insulin.Scene.Conditions.Model
             object flag = partFlags.getFlag(key);
             lock (flag)
             {
-                if (!loadedParts.ContainsKey(key))
+                bool loaded;
+                lock (loadedParts)
                 {
-                    loadedParts.Add(key, new INInstancedLODModelPart<D>(entityId, lodScript, effect, meshPart));
+                    loaded = loadedParts.ContainsKey(key);
                 }
-                return BCGeneralUtil.getValues<INInstancedLODModelPart<D>>(loadedParts, key);
+                if (!loaded)
+                {
+                    INInstancedLODModelPart<D> part = new INInstancedLODModelPart<D>(entityId, lodScript, effect, meshPart);
+                    lock (loadedParts)
+                    {
+                        loadedParts.Add(key, part);
+                    }
+                }
+                lock (loadedParts)
+                {
+                    return BCGeneralUtil.getValues<INInstancedLODModelPart<D>>(loadedParts, key);
+                }
             }
         }
 
