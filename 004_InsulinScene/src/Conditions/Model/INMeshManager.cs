@@ -46,7 +46,7 @@ namespace Insulin.Scene.Conditions.Model
         {
             // Only drops cache references; a later getMesh loads the file again through the
             // content manager.
-            meshes.Clear();
+            lock (meshes) meshes.Clear();
             meshFlags.clearDictionary();
         }
 
@@ -96,9 +96,11 @@ namespace Insulin.Scene.Conditions.Model
             // file load it only once.
             lock (flag)
             {
-                if (meshes.ContainsKey(file))
+                bool cached;
+                lock (meshes) cached = meshes.ContainsKey(file);
+                if (cached)
                 {
-                    pair = BCGeneralUtil.getValues(meshes, file);
+                    lock (meshes) pair = BCGeneralUtil.getValues(meshes, file);
                     // Visitors run again on a cached hit; the applied-visitor list is passed along
                     // so the factory can see what was already done.
                     applyVisitors(pair.a, pair.b, script);
@@ -122,7 +124,7 @@ namespace Insulin.Scene.Conditions.Model
 
                     // Added last, still inside the lock, so other threads never find a
                     // half-prepared entry.
-                    meshes.Add(file, pair);
+                    lock (meshes) meshes.Add(file, pair);
                 }
             }
 
