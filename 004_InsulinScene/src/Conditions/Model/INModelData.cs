@@ -23,10 +23,10 @@ namespace Insulin.Scene.Conditions.Model
             BCPropertyScript shadowModelScript, BCPropertyScript[] shadowLodScripts,
             INScene<D> scene, string condition)
         {
-            // The lock is taken per entityId, yet the nested dictionaries are shared across
-            // entities, so different entities can still touch them at the same time.
+            // The lock is taken on the shared cache, since the nested dictionaries are shared
+            // across entities.
             object flag = modelDataFlags.getFlag(entityId);
-            lock (flag)
+            lock (loadedModels)
             {
                 Dictionary<string, Dictionary<string, BCPair<INModelData<D>, INModelData<D>>>> sceneStore = loadedModels.getValues(scene.getSceneId());
 
