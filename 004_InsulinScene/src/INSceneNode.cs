@@ -32,6 +32,7 @@ namespace Insulin.Scene {
         /// ids start at 0 and rise in creation order.
         /// </summary>
         public static int COUNT = 0;
+        private static object countFlag = new object();
 
         private object auxLightsFlag = new object(); //aux light control
 
@@ -285,7 +286,7 @@ namespace Insulin.Scene {
             initPreInstancedPointLights();
         }
         /// <summary>
-        /// After this call, getPartList throws until initCachedLists runs again, because
+        /// After this call, getPartList builds fresh lists until initCachedLists runs again, because
         /// cachedLists is null. Node light lists fall back to building fresh lists.
         /// </summary>
         public static void clearCachedLists() {
@@ -303,7 +304,7 @@ namespace Insulin.Scene {
 
             BCPooledLinkedList<INScenePart<D>> list;
             lock (cachedListsFlag) {
-                if (cachedLists.Count() == 0) {
+                if (cachedLists == null || cachedLists.Count() == 0) {
                     list = new BCPooledLinkedList<INScenePart<D>>();
                 } else {
                     LinkedListNode<BCPooledLinkedList<INScenePart<D>>> node = cachedLists.First();
@@ -329,13 +330,13 @@ namespace Insulin.Scene {
         }
 
         /// <summary>
-        /// The id is taken under a lock on this new instance only. Concurrent constructors do not
-        /// share that lock.
+        /// The id is taken under a static lock shared by all constructors, so concurrent
+        /// constructors get distinct ids.
         /// </summary>
         public INSceneNode(INScene<D> scene, BCOctree<INSceneNode<D>> owner) {
             this.scene = scene;
             this.owner = owner;
-            lock (this) {
+            lock (countFlag) {
                 id = COUNT;
                 COUNT++;
             }
