@@ -263,6 +263,7 @@ namespace Insulin
         /// </summary>
         protected override void Update(GameTime gameTime)
         {
+            float realElapsedSeconds = (float)gameTime.ElapsedRealTime.TotalSeconds;
             try
             {
                 if (BCGlobalInfo.instance.getGlobalApplicationException() == null)
@@ -273,7 +274,7 @@ namespace Insulin
                         lastUpdateTime = gameTime;
                     }
 
-                    noButtonsStateTimeLeft -= (float)gameTime.ElapsedGameTime.TotalSeconds;
+                    noButtonsStateTimeLeft -= realElapsedSeconds;
 
                     // There is no null check here, so a state must be set before the first update.
                     currentState.update(gameTime);
