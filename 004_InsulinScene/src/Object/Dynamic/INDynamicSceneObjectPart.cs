@@ -273,6 +273,7 @@ namespace Insulin.Scene.Object.Dynamic
                 if (partType == (int)INScenePart<D>.Type.DYNAMIC_VIS_TYPE)
                 {
                     intersectingIt.Value.getDynamicVisualParts().Remove(nodeHandleIt.Value);
+                    onRemoval(intersectingIt.Value.data);
 
                     //-------------- removing a node must verify in the case the node is not holding any collision part!-----------
                     if (intersectingIt.Value.getDynamicVisualParts().Count() == 0 && intersectingIt.Value.getStaticVisualPartsCount() == 0)
@@ -283,6 +284,7 @@ namespace Insulin.Scene.Object.Dynamic
                 else if (partType == (int)INScenePart<D>.Type.COLLISION_TYPE)
                 {
                     intersectingIt.Value.getDynamicCollisionParts().Remove(nodeHandleIt.Value);
+                    onRemoval(intersectingIt.Value.data);
                 }
                 else
                 {
