@@ -126,6 +126,7 @@ namespace Insulin.Scene.Util.ConcreteObjects.Base
             this.bounding = cMeshPart.bounding.clone(this);
 
             // Called here to fill the logic intersecting set against the new bounding.
+            logicIntersectingSet = null;
             getLogicIntersectingSet();
         }
 
@@ -164,8 +165,8 @@ namespace Insulin.Scene.Util.ConcreteObjects.Base
 
         public override BCPooledLinkedList<INSceneNode<D>> getLogicIntersectingSet()
         {
-            // Built lazily once and never rebuilt, so later changes to the bounding do not update
-            // this set.
+            // Built lazily and rebuilt only when onSetScene resets it, so other later changes to
+            // the bounding do not update this set.
             if (logicIntersectingSet == null)
             {
                 logicIntersectingSet = new BCPooledLinkedList<INSceneNode<D>>();
