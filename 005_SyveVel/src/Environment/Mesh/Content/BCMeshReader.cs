@@ -125,7 +125,7 @@ namespace SyveVel.Environment.Mesh.Content
                     boundingResolver.resolve(mesh.getPart(i), BCMathUtil.EPSILON);
 
                 string texturesDescription = part.texturesDescription;
-                string[] texturesArray = texturesDescription.Split(',');
+                string[] texturesArray = texturesDescription.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string str1 in texturesArray)
                 {
                     // Each entry is wrapped in one delimiter character per side that is stripped
