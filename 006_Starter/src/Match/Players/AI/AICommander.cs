@@ -73,7 +73,7 @@ namespace Starter.Match.Players.AI
                 // When the route does not start from the edge the blob is currently on, the edge
                 // from the end node back to the start node is put in front, so the route begins
                 // where the blob is.
-                if (currentRoute.First().Value.getDestination() != myBlob.getCurrentEndNode())
+                if (currentRoute.First() != null && currentRoute.First().Value.getDestination() != myBlob.getCurrentEndNode())
                 {
                     BCGraphNode<MazeNode, float> node = maze.mazeGraph.getNode(myBlob.getCurrentEndNode());
                     BCPooledListIterator<BCGraphEdge<float>> iterator = node.popEdgeIterator();
