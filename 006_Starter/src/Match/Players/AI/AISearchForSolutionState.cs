@@ -110,7 +110,8 @@ namespace Starter.Match.Players.AI
             // Not found, continue search
 
             // Traverse current edges
-            BCPooledListIterator<BCGraphEdge<float>> currNodEdges = player.getMaze().mazeGraph.getNode(currentDestination).popEdgeIterator();
+            int edgesSourceNode = currentDestination;
+            BCPooledListIterator<BCGraphEdge<float>> currNodEdges = player.getMaze().mazeGraph.getNode(edgesSourceNode).popEdgeIterator();
             auxEdgesList.Clear();
             int unvisited = -1;
             while (!currNodEdges.hasEnded())
@@ -144,7 +145,7 @@ namespace Starter.Match.Players.AI
             }
 
             // Release edges iterator
-            player.getMaze().mazeGraph.getNode(currentDestination).pushEdgeIterator(currNodEdges);
+            player.getMaze().mazeGraph.getNode(edgesSourceNode).pushEdgeIterator(currNodEdges);
         }
 
         /*
