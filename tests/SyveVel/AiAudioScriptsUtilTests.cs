@@ -454,6 +454,11 @@ namespace SyveVelTests
                 BCSound hum = BCSoundFactory.createSound("hum", script);
                 Assert.True(hum.isLooping());
                 Assert.True(hum.play(frame(0.01)) && hum.play(frame(0.01)));
+                // Clearing the loops frees their slots for new ones.
+                for (int i = 0; i < 30; i++)
+                    BCSoundFactory.createSound("hum", script);
+                SyveVel.Audio.SoundEffectImpl.BCSound_SE.clearLoadedEffects();
+                Assert.True(BCSoundFactory.createSound("hum", script).play(frame(0.01)), "new loop after clearing did not play");
             }
             finally
             {

@@ -350,6 +350,13 @@ namespace SyveVelTests
             Assert.Equal(0.35f, t, 3);
             near(new Vector3(-10, 0, 0), point);
 
+            // Edge, moving level while overlapping the floor's plane beside it.
+            body.transform = Matrix.CreateTranslation(-11.5f, 1, 0);
+            ellipse.Intersects(new Vector3(2, 0, 0), world, out collided, ref t, out point);
+            Assert.True(collided);
+            Assert.Equal(0.317f, t, 3);
+            near(new Vector3(-10, 0, 0), point);
+
             // Embedded: half of the lower half is under the floor; t tells the depth, negated.
             body.transform = Matrix.CreateTranslation(3, 1, -2);
             ellipse.Intersects(new Vector3(1, 0, 0), world, out collided, ref t, out point);
@@ -487,6 +494,7 @@ namespace SyveVelTests
                 BCVertexComponent.init(BCVertexUsage.TEXTURE, 0.25f, 0.75f),
                 BCVertexComponent.init(general.getVertexUsages()[3], 0.5f, 0.5f) });
             Assert.Equal(new float[] { 0.5f, 0.5f }, general.getVertexComponent(1, general.getVertexUsages()[3]));
+            Assert.Equal(new float[] { 0.5f, 0.5f }, general.getVertexComponent(1, BCVertexContainerFactory.getUsage("TextureCoordinate1")));
 
             // The typed container has the same layout but for the second texture coordinate.
             BCVertexContainer typed = new BCVertexPosNorTexContainer();
@@ -512,6 +520,8 @@ namespace SyveVelTests
             VertexPosColor vertex = ((VertexPosColor[])copy.getVertices())[0];
             Assert.Equal(new Color(255, 127, 0, 255), vertex.color);
             Assert.Equal(new Vector3(1, 2, 3), vertex.pos);
+            copy.setVertexComponent(0, BCVertexComponent.init(BCVertexUsage.COLOR, new float[] { 0, 1, 0, 1 }));
+            Assert.Equal(new Color(0, 255, 0, 255), ((VertexPosColor[])copy.getVertices())[0].color);
         }
 
         [Fact]

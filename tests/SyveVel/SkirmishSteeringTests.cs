@@ -55,6 +55,17 @@ namespace SyveVelTests
 
             Assert.True(closest > rock.radius, "entered the obstacle: " + closest);
             Assert.True(Vector2.Distance(agent.getPosition2D(), new Vector2(20, 0)) <= 0.5f, "stopped at " + agent.getPosition2D());
+
+            // A rock just behind gives no push; one dead ahead a finite one.
+            BCBehaviorAvoidObstacles2D avoid = new BCBehaviorAvoidObstacles2D(agent, 3, 1, 6);
+            agent.setHeading(Vector3.UnitX);
+            Vector3 push; bool aux;
+            rock.transform = Matrix.CreateTranslation(agent.getPosition() - new Vector3(3, 0, 0));
+            avoid.getSteeringForce(out push, out aux);
+            Assert.True(push == Vector3.Zero, "pushed by a rock behind: " + push);
+            rock.transform = Matrix.CreateTranslation(agent.getPosition() + new Vector3(5, 0, 0));
+            avoid.getSteeringForce(out push, out aux);
+            Assert.False(float.IsNaN(push.X) || float.IsNaN(push.Z), "push " + push);
         }
 
         [Fact]
