@@ -658,6 +658,15 @@ namespace SyveVelTests
             Assert.IsType<BCTextureFeeder>(functions[5].asociatedFeeder);
             Assert.Equal(descriptor, string.Join("&", functions.Select(f => f.generateDescription())));
             Assert.NotNull(effect);
+
+            // Missing descriptors are listed for the store, also one that ends a longer one listed before.
+            BCGlobalInfo.instance.effetContentException = "";
+            BCEffectEngine.createEffect(null, BCFunction.getFunctionsFromDescriptor("Shader.Light.Ambient$&Shader.ColorSet$"), new FXComposerParamAdapter(), out effect);
+            BCEffectEngine.createEffect(null, BCFunction.getFunctionsFromDescriptor("Shader.ColorSet$"), new FXComposerParamAdapter(), out effect);
+            string missing = BCGlobalInfo.instance.effetContentException;
+            BCGlobalInfo.instance.effetContentException = "";
+            BCGlobalInfo.instance.gatheringEffectDescriptors = false;
+            Assert.Equal(new[] { "Shader.Light.Ambient$&Shader.ColorSet$", "Shader.ColorSet$" }, missing.Split('\n', StringSplitOptions.RemoveEmptyEntries));
         }
 
         // issue 12, item 1
