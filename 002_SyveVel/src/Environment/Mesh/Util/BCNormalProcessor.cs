@@ -36,9 +36,9 @@ namespace SyveVel.Environment.Mesh.Util {
 				//update normals
 				for(int k = 0; k < part.vertices.getSize(); k++) {
 					BCVertexComponent component = new BCVertexComponent();
-					// adjacency is indexed per vertex, so it needs one list for every vertex of
-					// the part.
-					component.data = getAverage(faceNormals, adjacency[k]);
+					// adjacency is indexed per vertex; a vertex that no face uses has no list and
+					// keeps its normal.
+					component.data = adjacency[k] == null ? part.vertices.getVertexComponent(k, BCVertexUsage.NORMAL) : getAverage(faceNormals, adjacency[k]);
 					component.usage = BCVertexUsage.NORMAL;
 					
 					part.vertices.setVertexComponent(k, component);
