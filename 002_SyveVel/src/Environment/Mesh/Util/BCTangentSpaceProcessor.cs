@@ -33,7 +33,7 @@ public class BCTangentSpaceProcessor
 
 	/// <summary>
 	/// adjacency[i] must list the faces that use vertex i. A null entry, meaning a vertex no face
-	/// uses, will throw in getAverage.
+	/// uses, leaves that vertex as it is.
 	/// </summary>
 	public static void calculateTangentSpacePerVertex(BCMeshPartBase part, List<int>[] adjacency)
 	{
@@ -42,6 +42,10 @@ public class BCTangentSpaceProcessor
 		Vector3[][] tangentSpacePerFace = getTangentSpacesPerFace(part);
 		for (int i = 0; i < part.vertices.getSize(); i++)
 		{
+			if (adjacency[i] == null)
+			{
+				continue;
+			}
 			Vector3[] averages = getAverage(tangentSpacePerFace, adjacency[i]);
 			Vector3 tan = averages[0];
 			Vector3 bi = averages[1];
