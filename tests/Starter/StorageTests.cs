@@ -37,8 +37,11 @@ namespace Tests.Starter
             Assert.Same(menu.options.selectStorageDeviceLabel, menu.menuManager_1.getFocused());
             Assert.Contains("<challenge>3</challenge>", File.ReadAllText(MenuSteps.SAVES + "/Starter2.xml"));
 
+            // Another file with the saves' name but not their extension is neither read nor deleted.
+            File.WriteAllText(MenuSteps.SAVES + "/Starter9.txt", "notes");
             MenuSteps.toMainMenu(out game);
             Assert.Equal(3, game.getCurrentChallenge());
+            Assert.True(File.Exists(MenuSteps.SAVES + "/Starter9.txt"));
         }
 
         [Fact]
