@@ -385,6 +385,11 @@ namespace InsulinSceneTests
             Assert.Equal(new Color(50, 25, 10, 255), color);
             tick(1);
             Assert.False(auxLight.update(second));
+
+            // The fallback light, made with no span, is fed as it was made: white, attenuation 1.
+            INAuxLight<object>.getAuxLight(Vector3.Zero, 0, 0, 1, 0, 0, Color.White, scene).getLightData(out range, out constant, out linear, out cubic, out color);
+            Assert.Equal(new[] { 1f, 0f, 0f }, new[] { constant, linear, cubic });
+            Assert.Equal(Color.White, color);
         }
 
         [Fact]
