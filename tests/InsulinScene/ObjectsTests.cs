@@ -97,7 +97,10 @@ namespace InsulinSceneTests
         private class ProbePart : INDynamicSceneObjectPart<object>
         {
             public Vector3 center;
+            public int additions, removals;
             public ProbePart(INSceneObject<object> owner, int type, Vector3 center) : base(owner, type, 0) { this.center = center; }
+            public override void onAddition(object nodeData) { additions++; }
+            public override void onRemoval(object nodeData) { removals++; }
             public override Vector3 getCenter() { return center; }
             public override Matrix getTransform() { return Matrix.CreateTranslation(getCenter()); }
             public override BCBoundingVolume getBounding() { return new BCCubeBounding(getCenter() - Vector3.One, getCenter() + Vector3.One, null); }
@@ -167,6 +170,9 @@ namespace InsulinSceneTests
             tick(engine);
             Assert.Equal(0, scene.dynamicSceneObjects.Count());
             Assert.False(holds(rightNode.getDynamicCollisionParts(), probe.collision));
+            // Every node the parts were added to heard of their removal.
+            Assert.Equal(probe.visual.additions, probe.visual.removals);
+            Assert.Equal(probe.collision.additions, probe.collision.removals);
             scene.addDynamicObject(probe);
             tick(engine);
             Assert.True(holds(rightNode.getDynamicCollisionParts(), probe.collision));
@@ -251,6 +257,10 @@ namespace InsulinSceneTests
             Assert.Equal("box", box.registered[0].getMeshPart().getProperty("name"));
             Assert.Equal("wood", box.getCollisionPart(0).materialProperties.name);
             Assert.Equal(new Vector3(10, 0, 10), ((BCCubeBounding)box.getCollisionPart(0).getBounding()).getTransformedBounding().Max);
+            // Set in another scene, its part's logic nodes are that scene's.
+            INScene<object> other = otherScene(engine);
+            box.setScene(other);
+            Assert.Same(other, box.getVisualPart(0).getLogicIntersectingSet().First().Value.scene);
         }
 
         [Fact]
@@ -506,6 +516,9 @@ namespace InsulinSceneTests
             Assert.Equal(new[] { box.getCollisionPart(0) }, above.getStaticCollisionParts());
             Assert.Equal(new[] { box.getCollisionPart(0) }, below.getStaticCollisionParts());
             Assert.Equal(1, below.getStaticVisualPartsCount());
+            // Once the cached lists are cleared, a node's first part list is a fresh one.
+            INSceneNode<object>.clearCachedLists();
+            Assert.Equal(0, below.getDynamicVisualParts().Count());
 
             INAuxLight<object> light = INAuxLight<object>.getAuxLight(new Vector3(5, 5, 5), 3, 1, 1, 0, 0, Color.Red, state.scene);
             Assert.False(above.hasAuxLights());

@@ -1,7 +1,10 @@
 using System;
+using System.Threading;
 using Game;
 using Game.Game;
 using Insulin;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using SyveVel.Common.Threading.Pool;
 using SyveVel.Util.GlobalInfo;
 using Xunit;
@@ -29,6 +32,16 @@ namespace Tests.OSD
                     ? state.scene.dataSet1.gameTime.TotalGameTime : state.scene.dataSet2.gameTime.TotalGameTime;
                 Assert.Equal(TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60 * frame), last);
             }
+
+            // With time stopped the pad is read again once the 0.25 s blocking window has passed.
+            engine.stopTime();
+            GamePad.SetState(PlayerIndex.One, new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, Buttons.A));
+            Thread.Sleep(300);
+            engine.Tick();
+            bool pressed = engine.getGamePadState(1).IsButtonDown(Buttons.A);
+            GamePad.SetState(PlayerIndex.One, new GamePadState());
+            engine.releaseTime();
+            Assert.True(pressed);
         }
     }
 }
