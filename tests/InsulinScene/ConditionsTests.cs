@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using DorteBex.SyveVel.Effects;
 using Game.Game;
 using Game;
 using Insulin.Scene.Conditions.ConcreteConditions.AuxLight;

@@ -19,10 +19,9 @@ using SyveVel.Util.GlobalInfo.Content;
 using SyveVel.Util.FileSystem;
 using SyveVel.Util.RenderStates;
 using SyveVel.Common.Threading.Pool;
-using Insulin_1.Insulin;
 using Insulin.Scene.Object.Collision;
 using SyveVel.Util.GlobalInfo;
-using BrileTix.SyveVel.Common.Threading;
+using SyveVel.Common.Threading;
 
 namespace Insulin
 {

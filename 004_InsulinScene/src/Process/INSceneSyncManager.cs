@@ -1,4 +1,4 @@
-using BrileTix.SyveVel.Common.Threading;
+using SyveVel.Common.Threading;
 
 using System.Threading;
 

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Content;
 
-using DorteBex.SyveVel.Effects;
 
 namespace SyveVel.Effects
 {

@@ -129,13 +129,13 @@ namespace SyveVel.Dynamic.Waves
 
         public override string generateAdaptParametersDescriptor()
         {
-            return DalnoRio.SyveVel.Environment.Texture.BCSamplerUtils.generateDescriptionFromSamplers(samplers);
+            return SyveVel.Environment.Texture.BCSamplerUtils.generateDescriptionFromSamplers(samplers);
         }
 
         public override void processAdaptParametersDescriptor(string descriptor)
         {
             // Replaces the samplers passed to the constructor.
-            samplers = DalnoRio.SyveVel.Environment.Texture.BCSamplerUtils.generateSamplersFromDescription(descriptor);
+            samplers = SyveVel.Environment.Texture.BCSamplerUtils.generateSamplersFromDescription(descriptor);
         }
     }
 }

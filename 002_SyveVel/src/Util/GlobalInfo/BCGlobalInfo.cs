@@ -1,7 +1,6 @@
 using System;
 using SyveVel.Effects;
 using System.Collections.Generic;
-using DorteBex.SyveVel.Effects;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using SyveVel.Configuration;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using BrileTix.SyveVel.Common.Threading;
 
 namespace SyveVel.Common.Threading.Pool
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrileTix.SyveVel.Common.Threading;
 using SyveVel.Util;
 
 namespace SyveVel.Common.Threading.Pool

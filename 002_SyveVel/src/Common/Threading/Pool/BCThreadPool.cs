@@ -1,5 +1,4 @@
 using System.Threading;
-using BrileTix.SyveVel.Common.Threading;
 
 namespace SyveVel.Common.Threading.Pool
 {

@@ -4,7 +4,6 @@ using System.Threading;
 
 using SyveVel.Util.GlobalInfo;
 
-using BrileTix.SyveVel.Common.Threading;
 
 namespace SyveVel.Common.Threading.Pool
 {

@@ -77,13 +77,13 @@ namespace SyveVel.Environment.Light.NormalMap
 
         public override string generateAdaptParametersDescriptor()
         {
-            return DalnoRio.SyveVel.Environment.Texture.BCSamplerUtils.generateDescriptionFromSamplers(samplers);
+            return SyveVel.Environment.Texture.BCSamplerUtils.generateDescriptionFromSamplers(samplers);
         }
 
         public override void processAdaptParametersDescriptor(string descriptor)
         {
             // Replaces the whole dictionary. The sampler field is left unchanged.
-            samplers = DalnoRio.SyveVel.Environment.Texture.BCSamplerUtils.generateSamplersFromDescription(descriptor);
+            samplers = SyveVel.Environment.Texture.BCSamplerUtils.generateSamplersFromDescription(descriptor);
         }
     }
 }

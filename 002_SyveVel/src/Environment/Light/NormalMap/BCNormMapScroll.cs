@@ -110,13 +110,13 @@ namespace SyveVel.Environment.Light.NormalMap
 
         public override string generateAdaptParametersDescriptor()
         {
-            return DalnoRio.SyveVel.Environment.Texture.BCSamplerUtils.generateDescriptionFromSamplers(samplers);
+            return SyveVel.Environment.Texture.BCSamplerUtils.generateDescriptionFromSamplers(samplers);
         }
 
         public override void processAdaptParametersDescriptor(string descriptor)
         {
             // Replaces the whole dictionary, so samplers set in the constructor are lost.
-            samplers = DalnoRio.SyveVel.Environment.Texture.BCSamplerUtils.generateSamplersFromDescription(descriptor);
+            samplers = SyveVel.Environment.Texture.BCSamplerUtils.generateSamplersFromDescription(descriptor);
         }
     }
 }

@@ -1,7 +1,7 @@
 using SyveVel.Common;
 using SyveVel.Effects;
 using SyveVel.Environment.Texture.Feeder;
-using DalnoRio.SyveVel.Environment.Texture;
+using SyveVel.Environment.Texture;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
 

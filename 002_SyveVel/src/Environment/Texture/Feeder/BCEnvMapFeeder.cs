@@ -130,7 +130,7 @@ namespace SyveVel.Environment.Texture.Feeder
         /// </summary>
         public override string generateAdaptParametersDescriptor()
         {
-            return DalnoRio.SyveVel.Environment.Texture.BCSamplerUtils.generateDescriptionFromSamplers(samplers);
+            return SyveVel.Environment.Texture.BCSamplerUtils.generateDescriptionFromSamplers(samplers);
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace SyveVel.Environment.Texture.Feeder
         {
             // Replaces the whole dictionary; the sampler field set in the constructor is not
             // updated.
-            samplers = DalnoRio.SyveVel.Environment.Texture.BCSamplerUtils.generateSamplersFromDescription(descriptor);
+            samplers = SyveVel.Environment.Texture.BCSamplerUtils.generateSamplersFromDescription(descriptor);
         }
     }
 }

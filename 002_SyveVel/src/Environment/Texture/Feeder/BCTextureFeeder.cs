@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SyveVel.Effects;
 using SyveVel.Environment.Texture;
 using Microsoft.Xna.Framework.Graphics;
-using DalnoRio.SyveVel.Environment.Texture;
 
 namespace SyveVel.Environment.Texture.Feeder
 {

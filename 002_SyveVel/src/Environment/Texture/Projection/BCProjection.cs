@@ -1,7 +1,6 @@
 using SyveVel.Effects;
 using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Util;
-using DalnoRio.SyveVel.Environment.Texture;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

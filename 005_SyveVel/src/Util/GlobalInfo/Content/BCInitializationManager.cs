@@ -11,7 +11,6 @@ using SyveVel.Environment.Texture.Feeder;
 using SyveVel.Script;
 using SyveVel.Util.FileSystem;
 
-using DorteBex.SyveVel.Effects;
 
 namespace SyveVel.Util.GlobalInfo.Content
 {

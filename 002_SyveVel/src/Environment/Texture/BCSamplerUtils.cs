@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SyveVel.Environment.Texture.Feeder;
-namespace DalnoRio.SyveVel.Environment.Texture
+namespace SyveVel.Environment.Texture
 {
     /// <summary>
     /// The text format is name[descriptor] entries joined by '|', with no trailing separator.

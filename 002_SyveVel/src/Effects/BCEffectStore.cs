@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 
-namespace DorteBex.SyveVel.Effects
+namespace SyveVel.Effects
 {
     /// <summary>
     /// Compiled effect bytecode keyed by name, sharing one pool so shared parameters are common to

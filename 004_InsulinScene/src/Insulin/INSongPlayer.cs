@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Media;
 
 using SyveVel.Util;
 
-namespace Insulin_1.Insulin
+namespace Insulin
 {
     //Class used to play songs
     public class INSongPlayer

@@ -1,7 +1,7 @@
 using System.Threading;
 using SyveVel.Util;
 
-namespace BrileTix.SyveVel.Common.Threading
+namespace SyveVel.Common.Threading
 {
     public class BCAutoResetEvent
     {
