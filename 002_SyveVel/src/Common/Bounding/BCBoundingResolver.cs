@@ -1,4 +1,6 @@
 using SyveVel.Environment.Mesh;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace SyveVel.Common.Bounding
 {
