@@ -669,7 +669,6 @@ namespace SyveVelTests
             Assert.Equal(new[] { "Shader.Light.Ambient$&Shader.ColorSet$", "Shader.ColorSet$" }, missing.Split('\n', StringSplitOptions.RemoveEmptyEntries));
         }
 
-        // issue 12, item 1
         [Fact]
         public void GeneratedHeadersAreIncludedFromWhereTheProgramsConfigWritesThem()
         {
@@ -681,7 +680,6 @@ namespace SyveVelTests
             Assert.Contains("uniform extern float4x4 transforms[32];", generated("Include/Buffer32.fxh"));
         }
 
-        // issue 12, item 2
         [Fact]
         public void RepeatedHeaderWithoutAPrefixerIsReadWhereItIs()
         {
@@ -692,7 +690,6 @@ namespace SyveVelTests
             Assert.Contains("\tambient(output.color_out);", source);
         }
 
-        // issue 12, item 3
         [Fact]
         public void AnisotropicSamplersWriteTheirLevel()
         {
@@ -709,7 +706,6 @@ namespace SyveVelTests
             Assert.Contains("    MaxAnisotropy=4;", generated("Include/MultiALP4CC.fxh"));
         }
 
-        // issue 12, item 4
         [Fact]
         public void RemovableBlocksAndInlineMarkersGoWhenTheirPartsAreOff()
         {
@@ -725,7 +721,6 @@ namespace SyveVelTests
             Assert.DoesNotContain("lit *= lightSpot;", header);
         }
 
-        // issue 12, item 5; composing effect source
         [Fact]
         public void ComposedSourceOutputsThePixelFunctionsInoutParameters()
         {
