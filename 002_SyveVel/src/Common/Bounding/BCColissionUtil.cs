@@ -17,13 +17,13 @@ namespace SyveVel.Common.Bounding {
 		public const byte CIRCLE_BOX_TRANSIT = 1 << 2;
 
 		/// <summary>
-		/// Despite the names, the box extends from -AABBWidth to +AABBWidth on X, so the widths act
-		/// as half sizes here. Touching an edge is not an intersection.
+		/// The box extends from -halfWidth to +halfWidth on X and from -halfHeight to +halfHeight
+		/// on Y. Touching an edge is not an intersection.
 		/// </summary>
-		public static bool segmentVsCenteredAABBIntersection(Vector2 segmentStart, Vector2 segmentEnd, float AABBWidth, float AABBHeigth) {
+		public static bool segmentVsCenteredAABBIntersection(Vector2 segmentStart, Vector2 segmentEnd, float halfWidth, float halfHeight) {
 			if(
-			SegmentVsSegment1DIntersection(segmentStart.X, segmentEnd.X, -AABBWidth, AABBWidth)
-			&& SegmentVsSegment1DIntersection(segmentStart.Y, segmentEnd.Y, -AABBHeigth, AABBHeigth)) {
+			SegmentVsSegment1DIntersection(segmentStart.X, segmentEnd.X, -halfWidth, halfWidth)
+			&& SegmentVsSegment1DIntersection(segmentStart.Y, segmentEnd.Y, -halfHeight, halfHeight)) {
 				return true;
 			}
 			return false;
