@@ -89,10 +89,10 @@ namespace SyveVel.AI.SteeringBehaviors
 				obstacle, out perimeterPos, out parameterPos);
 			
 			startingPos = Vector2.Zero;
-			startingPos.X = (float)(obstacle.perimeter[perimeterPos].a.X +
-				(obstacle.perimeter[perimeterPos].b.X - obstacle.perimeter[perimeterPos].a.X) * parameterPos);
-			startingPos.Y = (float)(obstacle.perimeter[perimeterPos].a.Z +
-				(obstacle.perimeter[perimeterPos].b.Z - obstacle.perimeter[perimeterPos].a.Z) * parameterPos);
+			startingPos.X = obstacle.perimeter[perimeterPos].a.X +
+				(obstacle.perimeter[perimeterPos].b.X - obstacle.perimeter[perimeterPos].a.X) * parameterPos;
+			startingPos.Y = obstacle.perimeter[perimeterPos].a.Z +
+				(obstacle.perimeter[perimeterPos].b.Z - obstacle.perimeter[perimeterPos].a.Z) * parameterPos;
 
 			// obstacle has not yet been secured
 			if (Vector2.DistanceSquared(agent.getPosition2D(), startingPos) > minSeekDistanceSQ)
@@ -189,10 +189,10 @@ namespace SyveVel.AI.SteeringBehaviors
 				// target, so the agent stays at the edge nearest the seeker.
 				if (intersects)
 				{
-					closestPoint.X = (float)(obstacle.perimeter[pos].a.X + 
-						(obstacle.perimeter[pos].b.X - obstacle.perimeter[pos].a.X) * parameter2);
-					closestPoint.Y = (float)(obstacle.perimeter[pos].a.Z + 
-						(obstacle.perimeter[pos].b.Z - obstacle.perimeter[pos].a.Z) * parameter2);
+					closestPoint.X = obstacle.perimeter[pos].a.X + 
+						(obstacle.perimeter[pos].b.X - obstacle.perimeter[pos].a.X) * parameter2;
+					closestPoint.Y = obstacle.perimeter[pos].a.Z + 
+						(obstacle.perimeter[pos].b.Z - obstacle.perimeter[pos].a.Z) * parameter2;
 					perimeterIndex = pos;
 					parameter = parameter2;
 				}
@@ -248,10 +248,10 @@ namespace SyveVel.AI.SteeringBehaviors
 				}
 
 				// set the desired position
-				desiredPosition.X = (float)(obstacle.perimeter[pos].a.X +
-					(obstacle.perimeter[pos].b.X - obstacle.perimeter[pos].a.X) * parameter2);
-                desiredPosition.Y = (float)(obstacle.perimeter[pos].a.Z +
-					(obstacle.perimeter[pos].b.Z - obstacle.perimeter[pos].a.Z) * parameter2);
+				desiredPosition.X = obstacle.perimeter[pos].a.X +
+					(obstacle.perimeter[pos].b.X - obstacle.perimeter[pos].a.X) * parameter2;
+                desiredPosition.Y = obstacle.perimeter[pos].a.Z +
+					(obstacle.perimeter[pos].b.Z - obstacle.perimeter[pos].a.Z) * parameter2;
 
 				// desired position has been secured
 				if (Vector2.DistanceSquared(agent.getPosition2D(), desiredPosition) <

@@ -202,8 +202,8 @@ namespace SyveVel.Environment.Terrain
 				pos.Z += BCMathUtil.EPSILON;
 			}
 
-			x = (int)(((float)pos.X + ((float)cols * dx) / 2f) / dx);
-			z = (int)(((float)-pos.Z + ((float)rows * dz) / 2f) / dz);
+			x = (int)((pos.X + ((float)cols * dx) / 2f) / dx);
+			z = (int)((-pos.Z + ((float)rows * dz) / 2f) / dz);
 			return ((x + z * cols) * 6);
 		}
 		#region get face info method
@@ -279,7 +279,7 @@ namespace SyveVel.Environment.Terrain
                     f0 = B.Y - A.Y;
                     f1 = C.Y - A.Y;
                     // Plane through A using edge slopes along sX and sZ.
-                    pos.Y = (float)A.Y + sX * f0 + sZ * f1;
+                    pos.Y = A.Y + sX * f0 + sZ * f1;
                     return true;
                 }
                 else
@@ -288,7 +288,7 @@ namespace SyveVel.Environment.Terrain
                     f1 = B.Y - D.Y;
                     // Same plane fit measured from the opposite corner D, so the weights are
                     // flipped to 1 - s.
-                    pos.Y = (float)D.Y + (1 - sX) * f0 + (1 - sZ) * f1;
+                    pos.Y = D.Y + (1 - sX) * f0 + (1 - sZ) * f1;
                     return true;
                 }
             }

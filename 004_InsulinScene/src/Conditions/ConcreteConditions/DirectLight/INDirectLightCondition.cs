@@ -131,7 +131,7 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.DirectLight
             INEngine.instance.device.Clear(
                 Microsoft.Xna.Framework.Graphics.ClearOptions.DepthBuffer | 
                 Microsoft.Xna.Framework.Graphics.ClearOptions.Target,
-                Microsoft.Xna.Framework.Graphics.Color.White, 1.0f, (int)0
+                Microsoft.Xna.Framework.Graphics.Color.White, 1.0f, 0
             );
 
             INSceneNode<D> node = null;

@@ -25,7 +25,7 @@ namespace SyveVel.Util.Menu.Container.LayoutManager
         {
             Vector2 relativePreferedSize = this.getRelativePreferedSize(mainViewport);
             // Aspect ratio of the preferred size; e.g. preferred 0.4 x 0.2 gives 2.
-            float num = ((float) relativePreferedSize.X) / ((float) relativePreferedSize.Y);
+            float num = relativePreferedSize.X / relativePreferedSize.Y;
             // First fill the full width, then derive height; if that is too tall, fit to height
             // instead. With ratio 2 in a 0.6 x 0.2 area: height 0.3 exceeds 0.2, so the size
             // becomes 0.4 x 0.2.
