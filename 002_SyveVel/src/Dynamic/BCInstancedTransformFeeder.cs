@@ -73,8 +73,7 @@ namespace SyveVel.Dynamic
                 effect.getParametersList()[getGlobalPosition()] = parameters;
             }
 
-            object o = caller.getFeedParameter("instance.batch");
-            BCPooledCounter counter = (BCPooledCounter)o;
+            BCPooledCounter counter = (BCPooledCounter)caller.getFeedParameter("instance.batch");
             int quantity = counter.count;
             // The counter is returned to its pool right after the count is read; it must not be
             // used afterwards.

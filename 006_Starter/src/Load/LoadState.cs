@@ -65,8 +65,7 @@ namespace Starter.Load
 
         public override void enterState()
         {
-            Thread thread = new Thread(this.load);
-            thread.Start();
+            new Thread(this.load).Start();
         }
 
         public void load()

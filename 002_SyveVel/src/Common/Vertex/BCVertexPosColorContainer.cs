@@ -81,8 +81,7 @@ namespace SyveVel.Common.Vertex
 		/// </summary>
 		public BCVertexContainer cloneContainer()
 		{
-			BCVertexPosColorContainer container = new BCVertexPosColorContainer();
-			return container;
+			return new BCVertexPosColorContainer();
 		}
 
 		public Microsoft.Xna.Framework.Graphics.VertexElement[] getVertexElements()

@@ -97,8 +97,7 @@ namespace SyveVel.Common.Vertex
 
         public BCVertexUsage[] getVertexUsages()
         {
-            BCVertexUsage[] usages = new BCVertexUsage[] { BCVertexUsage.POSITION };
-            return usages;
+            return new BCVertexUsage[] { BCVertexUsage.POSITION };
         }
 
         /// <summary>
@@ -119,8 +118,7 @@ namespace SyveVel.Common.Vertex
 
         public BCVertexComponent[] getVertex(int pos)
         {
-            BCVertexComponent[] toret = new BCVertexComponent[]{BCVertexComponent.init(BCVertexUsage.POSITION, BCVertexUtil.toFloatArray(vertices[pos].pos))};
-            return toret;
+            return new BCVertexComponent[]{BCVertexComponent.init(BCVertexUsage.POSITION, BCVertexUtil.toFloatArray(vertices[pos].pos))};
         }
     }
 }

@@ -115,8 +115,7 @@ namespace SyveVel.Common.Vertex
 			float denom = (d0.X * d1.Y / d0.Y) - d1.X;
 			denom = BCMathUtil.epsilonize (denom);
 			float t1 = q / denom;
-			Vector2 res = new Vector2 (p1.X + d1.X * t1, p1.Y + d1.Y * t1);
-			return res;
+			return new Vector2 (p1.X + d1.X * t1, p1.Y + d1.Y * t1);
 		}
 
 		public static void projectToTrianglePlane (Vector3 a, Vector3 b, Vector3 c, Ray r, out float? distance, out Nullable<Vector3> p)

@@ -61,8 +61,7 @@ namespace SyveVel.Common.Threading.Pool
             for (int i = 0; i < threadCount; i++)
             {
                 workers[i] = new BCWorkerThread(this, i);
-                ThreadStart task = new ThreadStart(workers[i].run);
-                workers[i].thread = new Thread(task);
+                workers[i].thread = new Thread(workers[i].run);
                 workers[i].thread.Name = "" + i;
                 workers[i].thread.Start();
             }

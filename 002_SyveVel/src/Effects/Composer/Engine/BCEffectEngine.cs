@@ -63,8 +63,7 @@ namespace SyveVel.Effects.Composer.Engine
 
             // Effects created from the store share its pool, so their shared parameters are
             // common.
-            Effect effect = new Effect(device, content, CompilerOptions.None, BCGlobalInfo.instance.effectStore.storePool);
-            return effect;
+            return new Effect(device, content, CompilerOptions.None, BCGlobalInfo.instance.effectStore.storePool);
         }
 
         /// <summary>
