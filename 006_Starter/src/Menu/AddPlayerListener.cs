@@ -22,11 +22,11 @@ namespace Starter.Menu
             if (playersComponent.getValue() < 4)
             {
                 playersComponent.setValue(playersComponent.getValue() + 1);
-                menuState.playSound(0);
+                menuState.playSound(MenuState.MOVE_HORIZONTAL_SOUND);
             }
             else
             {
-                menuState.playSound(4);
+                menuState.playSound(MenuState.ERROR_SOUND);
             }
         }
     }

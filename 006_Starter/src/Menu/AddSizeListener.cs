@@ -27,12 +27,12 @@ namespace Starter.Menu
             if (total <= customGame.menuState.game.getCurrentChallenge() * customGame.menuState.game.sizePerLevel)
             {
                 customGame.totalSize.setValue(total);
-                customGame.menuState.playSound(0);
+                customGame.menuState.playSound(MenuState.MOVE_HORIZONTAL_SOUND);
             }
             else
             {
                 numberComponent.setValue(numberComponent.getValue() - 1);
-                customGame.menuState.playSound(4);
+                customGame.menuState.playSound(MenuState.ERROR_SOUND);
             }
         }
     }

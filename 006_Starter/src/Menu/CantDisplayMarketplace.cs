@@ -52,7 +52,7 @@ namespace Starter.Menu
 
             // The target is set to the main menu here. displayNoMarketplaceMessage replaces it
             // with the caller's screen before every display.
-            transition = new GamePadFadeTransitionListener(menuState, 2, menuState.fadeLayout, okLabel, menuState.mainMenu.mainComponent, menuState.mainMenu.startGame);
+            transition = new GamePadFadeTransitionListener(menuState, MenuState.SELECT_SOUND, menuState.fadeLayout, okLabel, menuState.mainMenu.mainComponent, menuState.mainMenu.startGame);
 
             // The same listener handles both A and B, so either button dismisses the message.
             okLabel.addGamePadActivationListener(transition, BCGamePadGesture.A);
@@ -122,7 +122,7 @@ namespace Starter.Menu
                 menuState.menuManager_1.getFocused().unselect();
                 okLabel.select();
                 menuState.menuManager_1.setFocused(okLabel);
-                menuState.playSound(4);
+                menuState.playSound(MenuState.ERROR_SOUND);
                 return true;
             }
             return false;

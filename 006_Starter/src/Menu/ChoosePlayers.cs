@@ -76,7 +76,7 @@ namespace Starter.Menu
             // B on slot 1 goes back to the custom-game menu with sound 3. A on slot 1 starts the
             // match.
             pressA_1.addGamePadActivationListener(
-                new GamePadFadeTransitionListener(menuState, 3, menuState.fadeLayout,
+                new GamePadFadeTransitionListener(menuState, MenuState.BACK_SOUND, menuState.fadeLayout,
                                                 pressA_1, menuState.customGame.mainComponent, menuState.customGame.firstComponent), BCGamePadGesture.B);
 
             pressA_1.addGamePadActivationListener(new StartCustomGameListener(menuState), BCGamePadGesture.A);

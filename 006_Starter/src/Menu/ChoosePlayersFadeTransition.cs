@@ -8,7 +8,7 @@ namespace Starter.Menu
         public ChoosePlayersFadeTransition(BCFadeLayoutManager fadeLayout,
             BCComponent fromComponent, BCComponent toMenu,
             BCComponent toComponent, ChoosePlayers choosePlayers)
-            : base(choosePlayers.menuState, 2, fadeLayout, fromComponent, toMenu, toComponent, choosePlayers)
+            : base(choosePlayers.menuState, MenuState.SELECT_SOUND, fadeLayout, fromComponent, toMenu, toComponent, choosePlayers)
         {
         }
 

@@ -81,17 +81,17 @@ namespace Starter.Menu
             grid.addComponent(continueLabel);
             // B on either label fades back with transition index 3, while continueTransition below
             // uses 2; the targets stay null until displayFullGameDescription fills them in.
-            buyBackTransition = new GamePadFadeTransitionListener(menuState, 3, menuState.fadeLayout, buyGameLabel, null, null);
+            buyBackTransition = new GamePadFadeTransitionListener(menuState, MenuState.BACK_SOUND, menuState.fadeLayout, buyGameLabel, null, null);
             buyGameLabel.addGamePadActivationListener(buyBackTransition, BCGamePadGesture.B);
             // RIGHT on the buy label and LEFT on the continue label move focus between the only
             // two choices.
             buyGameLabel.addGamePadActivationListener(new GamepadTransitionListener(buyGameLabel, continueLabel, menuState), BCGamePadGesture.RIGHT);
 
-            continueBackTransition = new GamePadFadeTransitionListener(menuState, 3, menuState.fadeLayout, continueLabel, null, null);
+            continueBackTransition = new GamePadFadeTransitionListener(menuState, MenuState.BACK_SOUND, menuState.fadeLayout, continueLabel, null, null);
             continueLabel.addGamePadActivationListener(continueBackTransition, BCGamePadGesture.B);
             continueLabel.addGamePadActivationListener(new GamepadTransitionListener(continueLabel, buyGameLabel, menuState), BCGamePadGesture.LEFT);
 
-            continueTransition = new GamePadFadeTransitionListener(menuState, 2, menuState.fadeLayout, continueLabel, null, null);
+            continueTransition = new GamePadFadeTransitionListener(menuState, MenuState.SELECT_SOUND, menuState.fadeLayout, continueLabel, null, null);
             // Kept in fields rather than attached here because the A binding on continueLabel is
             // chosen per call in displayFullGameDescription.
             exitListener = new ExitListener(menuState.game);
@@ -184,7 +184,7 @@ namespace Starter.Menu
                 menuState.menuManager_1.getFocused().unselect();
                 buyGameLabel.select();
                 menuState.menuManager_1.setFocused(buyGameLabel);
-                menuState.playSound(2);
+                menuState.playSound(MenuState.SELECT_SOUND);
                 return true;
             }
             return false;

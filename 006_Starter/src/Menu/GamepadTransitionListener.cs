@@ -28,7 +28,7 @@ namespace Starter.Menu
             // focus is updated last.
             fromComponent.unselect();
             toComponent.select();
-            menuState.playSound(1);
+            menuState.playSound(MenuState.MOVE_VERTICAL_SOUND);
             menuEvent.menuManager.setFocused(toComponent);
         }
 

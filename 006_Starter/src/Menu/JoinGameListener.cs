@@ -23,11 +23,11 @@ namespace Starter.Menu
                 // because it has already joined or because the slots are full.
                 if (choosePlayers.addPlayer(menuEvent.playerIndex))
                 {
-                    choosePlayers.menuState.playSound(2);
+                    choosePlayers.menuState.playSound(MenuState.SELECT_SOUND);
                 }
                 else
                 {
-                    choosePlayers.menuState.playSound(4);
+                    choosePlayers.menuState.playSound(MenuState.ERROR_SOUND);
                 }
             }
         }

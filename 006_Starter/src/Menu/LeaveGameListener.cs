@@ -21,11 +21,11 @@ namespace Starter.Menu
                 // list.
                 if (choosePlayers.removePlayer(menuEvent.playerIndex))
                 {
-                    choosePlayers.menuState.playSound(3);
+                    choosePlayers.menuState.playSound(MenuState.BACK_SOUND);
                 }
                 else
                 {
-                    choosePlayers.menuState.playSound(4);
+                    choosePlayers.menuState.playSound(MenuState.ERROR_SOUND);
                 }
             }
         }

@@ -123,7 +123,7 @@ namespace Starter.Menu
 
         private void addBackBehavior(BCComponent component)
         {
-            component.addGamePadActivationListener(new GamePadFadeTransitionListener(menuState, 3, menuState.fadeLayout,
+            component.addGamePadActivationListener(new GamePadFadeTransitionListener(menuState, MenuState.BACK_SOUND, menuState.fadeLayout,
                                                                   component, 
                                                                   menuState.mainMenu.mainComponent,
                                                                   menuState.mainMenu.startGame), BCGamePadGesture.B);

@@ -124,7 +124,7 @@ namespace Starter.Menu
         /// </summary>
         private void addBackBehavior(BCComponent component, MenuState menuState)
         {
-            component.addGamePadActivationListener(new GamePadFadeTransitionListener(menuState, 3, menuState.fadeLayout, component, menuState.mainMenu.mainComponent, menuState.mainMenu.startGame), BCGamePadGesture.B);
+            component.addGamePadActivationListener(new GamePadFadeTransitionListener(menuState, MenuState.BACK_SOUND, menuState.fadeLayout, component, menuState.mainMenu.mainComponent, menuState.mainMenu.startGame), BCGamePadGesture.B);
         }
 
         /// <summary>

@@ -32,27 +32,27 @@ namespace Starter.Menu {
 
             //fromPage -> pag 1
             fromComponent.addGamePadActivationListener(
-                new GamePadFadeTransitionListener(menuState, 2, fadeLayout,
+                new GamePadFadeTransitionListener(menuState, MenuState.SELECT_SOUND, fadeLayout,
                 fromComponent, mainComponent_1, mainButton_1), BCGamePadGesture.A);
 
             //pag 1 -> pag 2
             mainButton_1.addGamePadActivationListener(
-                new GamePadFadeTransitionListener(menuState, 2, fadeLayout,
+                new GamePadFadeTransitionListener(menuState, MenuState.SELECT_SOUND, fadeLayout,
                 mainButton_1, mainComponent_2, mainButton_2), BCGamePadGesture.A);
 
             //pag 1 -> fromPage (return / undo)
             mainButton_1.addGamePadActivationListener(
-                new GamePadFadeTransitionListener(menuState, 3, fadeLayout,
+                new GamePadFadeTransitionListener(menuState, MenuState.BACK_SOUND, fadeLayout,
                 mainButton_1, fromMenu, fromComponent), BCGamePadGesture.B);
 
             //pag 2 -> pag 1 (return / undo)
             mainButton_2.addGamePadActivationListener(
-                new GamePadFadeTransitionListener(menuState, 3, fadeLayout,
+                new GamePadFadeTransitionListener(menuState, MenuState.BACK_SOUND, fadeLayout,
                 mainButton_2, mainComponent_1, mainButton_1), BCGamePadGesture.B);
 
             //pag 2 --> fromPage
             mainButton_2.addGamePadActivationListener(
-                new GamePadFadeTransitionListener(menuState, 2, fadeLayout,
+                new GamePadFadeTransitionListener(menuState, MenuState.SELECT_SOUND, fadeLayout,
                 mainButton_2, fromMenu, fromComponent), BCGamePadGesture.A);
         }
 

@@ -25,7 +25,7 @@ namespace Starter.Menu
             {
                 menuState.fullGameDescription.displayFullGameDescription(menuState.mainMenu.mainComponent,
                     menuState.mainMenu.startGame, false);
-                menuState.playSound(2);
+                menuState.playSound(MenuState.SELECT_SOUND);
             }
             else
             {
@@ -34,7 +34,7 @@ namespace Starter.Menu
                 // The load task and its target state "GAME" must be set before switching to
                 // "LOADING".
                 menuState.game.stateMachine.setState("LOADING");
-                menuState.playSound(2);
+                menuState.playSound(MenuState.SELECT_SOUND);
             }
         }
     }

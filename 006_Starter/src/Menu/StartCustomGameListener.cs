@@ -30,7 +30,7 @@ namespace Starter.Menu
                 LoadState loadState = (LoadState)menuState.game.stateMachine.getState("LOADING");
                 loadState.setLoadTask(new CustomGameLoadTask(menuState.gameCreator), "GAME");
                 menuState.game.stateMachine.setState("LOADING");
-                menuState.playSound(2);
+                menuState.playSound(MenuState.SELECT_SOUND);
             }
         }
     }

@@ -18,9 +18,9 @@ namespace Starter.Menu
         public void onActivation(BCGamePadEvent menuEvent)
         {
             if (levelSelect.reverseLevel()) {
-                levelSelect.menuState.playSound(0);
+                levelSelect.menuState.playSound(MenuState.MOVE_HORIZONTAL_SOUND);
             } else {
-                levelSelect.menuState.playSound(4);
+                levelSelect.menuState.playSound(MenuState.ERROR_SOUND);
             }
             levelSelect.selectLevelNumber.setValue(levelSelect.getLevel());
         }

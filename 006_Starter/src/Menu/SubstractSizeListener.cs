@@ -26,11 +26,11 @@ namespace Starter.Menu
             if (numberComponent.getValue() > minimumValue)
             {
                 numberComponent.setValue(numberComponent.getValue() - 1);
-                customGame.menuState.playSound(0);
+                customGame.menuState.playSound(MenuState.MOVE_HORIZONTAL_SOUND);
             }
             else
             {
-                customGame.menuState.playSound(4);
+                customGame.menuState.playSound(MenuState.ERROR_SOUND);
             }
             int total = customGame.sizeX.getValue() * customGame.sizeY.getValue() * customGame.sizeZ.getValue();
             customGame.totalSize.setValue(total);

@@ -8,7 +8,7 @@ namespace Starter.Menu
         public ToCustomGameTransitionListener(BCFadeLayoutManager fadeLayout,
             BCComponent fromComponent, BCComponent toMenu,
             BCComponent toComponent, CustomGame customGame)
-            : base(customGame.menuState, 2, fadeLayout, fromComponent, toMenu, toComponent, customGame)
+            : base(customGame.menuState, MenuState.SELECT_SOUND, fadeLayout, fromComponent, toMenu, toComponent, customGame)
         {
         }
 

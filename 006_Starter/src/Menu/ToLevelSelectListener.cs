@@ -13,7 +13,7 @@ namespace Starter.Menu
     public class ToLevelSelectListener : GamePadFadeTransitionListener
     {
         public ToLevelSelectListener(BCFadeLayoutManager fadeLayout, BCComponent fromComponent, BCComponent toMenu, BCComponent toComponent, LevelSelect levelSelect)
-            : base(levelSelect.menuState, 2, fadeLayout, fromComponent, toMenu, toComponent, levelSelect)
+            : base(levelSelect.menuState, MenuState.SELECT_SOUND, fadeLayout, fromComponent, toMenu, toComponent, levelSelect)
         {
         }
 

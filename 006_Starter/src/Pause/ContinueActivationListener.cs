@@ -19,7 +19,7 @@ namespace Starter.Pause
             // menu state that owns it.
             game.stateMachine.setState("GAME");
             MenuState menu = (MenuState)this.game.stateMachine.getState("MENU");
-            menu.playSound(2);
+            menu.playSound(MenuState.SELECT_SOUND);
         }
     }
 }

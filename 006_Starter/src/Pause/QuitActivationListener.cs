@@ -25,7 +25,7 @@ namespace Starter.Pause
             menu.menuManager_1.setFocused(menu.mainMenu.startGame);
             menu.mainMenu.startGame.select();
             game.stateMachine.setState("MENU");
-            menu.playSound(2);
+            menu.playSound(MenuState.SELECT_SOUND);
         }
     }
 }
