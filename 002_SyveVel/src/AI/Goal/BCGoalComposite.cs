@@ -22,20 +22,20 @@ namespace SyveVel.AI.Goal{
 		}
 
 		/// <summary>
-		/// Adding any subgoal resets it and puts this composite's status back to 0.
+		/// Adding any subgoal resets it and puts this composite's status back to ACTIVE.
 		/// </summary>
 		public override void addSubgoalBottom(BCGoal subgoal, GameTime gameTime){
 			subgoal.reset(gameTime);
 
 			subGoalList.AddLast(subgoal);
-			status = 0;
+			status = BCGoalStatus.ACTIVE;
 		}
 
 		public override void addSubgoalTop(BCGoal subgoal, GameTime gameTime){
 			subgoal.reset(gameTime);
 
 			subGoalList.AddFirst(subgoal);
-			status = 0;
+			status = BCGoalStatus.ACTIVE;
 		}
 
 		public void removeAllSubgoals(GameTime time){
@@ -49,14 +49,14 @@ namespace SyveVel.AI.Goal{
 		}
 
 		/// <summary>
-		/// Pops from the front only while status is 2 or 3. The first goal with another status
-		/// stops the sweep, even if goals behind it are 2 or 3.
+		/// Pops from the front only while status is COMPLETED or FAILED. The first goal with another
+		/// status stops the sweep, even if goals behind it are COMPLETED or FAILED.
 		/// </summary>
 		protected void removeInvalidGoals(GameTime time){
 			while(subGoalList.Count() > 0){
 				LinkedListNode<BCGoal> head = subGoalList.First();
 
-				if(head.Value.status == 2 || head.Value.status == 3){
+				if(head.Value.status == BCGoalStatus.COMPLETED || head.Value.status == BCGoalStatus.FAILED){
 					head.Value.terminate(time);
             
 					subGoalList.Remove(head);
@@ -74,16 +74,16 @@ namespace SyveVel.AI.Goal{
 				
 				int subgoalStatus = head.Value.process(time);
 
-				// A front goal returning 2 with more goals queued reports 0, so the composite
-				// keeps running. The finished goal is removed on the next call. An empty list
-				// returns 2.
-				if(subgoalStatus == 2 && subGoalList.Count() > 1){
-					return 0;
+				// A front goal returning COMPLETED with more goals queued reports ACTIVE, so the
+				// composite keeps running. The finished goal is removed on the next call. An empty
+				// list returns COMPLETED.
+				if(subgoalStatus == BCGoalStatus.COMPLETED && subGoalList.Count() > 1){
+					return BCGoalStatus.ACTIVE;
 				}else{
 					return subgoalStatus;
 				}
 			}else{
-				return 2;
+				return BCGoalStatus.COMPLETED;
 			}
 		}
 	}

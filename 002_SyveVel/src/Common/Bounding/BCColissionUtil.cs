@@ -306,7 +306,7 @@ namespace SyveVel.Common.Bounding {
 		Vector2 velocity
 	) {
 		// Swept test: check the start position, then the end position, then tunneling in between.
-		byte intersection = 0;
+		byte intersection = CIRCLE_BOX_NOTHING;
 		Vector2 tempVec = Vector2.Zero;
 
 		// check for start intersection
@@ -325,7 +325,7 @@ namespace SyveVel.Common.Bounding {
 		}
 
 		// Tunneling is only tested when neither end position overlaps.
-		if(intersection != 0) {
+		if(intersection != CIRCLE_BOX_NOTHING) {
 			return intersection;
 		}
 

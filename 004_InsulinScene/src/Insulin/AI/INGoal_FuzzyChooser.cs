@@ -167,7 +167,7 @@ namespace Insulin.AI
                 addSubgoalBottom(bestGoal, time);
             }
 
-            status = 0;
+            status = BCGoalStatus.ACTIVE;
         }
 
         public override int process(GameTime time)

@@ -993,9 +993,9 @@ namespace SyveVel.Common.Bounding.Ellipse
 
             byte ss1 = BCColissionUtil.circleBoxIntersection(vv, 1, center, Math.Abs(end.X - start.X), Math.Abs(end.Z - start.Z), vv2);
 
-            if (ss1 == 0)
+            if (ss1 == BCColissionUtil.CIRCLE_BOX_NOTHING)
             {
-                return 0;
+                return BCColissionUtil.CIRCLE_BOX_NOTHING;
             }
 
             center = new Vector2((end.X + start.X) / 2, (end.Y + start.Y) / 2);
@@ -1004,9 +1004,9 @@ namespace SyveVel.Common.Bounding.Ellipse
 
             byte ss2 = BCColissionUtil.circleBoxIntersection(vv, 1, center, Math.Abs(end.X - start.X), Math.Abs(end.Y - start.Y), vv2);
 
-            if (ss2 == 0)
+            if (ss2 == BCColissionUtil.CIRCLE_BOX_NOTHING)
             {
-                return 0;
+                return BCColissionUtil.CIRCLE_BOX_NOTHING;
             }
 
             center = new Vector2((end.Y + start.Y) / 2, (end.Z + start.Z) / 2);
@@ -1015,9 +1015,9 @@ namespace SyveVel.Common.Bounding.Ellipse
 
             byte ss3 = BCColissionUtil.circleBoxIntersection(vv, 1, center, Math.Abs(end.Y - start.Y), Math.Abs(end.Z - start.Z), vv2);
 
-            if (ss3 == 0)
+            if (ss3 == BCColissionUtil.CIRCLE_BOX_NOTHING)
             {
-                return 0;
+                return BCColissionUtil.CIRCLE_BOX_NOTHING;
             }
 
             return (byte)(ss2 & ss1 & ss3);

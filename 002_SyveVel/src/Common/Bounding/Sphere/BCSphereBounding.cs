@@ -105,15 +105,15 @@ namespace SyveVel.Common.Bounding.Sphere {
     }     
 
     protected override void ContainsImpl(BCBoundingVolume volume, out ContainmentType result, out bool known) {
-      // Type codes follow the casts: 0 is a cube, 1 an ellipse and 2 a sphere. Any other type is
-      // reported as not known, so the other volume answers.
-      if (volume.type == 0) {
+      // Any type other than a cube, an ellipse or a sphere is reported as not known, so the
+      // other volume answers.
+      if (volume.type == BoundingInt.CUBE) {
         result = this.getTransformedBounding().Contains(((BCCubeBounding)volume).getTransformedBounding());
         known = true;
-      } else if (volume.type == 1) {
+      } else if (volume.type == BoundingInt.ELLIPSE) {
         result = this.getTransformedBounding().Contains(( (SyveVel.Common.Bounding.Ellipse.BCEllipseBounding) volume ).getTransformedBounding());
         known = true;
-      } else if (volume.type == 2) {
+      } else if (volume.type == BoundingInt.SPHERE) {
         result = this.getTransformedBounding().Contains(((BCSphereBounding)volume).getTransformedBounding());
         known = true;        
       } else {
@@ -123,13 +123,13 @@ namespace SyveVel.Common.Bounding.Sphere {
     }
 
     protected override void IntersectsImpl(BCBoundingVolume volume, out bool result, out bool known) {
-      if (volume.type == 0) {
+      if (volume.type == BoundingInt.CUBE) {
         result = this.Intersects( ((BCCubeBounding)volume).getTransformedBounding() );
         known = true;
-      } else if (volume.type == 1) {
+      } else if (volume.type == BoundingInt.ELLIPSE) {
         result = ( (SyveVel.Common.Bounding.Ellipse.BCEllipseBounding) volume ).getTransformedBounding().Intersects(this.getTransformedBounding());
         known = true;
-      } else if (volume.type == 2) {
+      } else if (volume.type == BoundingInt.SPHERE) {
         result = ((BCSphereBounding)volume).getTransformedBounding().Intersects(this.getTransformedBounding());
         known = true;
       } else {

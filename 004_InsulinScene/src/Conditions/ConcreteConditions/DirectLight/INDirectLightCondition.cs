@@ -52,7 +52,7 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.DirectLight
             }
 
             this.mainLight = new BCBasicLight();
-            this.mainLight.type = 0;
+            this.mainLight.type = BCBasicLight.DIRECTIONAL_LIGHT;
             this.mainLight.diff = script.getColor("light-diff");
             this.mainLight.specEnable = script.getBoolean("light-spec-enable");
             if (this.mainLight.specEnable) {

@@ -30,7 +30,7 @@ namespace Insulin.Scene.Conditions.ConcreteConditions.AuxLight.Locators
             {
                 light.spec = conditionScript.getColor("aux-light-spec-color");
             }
-            light.type = 1;
+            light.type = BCBasicLight.POSITIONAL_LIGHT;
             light.useShadows = false;
 
             light.isVariable = false;
