@@ -157,9 +157,9 @@ namespace SyveVel.Util.Tools.OctreeDivider
                     {
                         BoundingBox box = leaf.bounding.getTransformedBounding();
 
-                        // A triangle goes to the first leaf that strictly contains any of its
-                        // corners; it is not split. A triangle with every corner on a boundary or
-                        // outside all leaves is dropped.
+                        // A triangle goes to the first leaf that contains any of its corners (a
+                        // corner on the leaf's faces counts); it is not split. A triangle with every
+                        // corner outside all leaves is dropped.
                         if (box.Contains(v1).Equals(ContainmentType.Contains) ||
                             box.Contains(v2).Equals(ContainmentType.Contains) ||
                             box.Contains(v3).Equals(ContainmentType.Contains))
