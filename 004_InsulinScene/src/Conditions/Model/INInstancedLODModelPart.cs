@@ -33,23 +33,20 @@ namespace Insulin.Scene.Conditions.Model
             object flag = partFlags.getFlag(key);
             lock (flag)
             {
-                bool loaded;
+                INInstancedLODModelPart<D> part;
                 lock (loadedParts)
                 {
-                    loaded = loadedParts.ContainsKey(key);
+                    part = BCGeneralUtil.getValues<INInstancedLODModelPart<D>>(loadedParts, key);
                 }
-                if (!loaded)
+                if (part == null)
                 {
-                    INInstancedLODModelPart<D> part = new INInstancedLODModelPart<D>(entityId, lodScript, effect, meshPart);
+                    part = new INInstancedLODModelPart<D>(entityId, lodScript, effect, meshPart);
                     lock (loadedParts)
                     {
                         loadedParts.Add(key, part);
                     }
                 }
-                lock (loadedParts)
-                {
-                    return BCGeneralUtil.getValues<INInstancedLODModelPart<D>>(loadedParts, key);
-                }
+                return part;
             }
         }
 

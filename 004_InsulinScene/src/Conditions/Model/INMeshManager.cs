@@ -96,11 +96,9 @@ namespace Insulin.Scene.Conditions.Model
             // file load it only once.
             lock (flag)
             {
-                bool cached;
-                lock (meshes) cached = meshes.ContainsKey(file);
-                if (cached)
+                lock (meshes) pair = BCGeneralUtil.getValues(meshes, file);
+                if (pair != null)
                 {
-                    lock (meshes) pair = BCGeneralUtil.getValues(meshes, file);
                     // Visitors run again on a cached hit; the applied-visitor list is passed along
                     // so the factory can see what was already done.
                     applyVisitors(pair.a, pair.b, script);
