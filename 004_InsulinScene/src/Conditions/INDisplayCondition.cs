@@ -49,7 +49,6 @@ namespace Insulin.Scene.Conditions
         #region effect management
         private BCPooledLinkedList<INEffect<D>> toDrawEffects = new BCPooledLinkedList<INEffect<D>>(8);
         private Dictionary<string, INEffect<D>> effectsByType = new Dictionary<string, INEffect<D>>();
-        private BCFlagDictionary effectFlags = new BCFlagDictionary();
         #endregion
 
         // constructor
@@ -225,7 +224,6 @@ namespace Insulin.Scene.Conditions
         {
             string effectType = script.getString("effects");
             // effectsByType is shared by all types, so it is locked as a whole.
-            object flag = effectFlags.getFlag(effectType);
             lock (effectsByType)
             {
                 if (!effectsByType.ContainsKey(effectType))

@@ -17,7 +17,6 @@ namespace Insulin.Scene.Conditions.Model
         /// draw model (a) with the shadow model (b), and either may be null.
         /// </summary>
         private static Dictionary<string, Dictionary<string, Dictionary<string, BCPair<INModelData<D>, INModelData<D>>>>> loadedModels = new Dictionary<string, Dictionary<string, Dictionary<string, BCPair<INModelData<D>, INModelData<D>>>>>();
-        private static BCFlagDictionary modelDataFlags = new BCFlagDictionary();
 
         public static BCPair<INModelData<D>, INModelData<D>> getModelData(string entityId, int form, BCPropertyScript drawModelScript, BCPropertyScript[] drawLodScripts, 
             BCPropertyScript shadowModelScript, BCPropertyScript[] shadowLodScripts,
@@ -25,7 +24,6 @@ namespace Insulin.Scene.Conditions.Model
         {
             // The lock is taken on the shared cache, since the nested dictionaries are shared
             // across entities.
-            object flag = modelDataFlags.getFlag(entityId);
             lock (loadedModels)
             {
                 Dictionary<string, Dictionary<string, BCPair<INModelData<D>, INModelData<D>>>> sceneStore = loadedModels.getValues(scene.getSceneId());
@@ -67,7 +65,6 @@ namespace Insulin.Scene.Conditions.Model
         {
             // Clears the shared caches for every scene, with no lock taken.
             loadedModels.Clear();
-            modelDataFlags.clearDictionary();
         }
 
         INScene<D> scene;
