@@ -97,8 +97,6 @@ namespace SyveVel.Environment.Light
         public bool useShadows = true;
         public Matrix transform;
 
-        private bool prefixChanged;
-
         public BCLightParamStrategy lightParamStrategy;
 
         private Dictionary<string, BCBasicLightParamNames> paramNames = new Dictionary<string, BCBasicLightParamNames>();
@@ -156,12 +154,11 @@ namespace SyveVel.Environment.Light
         public override void feed(BCEffect effect, BCParameterHolder feeder)
         {
             // Parameter handles are cached per effect at this light's global position, and rebuilt
-            // after a prefix change so they bind to the new names.
+            // when they are bound to other names than the current ones, as after a prefix change.
             BCBasicLightParameters lightParams = (BCBasicLightParameters)effect.getParametersList()[getGlobalPosition()];
 
-            if (lightParams == null || prefixChanged == true || lightParams.boundParamNames != this.currentParamNames)
+            if (lightParams == null || lightParams.boundParamNames != this.currentParamNames)
             {
-                prefixChanged = false;
                 lightParams = new BCBasicLightParameters(effect, this.currentParamNames);
                 effect.getParametersList()[getGlobalPosition()] = lightParams;
             }
@@ -229,7 +226,6 @@ namespace SyveVel.Environment.Light
         /// </summary>
         public void setPrefix(string prefix)
         {
-            this.prefixChanged = true;
             this.prefix = prefix;
 
             if (paramNames.ContainsKey(prefix))
