@@ -52,15 +52,12 @@ public class BCAdjacencyProcessor
 			{
 				for (int j = i + 1; j < part.vertices.getSize(); j++)
 				{
-					if (i != j)
+					Vector3 a = BCVertexUtil.constructVector3(part.vertices.getVertexComponent(i, BCVertexUsage.POSITION));
+					Vector3 b = BCVertexUtil.constructVector3(part.vertices.getVertexComponent(j, BCVertexUsage.POSITION));
+					if (adjacency[i] != null && adjacency[j] != null && Vector3.Distance(a, b) < tolerance)
 					{
-						Vector3 a = BCVertexUtil.constructVector3(part.vertices.getVertexComponent(i, BCVertexUsage.POSITION));
-						Vector3 b = BCVertexUtil.constructVector3(part.vertices.getVertexComponent(j, BCVertexUsage.POSITION));
-						if (adjacency[i] != null && adjacency[j] != null && Vector3.Distance(a, b) < tolerance)
-						{
-							addMissing(adjacency[i], adjacency[j]);
-							addMissing(adjacency[j], adjacency[i]);
-						}
+						addMissing(adjacency[i], adjacency[j]);
+						addMissing(adjacency[j], adjacency[i]);
 					}
 				}
 			}
