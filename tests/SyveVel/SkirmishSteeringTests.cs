@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using SyveVel.AI.SkirmishSpace;
+using SyveVel.AI.SkirmishSpace.ConcreteAgentVisitors;
 using SyveVel.AI.SteeringBehaviors;
 using SyveVel.AI.SteeringBehaviors.CombinationStrategies;
 using SyveVel.Common;
@@ -82,6 +83,14 @@ namespace SyveVelTests
             space.updateAgent(3, stays);
             Assert.Equal(0, leaves.world.Count());
             Assert.Equal(1, stays.world.Count());
+
+            // A search goes on past another agent and stops at the one it seeks.
+            BCSearchVisitor search = new BCSearchVisitor(stays);
+            search.reset();
+            Assert.True(search.visit(leaves));
+            Assert.False(search.exists);
+            Assert.False(search.visit(stays));
+            Assert.True(search.exists);
         }
     }
 }

@@ -17,10 +17,10 @@ namespace SyveVel.AI.SkirmishSpace.ConcreteAgentVisitors {
         public bool visit(BCSkirmishAgent agent) {
             if(agent == desired) {
                 exists = true;
-                // Returning true signals a match.
-                return true;
+                // Returning false stops the traversal at the match.
+                return false;
             }
-            return false;
+            return true;
         }
     }
 }
