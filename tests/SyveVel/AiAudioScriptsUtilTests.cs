@@ -354,6 +354,20 @@ namespace SyveVelTests
                 Assert.True(deepest <= 0, (hide ? "hiding" : "covering") + " agent cut " + deepest + " into the box");
                 Assert.True(Vector2.Distance(new Vector2(12, 1.8f), agent.getPosition2D()) < 0.7f, "stopped at " + agent.getPosition2D());
             }
+
+            // Shooting, the agent aims from the box's corner nearest to it, where the seeker's line passes the box.
+            Agent shooter = new Agent(10.2f, 8, BCWeighted.defaultInstance, 10);
+            BCBehaviorCover2D cover = new BCBehaviorCover2D(shooter, 1, box(), seeker, 2, 1, 1);
+            cover.shooting = true;
+            shooter.manager.addBehavior(cover);
+            float shooterDeepest = float.NegativeInfinity;
+            for (int step = 0; step < 400; step++)
+            {
+                shooter.step(0.05f);
+                shooterDeepest = Math.Max(shooterDeepest, depth(shooter));
+            }
+            Assert.True(shooterDeepest <= 0, "shooting agent cut " + shooterDeepest + " into the box");
+            Assert.True(Vector2.Distance(new Vector2(8, 2), shooter.getPosition2D()) < 0.7f, "aims from " + shooter.getPosition2D());
         }
     }
 }

@@ -170,11 +170,11 @@ namespace SyveVel.AI.SteeringBehaviors
 				{
                     // The aiming point is pushed past the corner by the agent radius so the line
                     // from the seeker just clears the obstacle.
-                    fromSeekerDir = closestPoint + awayDir * agent.agentRadius - seeker.getPosition2D();
+                    fromSeekerDir = closestPoint - awayDir * agent.agentRadius - seeker.getPosition2D();
 				}
 				else
 				{
-                    fromSeekerDir = closestPoint - awayDir * agent.agentRadius - seeker.getPosition2D();
+                    fromSeekerDir = closestPoint + awayDir * agent.agentRadius - seeker.getPosition2D();
 				}
 				fromSeeker.Position = seeker.getPosition();
                 fromSeeker.Position.Y = 0;
