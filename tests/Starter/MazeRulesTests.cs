@@ -8,6 +8,7 @@ using Starter.Match.Players;
 using Starter.Menu;
 using SyveVel.Util;
 using SyveVel.Util.Sort.Graph;
+using SyveVel.Util.Sort.Graph.SearchStrategies;
 using Xunit;
 
 namespace Tests.Starter
@@ -82,6 +83,27 @@ namespace Tests.Starter
                 }
                 Assert.Equal(end, at);
                 Assert.Equal(route.Count(), cost);
+            }
+
+            // With an estimate, the frontier is ordered by the cost so far plus the estimate: a zero
+            // estimate finds the cheap way round, not the costly edge that was listed first.
+            BCGraph<MazeNode, float> graph = new BCGraph<MazeNode, float>(3);
+            int from = graph.addNode(null), by = graph.addNode(null), to = graph.addNode(null);
+            graph.getNode(from).updateEdge(to, 10, 0);
+            graph.getNode(from).updateEdge(by, 1, 0);
+            graph.getNode(by).updateEdge(to, 1, 0);
+            BCDijkstraStrategy<float> search = new BCDijkstraStrategy<float>(3);
+            search.search(graph, from, to, new ZeroEstimate());
+            float total, totalWithEstimate;
+            Assert.True(search.getRoute(new BCPooledLinkedList<BCGraphEdge<float>>(), from, to, out total, out totalWithEstimate));
+            Assert.Equal(2f, total);
+        }
+
+        private class ZeroEstimate : BCDijkstraHeuristic<float>
+        {
+            public float getHeuristic(BCGraphEdge<float> toAdd, BCGraphEdge<float> parent, float costToParent, float costToParentWithHeuristic)
+            {
+                return 0;
             }
         }
 

@@ -179,7 +179,7 @@ namespace SyveVel.Util.Sort.Graph.SearchStrategies
                 entries[edge.destination].costFromSource = entries[edge.source].costFromSource + edge.cost;
                 // With no heuristic this is plain Dijkstra: the sort key equals the cost from the
                 // source.
-                entries[edge.destination].costWithHeuristic = (heuristic == null) ? entries[edge.destination].costFromSource : heuristic.getHeuristic(edge, entries[edge.source].sptEdge, entries[edge.source].costFromSource, entries[edge.source].costWithHeuristic);
+                entries[edge.destination].costWithHeuristic = (heuristic == null) ? entries[edge.destination].costFromSource : entries[edge.destination].costFromSource + heuristic.getHeuristic(edge, entries[edge.source].sptEdge, entries[edge.source].costFromSource, entries[edge.source].costWithHeuristic);
 
                 if (entries[edge.destination].frontierNode != null)
                 {
